@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+
+namespace Sybevo.EVLADEX.Burro
+{
+	/// <summary>
+	/// Wraps a Bitmap for the reader. Dispose releases the wrapped Bitmap.
+	/// </summary>
+	public class Image : System.IDisposable
+	{
+		private System.Drawing.Bitmap _myImage;
+		
+		#region IDisposable Members
+
+		public void Dispose()
+		{
+			_myImage.Dispose();
+		}
+
+		#endregion
+
+		public Image(System.Drawing.Bitmap image)
+		{
+			_myImage = image;
+		}
+		
+		/// <summary>
+		/// Rewrites a PNG in place so palette entries that are nearly transparent (alpha &lt;= 32)
+		/// become opaque magenta. The 4-byte big-endian chunk length just before "tRNS" gives the
+		/// number of alpha entries.
+		/// </summary>
+		private static void convertTransparencyToMagenta(byte[] imageData)
+		{
+		    try {
+		       int pos = 0;
+		       int tOffset = 0;
+		       for(;pos < imageData.Length; pos++)
+		       {
+		    	   if( imageData[pos] == 'P' &&
+		    	       imageData[pos+1] == 'L' &&
+		    	       imageData[pos+2] == 'T' &&
+		    	       imageData[pos+3] == 'E' )
+		    	   {
+		    	       break;
+		    	   }
+		       }
+		
+		       for(; tOffset < imageData.Length; tOffset++ )
+		       {
+		    	   if( imageData[tOffset]   == 't' &&    // 74 (0x74) ASCII t
+		    	       imageData[tOffset+1] == 'R' &&    // 82 (0x52) ASCII R
+		    	       imageData[tOffset+2] == 'N' &&    // 78 (0x4E) ASCII N
+		    	       imageData[tOffset+3] == 'S' )     // 83 (0x53) ASCII S
+		    	   {
+		    	       break;
+		    	   }
+		       }
+	
+		       if(tOffset == imageData.Length) return;
+	
+		       int palNumColors = ((imageData[tOffset - 1] & 0xff) | ((imageData[tOffset - 2] & 0xff) << 8) | ((imageData[tOffset - 3] & 0xff) << 16) | ((imageData[tOffset - 4] & 0xff) << 24));
+				
+		       tOffset += 4;
+		       // Both offsets skip the 4-byte chunk type, landing on the first RGB triple and the
+		       // first alpha byte.
+		       pos += 4;
+		
+		       for(int i = 0; i < palNumColors; i++)
+		       {
+		    	   if(imageData[tOffset] <= 32 )
+		    	   {
+		    	       imageData[tOffset] = (byte)0xff;
+		    	       imageData[pos] =   (byte)0xff;
+		    	       imageData[pos + 1] =   (byte)0x00;
+		    	       imageData[pos + 2] =   (byte)0xff;
+	
+		    	   }
+		    	   // Palette entries are 3 bytes (RGB) while alpha entries are 1 byte, so the two
+		    	   // offsets advance at different rates.
+		    	   pos += 3;
+		    	   tOffset++;
+		       }
+		    } catch (Exception)
+		    {
+		       Console.WriteLine("Excpetion in convertTransparencyToMagenta");
+		    }
+		}
+	
+		public static Image createImage(sbyte[] imageData, int imageOffset, int imageLength)
+		{
+			// convert the data to bytes
+			byte[] data = new byte[imageData.Length];
+			for(int i=0; i< imageData.Length; i++)
+			{
+				data[i] = (byte) imageData[i];
+			}
+
+			convertTransparencyToMagenta(data);
+			MemoryStream ms = new MemoryStream (data);
+			System.Drawing.Bitmap img = new System.Drawing.Bitmap(ms);
+			return new Image(img);
+		}
+	
+	    /// <summary>
+	    /// The caller's array is modified in place before decoding.
+	    /// </summary>
+	    public static Image createImage(byte[] imageData, int imageOffset, int imageLength)
+	    {
+	       convertTransparencyToMagenta(imageData);
+			MemoryStream ms = new MemoryStream (imageData);
+			System.Drawing.Bitmap img = new System.Drawing.Bitmap(ms);
+			return new Image(img);
+	    }
+
+		public static Image createImage(string resourceName)
+		{
+			System.Drawing.Bitmap img = (System.Drawing.Bitmap) Sybevo.EVLADEX.GenericReader.Properties.Resources.ResourceManager.GetObject(resourceName);
+			MemoryStream ms = new MemoryStream();
+			
+			img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);			
+			
+			// The stream's own buffer is rewritten, so the Bitmap reads the patched bytes.
+			convertTransparencyToMagenta(ms.GetBuffer());
+			return new Image(new System.Drawing.Bitmap(ms));
+		}
+
+		public System.Drawing.Bitmap getImage()
+		{
+			return _myImage;
+		}
+
+		public int getWidth()
+		{ 
+			return _myImage.Size.Width;
+		}
+
+		public int getHeight()
+		{ 
+			return _myImage.Size.Height;
+		}
+	}
+}
