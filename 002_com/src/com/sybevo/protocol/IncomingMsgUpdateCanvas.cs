@@ -40,8 +40,8 @@ namespace com.sybevo.protocol
 							int embeddedType = readMsgType();
 							switch (embeddedType)
 							{
-								case Constants.ELEMENTS.UPDATECANVASITEM:
-									_items[i] = new IncomingMsgUpdateCanvasItem(_in, Constants.ELEMENTS.UPDATECANVASITEM);
+								case M_UPDATECANVASITEM:
+									_items[i] = new IncomingMsgUpdateCanvasItem(_in, M_UPDATECANVASITEM);
 									// The embedded item reads from the same stream, so its length
 									// is taken off this message's remaining count before it is
 									// read.
