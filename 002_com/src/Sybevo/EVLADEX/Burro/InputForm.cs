@@ -1,7 +1,6 @@
 #nullable disable
 namespace Sybevo.EVLADEX.Burro
 {
-    using Sybevo.EVLADEX.GenericReader;
     using System;
     using System.ComponentModel;
     using System.Drawing;

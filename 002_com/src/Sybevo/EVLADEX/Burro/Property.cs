@@ -41,7 +41,7 @@ namespace Sybevo.EVLADEX.Burro
                 // A null resolver stops the document from loading external resources.
                 _xml.XmlResolver = null;
                 // The settings file has the assembly's name with .xml, in the same folder.
-                string inner = Assembly.GetExecutingAssembly().GetName().CodeBase;
+                string inner = Assembly.GetExecutingAssembly().Location;
                 string innerName = Path.GetFileNameWithoutExtension(inner);
 
                 string executablePath = Path.GetDirectoryName(inner);

@@ -183,7 +183,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
 		public override Request keyPressed(int gameAction, int key){
 			if (focused) {
-				if (gameAction == MGraphEngine.FIRE) {
+				if (gameAction == GenericReaderCanvas.FIRE) {
 					switch (CALENDAR_Selected) {
 						// FIRE on year or month sends day 1, since the day is not yet chosen.
 						case CALENDAR_SELECT_YEAR:
@@ -200,7 +200,7 @@ namespace Sybevo.EVLADEX.GenericReader
 								CALENDAR_Calendar.getDay()+"/"+CALENDAR_Year);
 						return linkID;
 					}
-				} else if (gameAction == MGraphEngine.LEFT) {
+				} else if (gameAction == GenericReaderCanvas.LEFT) {
 					switch (CALENDAR_Selected) {
 						case CALENDAR_SELECT_YEAR:
 						if (CALENDAR_Year > 0) {
@@ -229,7 +229,7 @@ namespace Sybevo.EVLADEX.GenericReader
 						}
 						break;
 					}
-				} else if (gameAction == MGraphEngine.RIGHT) {
+				} else if (gameAction == GenericReaderCanvas.RIGHT) {
 					switch (CALENDAR_Selected) {
 						case CALENDAR_SELECT_YEAR:
 						CALENDAR_Year++;

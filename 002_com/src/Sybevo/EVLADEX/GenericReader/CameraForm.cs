@@ -32,7 +32,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			// Captures default to the folder the executing assembly was loaded from.
 			appDirectory = 
 				Path.GetDirectoryName( System.Reflection.
-				Assembly.GetExecutingAssembly().GetName().CodeBase );
+				Assembly.GetExecutingAssembly().Location );
 
 			// Create a unique file name
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();

@@ -1,12 +1,9 @@
 using System;
 using Microsoft.WindowsMobile.PocketOutlook;
 using Sybevo.EVLADEX.Burro;
-using Sybevo.EVLADEX.Diner;
-using Sybevo.EVLADEX.High;
 using Sybevo.EVLADEX.Jci;
 using Window = com.sybevo.protocol.IncomingMsgComponent;
 using WindowShape = com.sybevo.protocol.IncomingMsgShapeComp;
-using Sybevo.EVLADEX.PIM;
 
 namespace Sybevo.EVLADEX.GenericReader
 {
@@ -36,6 +33,18 @@ namespace Sybevo.EVLADEX.GenericReader
         public const Int32 KEY9 = 57;
         public const Int32 KEY_POUND = 35;
         public const Int32 KEY_STAR = 42;
+
+        /// <summary>
+        /// Alignment bits, the same as the anchors of Burro.Graphics.
+        /// </summary>
+        public const Int32 HCENTER = Graphics.HCENTER;
+        public const Int32 VCENTER = Graphics.VCENTER;
+        public const Int32 LEFT = Graphics.LEFT;
+        public const Int32 RIGHT = Graphics.RIGHT;
+        public const Int32 TOP = Graphics.TOP;
+        public const Int32 BOTTOM = Graphics.BOTTOM;
+        public const Int32 ALIGN_H = LEFT | RIGHT | HCENTER;
+        public const Int32 ALIGN_V = TOP | BOTTOM | VCENTER;
 
         public static GenericReader MIDLET;
 

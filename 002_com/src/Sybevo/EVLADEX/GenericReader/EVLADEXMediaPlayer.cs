@@ -196,7 +196,7 @@ namespace Sybevo.EVLADEX.GenericReader
                     drawTime(g, x1 + w - 4, y1 + 3, font);
                     _statusUpdate = true;
                 }
-                font.drawString(g, _playerStatus, x + 5, y1 + 3, MFont.LEFT | MFont.TOP);
+                font.drawString(g, _playerStatus, x + 5, y1 + 3, Graphics.LEFT | Graphics.TOP);
 
                 // The button row starts below the status/progress row with a 2 px gap.
                 y1 += controlHeight + 2;
@@ -241,9 +241,9 @@ namespace Sybevo.EVLADEX.GenericReader
                     }
 
                     x0 += (radius + 2);
-                    x0 += volFont.drawString(g, "*", x0, y1 + (controlHeight >> 2), MFont.LEFT | MFont.TOP) + 2;
+                    x0 += volFont.drawString(g, "*", x0, y1 + (controlHeight >> 2), Graphics.LEFT | Graphics.TOP) + 2;
                     // The width of "#" is measured so the volume bar stops 2 px short of it.
-                    int j = volFont.drawString(g, "#", right, y1 + (controlHeight >> 2), MFont.RIGHT | MFont.TOP);
+                    int j = volFont.drawString(g, "#", right, y1 + (controlHeight >> 2), Graphics.RIGHT | Graphics.TOP);
                
                     drawVolume(g, x0, y1, right - x0 - 2 - j, controlHeight, selectColor, unselectColor, borderColor, 
                         enabled, scroll); 
@@ -253,7 +253,7 @@ namespace Sybevo.EVLADEX.GenericReader
             }
             else if (_isVideo)
             {
-                font.drawString(g, _playerStatus, w >> 1, y1, MFont.HCENTER | MFont.TOP);
+                font.drawString(g, _playerStatus, w >> 1, y1, Graphics.HCENTER | Graphics.TOP);
             }
         }
 
@@ -339,7 +339,7 @@ namespace Sybevo.EVLADEX.GenericReader
             // Negative time or duration from the device player shows a placeholder rather than a
             // signed value.
             if (playerClosed() || getDuration() < 0 || getMediaTime() < 0) {
-                font.drawString(g, "--:--", x, y, MFont.RIGHT | MFont.TOP);
+                font.drawString(g, "--:--", x, y, Graphics.RIGHT | Graphics.TOP);
                 return;
             }
 
@@ -352,7 +352,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 r = getDuration() - getMediaTime();
             }
             String time = formatNumber(r / 60) + ":" + formatNumber(r % 60);
-            font.drawString(g, time, x, y, MFont.RIGHT | MFont.TOP);
+            font.drawString(g, time, x, y, Graphics.RIGHT | Graphics.TOP);
         }
 
         protected string formatNumber(long num)

@@ -25,6 +25,12 @@ namespace Sybevo.EVLADEX.GenericReader
         private const sbyte OUT_OF_MEMORY = 2;
         private const sbyte OTHER_EX = 1;
         private const int JCI_TIMEOUT = 1000 * 70;
+        // JCI hands on raw frame types: NOTIFY_AUTHENTICATED once the session is up, the server's
+        // worker messages, and its critical and HTTP errors.
+        private const int JCI_MSG_MAIN6TH_SESSION_CONNECTED = JCI.MSG_TYPE_USR_NOTIFY_AUTHENTICATED;
+        private const int JCI_MSG_MAIN12TH_RECEIVE_DATA = JCI.MSG_TYPE_GME_NOTIFY_WKR_MESSAGE;
+        private const int JCI_MSG_MAIN13TH_SESSION_FAILED = JCI.MSG_TYPE_CLT_NOTIFY_CRITICAL_ERROR;
+        private const int JCI_MSG_MAIN13TH_SESSION_FAILED_UNSPECIFIED = JCI.MSG_TYPE_CLT_HTML_ERROR;
         public GenericReaderCanvas canvas;
         private JCI _jci;
         private ArrayList messageQueue;
@@ -140,7 +146,7 @@ namespace Sybevo.EVLADEX.GenericReader
                             case MsgProtocol.MESSAGE_TYPE_RESPONSE_SETUP:
                                 IncomingMsgResponseSetup msgSetup = (IncomingMsgResponseSetup)m;
                                 if (curRequest == null)
-                                    curRequest = new Request(msgSetup.getPageid(), msgSetup.getContentid(), msgSetup.getPageparams());
+                                    curRequest = new Request(msgSetup.getPageid(), msgSetup.getContentid(), msgSetup.getPageparams(), 0);
                                 appVersion = msgSetup.getAppversion();
                                 if (fileCache == null)
                                 {
@@ -1322,7 +1328,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 catch (Exception e)
                 {
                 }
-                canvas.ppSetScreen(DefaultCanvas.EXITING);
+                canvas.ppSetScreen(GenericReaderCanvas.PP_SCREEN_OUTRO);
             }
             else
             {

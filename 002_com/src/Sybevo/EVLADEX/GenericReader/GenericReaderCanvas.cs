@@ -1360,6 +1360,8 @@ namespace Sybevo.EVLADEX.GenericReader
 			// reference.
 			ppSetScreen(PP_SCREEN_SYBEVO);
 	    }
+		// The draw thread posts its repaints to the window, so the window must exist first.
+		CreateHandle();
 		startDrawThread();
 		exiting = false;
 		visible = true;

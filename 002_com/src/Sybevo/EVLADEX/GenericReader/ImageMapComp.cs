@@ -188,14 +188,14 @@ namespace Sybevo.EVLADEX.GenericReader
             // A tap within one tile of an edge scrolls toward that edge. Horizontal edges are
             // tested first, so a corner tap scrolls sideways. Any other tap fires.
             if (x < (xpos + this.pieceDim))
-                return keyPressed(Ui.LEFT, 0);
+                return keyPressed(GenericReaderCanvas.LEFT, 0);
             if(x > xpos + width - pieceDim)
-                return keyPressed(Ui.RIGHT, 0);
+                return keyPressed(GenericReaderCanvas.RIGHT, 0);
             if (y < (ypos + this.pieceDim))
-                return keyPressed(Ui.UP, 0);
+                return keyPressed(GenericReaderCanvas.UP, 0);
             if(y > ypos + height - pieceDim)
-                return keyPressed(Ui.DOWN, 0);
-            return keyPressed(Ui.FIRE, 0);
+                return keyPressed(GenericReaderCanvas.DOWN, 0);
+            return keyPressed(GenericReaderCanvas.FIRE, 0);
 		}
 
 		/** called when arrows or numbers are pressed. if the weededYpos&weededXpos coords are in the canvas, 
@@ -203,7 +203,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		*/
         public override Request keyPressed(int gameAction, int key)
 		{
-			if (gameAction == Ui.FIRE)
+			if (gameAction == GenericReaderCanvas.FIRE)
 			{
                 if (fireReq != null)
                 {
@@ -214,7 +214,7 @@ namespace Sybevo.EVLADEX.GenericReader
                     return fireReq;
                 }
 			}
-			else if (gameAction == Ui.LEFT && this.startx > this.xMin)
+			else if (gameAction == GenericReaderCanvas.LEFT && this.startx > this.xMin)
 			{
                 // The entering column is added before startx moves. v holds x,y pairs, hence twice
                 // visibleRows entries. cleanVector runs after the shift, so the column leaving on
@@ -230,7 +230,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				queueImages();
 				cleanVector();
 			}
-			else if (gameAction == Ui.RIGHT && this.startx + this.visibleCols - 1 < this.xMax)
+			else if (gameAction == GenericReaderCanvas.RIGHT && this.startx + this.visibleCols - 1 < this.xMax)
 			{
                 // The guard keeps the rightmost column, startx + visibleCols - 1, within xMax.
                 sbyte[] v = new sbyte[this.visibleRows << 1];
@@ -244,7 +244,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				queueImages();
 				cleanVector();
 			}
-			else if (gameAction == Ui.UP && this.starty < this.yMax)
+			else if (gameAction == GenericReaderCanvas.UP && this.starty < this.yMax)
 			{
                 sbyte[] v = new sbyte[this.visibleCols << 1];
 				for (int i = 0; i < v.Length; i = i + 2)
@@ -257,7 +257,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				queueImages();
 				cleanVector();
 			}
-			else if (gameAction == Ui.DOWN && this.starty - (this.visibleRows - 1) > this.yMin)
+			else if (gameAction == GenericReaderCanvas.DOWN && this.starty - (this.visibleRows - 1) > this.yMin)
 			{
                 // The guard keeps the bottom row, starty - visibleRows + 1, above yMin.
                 sbyte[] v = new sbyte[this.visibleCols << 1];

@@ -1321,7 +1321,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			doc.XmlResolver = null;
 
 			//Reset path
-			string path = Assembly.GetExecutingAssembly().GetName().CodeBase;
+			string path = Assembly.GetExecutingAssembly().Location;
 			Path.GetDirectoryName(path);
 			string userpath = Path.GetDirectoryName(path);
 
@@ -1366,7 +1366,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			if (this.buffer.Length > 0)
 			{
 				XmlDocument doc = new XmlDocument();
-				string path = Assembly.GetExecutingAssembly().GetName().CodeBase;
+				string path = Assembly.GetExecutingAssembly().Location;
 				Path.GetDirectoryName(path);
 				string userpath = Path.GetDirectoryName(path);
 

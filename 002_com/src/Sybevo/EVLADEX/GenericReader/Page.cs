@@ -606,7 +606,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				}
 			}
 
-			if (gameAction == Canvas.UP)
+			if (gameAction == GenericReaderCanvas.UP)
 			{
 				if (!_hasLinks)
 				{
@@ -728,7 +728,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					}
 				}
 			}
-			else if (gameAction == Canvas.DOWN)
+			else if (gameAction == GenericReaderCanvas.DOWN)
 			{
 				if (!_hasLinks)
 				{
@@ -826,7 +826,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					}
 				}
 			}
-			else if (fourWayNav && (gameAction == Canvas.RIGHT) && _hasLinks)
+			else if (fourWayNav && (gameAction == GenericReaderCanvas.RIGHT) && _hasLinks)
 			{
 				MLink cur = links[linkIdx].getCursor();
 				for (int i = linkIdx + 1; i < links.Length; i++)
@@ -846,7 +846,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					}
 				}
 			}
-			else if (fourWayNav && (gameAction == Canvas.LEFT) && _hasLinks)
+			else if (fourWayNav && (gameAction == GenericReaderCanvas.LEFT) && _hasLinks)
 			{
 				MLink cur = links[linkIdx].getCursor();
 				for (int i = linkIdx - 1; i >= 0; i--)

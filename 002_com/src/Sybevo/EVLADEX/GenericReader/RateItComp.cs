@@ -100,17 +100,17 @@ namespace Sybevo.EVLADEX.GenericReader
         {
             if (this._enabled && this.focused)
             {
-                if (gameAction == Ui.LEFT)
+                if (gameAction == GenericReaderCanvas.LEFT)
                 {
                     // Clamped, so LEFT at the minimum and RIGHT at the maximum leave the rating
                     // unchanged.
                     this._currentRating = (sbyte)Math.Max((int)this._minRating, (int)this._currentRating - 1);
                 }
-                else if (gameAction == Ui.RIGHT)
+                else if (gameAction == GenericReaderCanvas.RIGHT)
                 {
                     this._currentRating = (sbyte)Math.Min((int)this._maxRating, (int)this._currentRating + 1);
                 }
-                else if (gameAction == Ui.FIRE)
+                else if (gameAction == GenericReaderCanvas.FIRE)
                 {
                     if (this._linkID != null)
                     {

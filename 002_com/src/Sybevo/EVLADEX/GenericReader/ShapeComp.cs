@@ -1,7 +1,5 @@
 using Microsoft.WindowsMobile.PocketOutlook;
 using Sybevo.EVLADEX.Burro;
-using Sybevo.EVLADEX.High;
-using Sybevo.EVLADEX.PIM;
 
 namespace Sybevo.EVLADEX.GenericReader
 {

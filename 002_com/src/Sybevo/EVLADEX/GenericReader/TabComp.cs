@@ -208,9 +208,9 @@ namespace Sybevo.EVLADEX.GenericReader {
 		/// here.
 		/// </summary>
 		public override Request keyPressed( int gameAction, int key ){
-            if ( gameAction == Burro.Canvas.LEFT ) {
+            if ( gameAction == GenericReaderCanvas.LEFT ) {
                 return prevRequest;
-            } else if( gameAction == Burro.Canvas.RIGHT ){
+            } else if( gameAction == GenericReaderCanvas.RIGHT ){
                 return nextRequest;
             }
 			return null;

@@ -78,7 +78,7 @@ namespace Sybevo.EVLADEX.GenericReader {
         public override Request keyPressed(int gameAction, int key) {
             // FIRE resets the link's parameters even when unfocused, but follows the link only
             // when focused.
-            if (gameAction == Burro.Canvas.FIRE) {
+            if (gameAction == GenericReaderCanvas.FIRE) {
                 resetParams(linkID);
                 if (focused)
                     return linkID;

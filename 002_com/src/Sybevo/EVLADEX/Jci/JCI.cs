@@ -276,6 +276,9 @@ namespace Sybevo.EVLADEX.Jci
 		public const int ERR_USER_ALREADY_IN_ROOM           = 29;
 		public const int ERR_OUT_OF_MEMORY = 30;
 		public const int ERR_INTERNAL_TIMEOUT               = 31;
+		// what processError tells apart: the forced timeout, and an error of the application itself
+		public const int JCI_ERROR_TIMEOUT = ERR_TIMEOUT;
+		public const int JCI_ERROR_UNSPECIFIED_APPLICATION = 32;
 // Error messages displayed to player
 		public const String ERR_MESSAGE                     = "Connection lost";
 		public const String ERR_MESSAGE_EX_READ             = "Connection lost!";
@@ -1471,7 +1474,7 @@ namespace Sybevo.EVLADEX.Jci
 			}
 			string jciId = sIdPrefix + Sybevo.EVLADEX.Burro.MIDlet.getUniqueDeviceID();
 
-			String executablePath = Assembly.GetExecutingAssembly().GetName().CodeBase;
+			String executablePath = Assembly.GetExecutingAssembly().Location;
 			String path = Path.GetDirectoryName(executablePath);
 			String fileName = path + "\\" + DEBUG_FILENAME;
 			

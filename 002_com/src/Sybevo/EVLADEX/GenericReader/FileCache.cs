@@ -7,13 +7,18 @@ namespace Sybevo.EVLADEX.GenericReader
     using System.Reflection;
 
     /// <summary>
-    ///  This class encapsulates the caching mechanism.
+    ///  This class encapsulates the caching mechanism: one folder beside the assembly for each
+    ///  product and application version, one file per entry.
     /// </summary>
-    internal class Cache
+    internal class FileCache
     {
-        public Cache()
+        private string folder;
+
+        public FileCache(string product, string appVersion)
         {
             content = new ArrayList();
+            folder = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "cache_" + product + "_" + appVersion);
+            Directory.CreateDirectory(folder);
         }
 
         /// <summary>
@@ -45,11 +50,7 @@ namespace Sybevo.EVLADEX.GenericReader
             // <assembly dir>/<name>.sav.
             if (!name.StartsWith("//"))
             {
-                string codeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
-                string appName = Path.GetFileNameWithoutExtension(codeBase);
-                string folderPath = Path.GetDirectoryName(codeBase);
-
-                string currentDir = Path.GetDirectoryName(codeBase);
+                string currentDir = folder;
 
                 path = Path.Combine(currentDir, name + ".sav");
             }
@@ -61,15 +62,16 @@ namespace Sybevo.EVLADEX.GenericReader
             return content.Contains(path);
         }
 
+        public byte addData(string name, sbyte[] b)
+        {
+            return addData(name, (byte[])(Array)b);
+        }
+
         public byte addData(string name, byte[] b)
         {
             FileStream fs = null;
 
-            string codeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
-            string appName = Path.GetFileNameWithoutExtension(codeBase);
-            string folderPath = Path.GetDirectoryName(codeBase);
-
-            string currentDir = Path.GetDirectoryName(codeBase);
+            string currentDir = folder;
 
             string path = Path.Combine(currentDir, name + ".sav");
 
@@ -90,12 +92,12 @@ namespace Sybevo.EVLADEX.GenericReader
                 }
                 // Every failure, whatever its cause, is reported as OTHER; OUT_OF_MEMORY is never
                 // returned here.
-                return Cache.OTHER;
+                return FileCache.OTHER;
             }
 
             // The list is updated only after a successful write.
             updateList(path);
-            return Cache.SUCCESS;
+            return FileCache.SUCCESS;
         }
 
         public byte[] getData(String name)
@@ -103,11 +105,7 @@ namespace Sybevo.EVLADEX.GenericReader
             byte[] buffer = null;
             FileStream fs = null;
 
-            string codeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
-            string appName = Path.GetFileNameWithoutExtension(codeBase);
-            string folderPath = Path.GetDirectoryName(codeBase);
-
-            string currentDir = Path.GetDirectoryName(codeBase);
+            string currentDir = folder;
 
             string path = Path.Combine(currentDir, name + ".sav");
 
