@@ -397,6 +397,12 @@ namespace Sybevo.EVLADEX.GenericReader
                                 IncomingMsgEventLocation msg = (IncomingMsgEventLocation)m;
                                 sbyte behavior = msg.getBehavior();
 
+                                // loading shows until locationCallBack has sent the answer
+                                if (behavior < 0)
+                                {
+                                    canvas.showLoading();
+                                    busy = true;
+                                }
                                 if (supportGPS)
                                 {
                                     if (_gps != null && _gps.Opened)
@@ -411,11 +417,6 @@ namespace Sybevo.EVLADEX.GenericReader
                                     OutgoingMsgLocation loc = OutgoingMessageFactory.mk_Location();
                                     loc.setMessage("Location Not Supported");
                                     locationCallBack(loc);
-                                }
-                                if (behavior < 0)
-                                {
-                                    canvas.showLoading();
-                                    busy = true;
                                 }
                                 break;
                             case MsgProtocol.MESSAGE_TYPE_EVENT_ADDRESSBOOK:
@@ -541,13 +542,12 @@ namespace Sybevo.EVLADEX.GenericReader
                     string name = "No Name";
                     System.Text.StringBuilder builder = new System.Text.StringBuilder();
                     Microsoft.WindowsMobile.PocketOutlook.Contact item = (Microsoft.WindowsMobile.PocketOutlook.Contact)session.Contacts.Items[i];
-                    name = item.FirstName + " " + item.LastName;
-                    if (name.Equals(" "))
+                    name = (item.FirstName + " " + item.LastName).Trim();
+                    if (name.Equals(""))
                         name = "No Name";
 
                     if (name.StartsWith(phrase))
                     {
-                        num--;
                         string field = "Work";
                         string phone = item.BusinessTelephoneNumber;
                         phone = nullCheck(phone);
@@ -605,6 +605,7 @@ namespace Sybevo.EVLADEX.GenericReader
                         }
                         if (builder.Length > 0)
                         {
+                            num--;
                             numbers.Add(builder.ToString());
                             names.Add(name);
                         }
