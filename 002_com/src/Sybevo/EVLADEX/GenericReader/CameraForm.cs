@@ -13,6 +13,7 @@ namespace Sybevo.EVLADEX.GenericReader
 	{
 		private static string fileNamePrefix = "picture";
 		private Microsoft.WindowsMobile.Forms.CameraCaptureDialog _camera;
+		private string _fileName;
 
 		/// <summary> 
 		/// Required designer variable.
@@ -54,8 +55,17 @@ namespace Sybevo.EVLADEX.GenericReader
 			// If raising the Form on top of covering windows doesn't work, do this
 			this.Focus();
 
-			// Start the camera
-			_camera.ShowDialog();
+			// Start the camera; a picture taken is left at InitialDirectory/DefaultFileName
+			if (_camera.ShowDialog() == DialogResult.OK)
+				_fileName = Path.Combine(_camera.InitialDirectory, _camera.DefaultFileName);
+		}
+
+		/// <summary>
+		/// The file of the picture taken, or null when the camera was cancelled.
+		/// </summary>
+		public string getFileName()
+		{
+			return _fileName;
 		}
 
 		protected override void OnActivated(EventArgs e)
