@@ -806,7 +806,9 @@ namespace Sybevo.EVLADEX.GenericReader
 					}
 				}
 
-				this.updateMemory();
+				// Only typing refreshes the suggestions, so the arrows and select keep the entry picked.
+				if (!isNumberOrSpecial)
+					this.updateMemory();
 			}
 
 			return returnValue;
@@ -1035,7 +1037,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		    *	Deletes the stored memory file.*/
 		public static void clearMemory( int rmsID )
 		{
-			File.Delete(storageFileName);
+			File.Delete(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), storageFileName));
 		}
 
 		/// <summary>
@@ -1370,7 +1372,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				Path.GetDirectoryName(path);
 				string userpath = Path.GetDirectoryName(path);
 
-				XmlWriter w = new XmlTextWriter(userpath + "\\" + storageFileName, Encoding.Unicode);
+				XmlWriter w = new XmlTextWriter(Path.Combine(userpath, storageFileName), Encoding.Unicode);
 				w.WriteStartElement("Mem3Tap");
 
 				StringBuilder rnd = new StringBuilder();
