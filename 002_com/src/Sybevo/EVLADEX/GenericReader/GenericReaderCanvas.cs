@@ -1292,6 +1292,7 @@ namespace Sybevo.EVLADEX.GenericReader
 	}
 
 	public GenericReaderCanvas() {
+		InitializeComponent();
 		// The back buffer is created before the GenericReader, and the reader receives this
 		// canvas.
 		buffer = new Bitmap ( Width, Height );
