@@ -27,7 +27,7 @@ namespace GenericReader.Tests
         {
             Server server = new Server(Path.Combine(dir, "site", "site.xml"), 0);
             server.start();
-            usePort(server.getPort());
+            Harness.usePort(server.getPort());
             foreach (string cache in Directory.GetDirectories(dir, "cache_*"))
                 Directory.Delete(cache, true);
             GenericReaderCanvas canvas = null;
@@ -36,7 +36,7 @@ namespace GenericReader.Tests
             ui.Start();
             try
             {
-                waitFor(() => canvas != null && canvas.showing != null);
+                Harness.waitFor(() => canvas != null && canvas.showing != null);
                 Assert.Equal(1, canvas.showing.id);
                 Assert.Equal(4, canvas.showing.size());
                 Assert.NotNull(canvas.showing.getFooter());
@@ -73,7 +73,7 @@ namespace GenericReader.Tests
             using (Peer peer = new Peer())
             {
                 peer.send(0x8000 | JCI.MSG_TYPE_CLT_NOTIFY_CRITICAL_ERROR, 5, 0, 4, (byte)'b', (byte)'o', (byte)'o', (byte)'m');
-                waitFor(() => peer.notif.errors.Count > 0);
+                Harness.waitFor(() => peer.notif.errors.Count > 0);
                 Assert.Equal(JCI.MSG_TYPE_CLT_NOTIFY_CRITICAL_ERROR + " 5 boom", peer.notif.errors[0]);
                 Assert.False(peer.jci.isConnected());
             }
@@ -91,22 +91,6 @@ namespace GenericReader.Tests
                 Assert.False(peer.jci.isConnected());
                 Assert.Empty(peer.notif.errors);
             }
-        }
-
-        private static void usePort(int port)
-        {
-            string file = Path.Combine(dir, "GenericReader.xml");
-            XmlDocument x = new XmlDocument();
-            x.Load(file);
-            x.DocumentElement["JCI-Port"].InnerText = port.ToString();
-            x.Save(file);
-        }
-
-        private static void waitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 300 && !done(); i++)
-                Thread.Sleep(100);
-            Assert.True(done());
         }
 
         private class Recorder : JCINotification
@@ -132,7 +116,7 @@ namespace GenericReader.Tests
             public Peer()
             {
                 listener.Start();
-                usePort(((IPEndPoint)listener.LocalEndpoint).Port);
+                Harness.usePort(((IPEndPoint)listener.LocalEndpoint).Port);
                 jci = new JCI(new Sybevo.EVLADEX.GenericReader.GenericReader(null), notif, null);
                 jci.connect();
                 client = listener.AcceptTcpClient();
