@@ -154,6 +154,7 @@ namespace Sybevo.EVLADEX.GenericReader
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             this.AutoScroll = true;
             this.ClientSize = new System.Drawing.Size(240, 294);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			this.Name = "GenericReaderCanvas";
             this.ResumeLayout(false);
         }
