@@ -275,7 +275,7 @@ namespace Sybevo.EVLADEX.GenericReader
         #endregion
 
 
-        public void pause()
+        public override void pause()
         {
             if (_source != null)
             {
