@@ -111,10 +111,9 @@ namespace Sybevo.EVLADEX.GenericReader
 
         public void swapWith(Image2Pass img)
         {
-            // swapWith takes the images without working out xAlign again, so the alignment from
-            // any earlier load is kept.
             bgImage = img.getPic();
             bgSelPic = img.getSelPic();
+            xAlign = (width - bgImage.getWidth()) >> 1;
         }
 
         public bool alwaysRefresh()
