@@ -60,6 +60,7 @@ namespace Sybevo.EVLADEX.Burro
 	
 		       int palNumColors = ((imageData[tOffset - 1] & 0xff) | ((imageData[tOffset - 2] & 0xff) << 8) | ((imageData[tOffset - 3] & 0xff) << 16) | ((imageData[tOffset - 4] & 0xff) << 24));
 				
+		       int plte = pos, trns = tOffset;
 		       tOffset += 4;
 		       // Both offsets skip the 4-byte chunk type, landing on the first RGB triple and the
 		       // first alpha byte.
@@ -80,10 +81,25 @@ namespace Sybevo.EVLADEX.Burro
 		    	   pos += 3;
 		    	   tOffset++;
 		       }
+		       updateCRC(imageData, plte);
+		       updateCRC(imageData, trns);
 		    } catch (Exception)
 		    {
 		       Console.WriteLine("Excpetion in convertTransparencyToMagenta");
 		    }
+		}
+	
+		/// <summary>
+		/// Writes the CRC of the chunk whose type starts at offset, over its type and data, so the
+		/// changed chunk is not rejected.
+		/// </summary>
+		private static void updateCRC(byte[] png, int offset)
+		{
+			int size = ((png[offset - 4] & 0xff) << 24) | ((png[offset - 3] & 0xff) << 16) | ((png[offset - 2] & 0xff) << 8) | (png[offset - 1] & 0xff);
+			MFont.initCRCTable();
+			int crc = MFont.crc(png, offset, size + 4);
+			for (int i = 0; i < 4; i++)
+				png[offset + 4 + size + i] = (byte)(crc >> (24 - 8 * i));
 		}
 	
 		public static Image createImage(sbyte[] imageData, int imageOffset, int imageLength)

@@ -808,7 +808,7 @@ public class MFont: IDisposable {
     /// <summary>
     /// Standard reflected CRC-32 table (polynomial 0xEDB88320) as used by PNG and zlib.
     /// </summary>
-    private static void initCRCTable() {
+    internal static void initCRCTable() {
         for(int n = 0; n < 256; n++) {
             int c = n;
             for(int k = 0; k < 8; k++) {
@@ -822,7 +822,7 @@ public class MFont: IDisposable {
         }
     }
 
-    private int crc(byte[] buf, int offset, int len) {
+    internal static int crc(byte[] buf, int offset, int len) {
         // CRC starts with all bits set and is inverted at the end, as PNG requires.
         long c = 0xffffffff;
         while((--len) >= 0)
