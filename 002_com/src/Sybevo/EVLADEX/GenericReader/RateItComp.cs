@@ -148,7 +148,14 @@ namespace Sybevo.EVLADEX.GenericReader
                     _currentRating = newValue;
                 }
             }
-            // The link request is returned whether or not the rating changed.
+            // The link request is returned whether or not the rating changed, carrying the rating as
+            // on FIRE.
+            if (this._linkID != null)
+            {
+                resetParams(this._linkID);
+                _linkID.addId(_currentRating);
+                this._linkID.addParam("rate" + this._rateid + "=" + this._currentRating);
+            }
             return _linkID;
         }
 
