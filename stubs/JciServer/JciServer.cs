@@ -14,7 +14,8 @@
 //     <push page="N"> messages </push>       sent once per connection, right after page N is first sent
 //     <update id="N"> messages </update>     RequestUpdate for component N
 //     <image id="N" file="a.png"/>           SecondPass: one ResponseImage per image asked, echoing its
-//                                            id, width and height, with done on the last
+//                                            id, width and height, with done on the last; an
+//                                            attribute sel="b.png" adds the selected picture
 //     <sound id="N"> messages </sound>       SecondPass asking for sound N
 //     <sizechanged> messages </sizechanged>  RequestSizeChanged (no reply if left out)
 //   </site>
@@ -307,7 +308,7 @@ namespace JciServer
 
         /// <summary>
         /// One ResponseImage per image asked (tags of IncomingMsgResponseImage: 1 imageId, 2 param1,
-        /// 3 param2, 4 imageData, 6 done), then the sound if one was asked.
+        /// 3 param2, 4 imageData, 5 selectImageData, 6 done), then the sound if one was asked.
         /// </summary>
         private void secondPass(ClientMessage m)
         {
@@ -323,6 +324,8 @@ namespace JciServer
                     r.Bytes(4, data);
                 else
                     Console.WriteLine("  no image " + id + " on this site");
+                if (site.image(id, "sel") != null)
+                    r.Bytes(5, site.image(id, "sel"));
                 r.Bool(6, i == images.Count - 1);
                 send(4, JCI.MSG_TYPE_GME_NOTIFY_WKR_MESSAGE, r.getMessage());
             }

@@ -42,10 +42,13 @@ namespace JciServer
             return null;
         }
 
-        public byte[] image(int id)
+        /// <summary>
+        /// The file an image element names in attr ("file", or "sel" for the selected picture).
+        /// </summary>
+        public byte[] image(int id, string attr = "file")
         {
             XmlElement e = find("image", "id", id);
-            return e == null ? null : File.ReadAllBytes(Path.Combine(dir, e.GetAttribute("file")));
+            return e == null || e.GetAttribute(attr) == "" ? null : File.ReadAllBytes(Path.Combine(dir, e.GetAttribute(attr)));
         }
 
         /// <summary>
