@@ -17,6 +17,7 @@ namespace GenericReader.Tests
         public Msg SInt(int tag, int v) { writeSInt((sbyte)tag, v); return this; }
         public Msg Str(int tag, string v) { writeString((sbyte)tag, v); return this; }
         public Msg Bytes(int tag, byte[] v) { writeSbyteArray((sbyte)tag, (sbyte[])(System.Array)v); return this; }
+        public Msg Shorts(int tag, params short[] v) { writeShortArray((sbyte)tag, v); return this; }
         public Msg Ints(int tag, params int[] v) { writeIntArray((sbyte)tag, v); return this; }
         public Msg Strs(int tag, params string[] v) { writeStringArray((sbyte)tag, v); return this; }
         public Msg List(int tag, params Msg[] items)
