@@ -56,6 +56,9 @@ public class MCalendar : MTable {
     values = new string[rows * columns];
     for (int d = 1; d <= daysInMonth; d++)
       values[firstDay + d - 1] = Convert.ToString(d);
+    // a new month starts on its 1st, where CalendarComp puts its cursor, shown or not
+    rowSelected = 0;
+    columnSelected = firstDay;
   }
 }
 }

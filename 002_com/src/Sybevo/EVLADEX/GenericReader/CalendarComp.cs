@@ -175,7 +175,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				if(linkID != r) {
 					// Format is "calendarN=M/D/Y" with M 0-based, e.g. March 5th 2010 ->
 					// "calendar3=2/5/2010".
-					linkID.addParam("calendar" + _calendarid + "=" + CALENDAR_Month +
+					r.addParam("calendar" + _calendarid + "=" + CALENDAR_Month +
 						"/" + CALENDAR_Calendar.getDay() + "/" + CALENDAR_Year);
 				}
 			}
@@ -333,6 +333,8 @@ namespace Sybevo.EVLADEX.GenericReader
 						CALENDAR_Calendar.setSelection(oC, oR);
 					} else
 					{
+						linkID.clearAddedParams();
+						linkID.addParam("calendar" + _calendarid + "=" + CALENDAR_Month + "/" + day + "/" + CALENDAR_Year);
 						return linkID;
 					}
 				} 			
