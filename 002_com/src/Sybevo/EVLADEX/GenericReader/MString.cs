@@ -42,6 +42,16 @@ namespace Sybevo.EVLADEX.GenericReader {
         }
 
         /// <summary>
+        /// Adds text after the last part, on its line, in the given style.
+        /// </summary>
+        public void append(int cssIdentifier, string s, int width) {
+            InnerString[] strings = new InnerString[_strings.Length + 1];
+            Array.Copy(_strings, strings, _strings.Length);
+            strings[_strings.Length] = new InnerString(cssIdentifier, (short)getLength(), _strings[_strings.Length - 1].getYpos(), s, width);
+            _strings = strings;
+        }
+
+        /// <summary>
         /// Parts sharing a y position with the previous part add no height, so a row is counted
         /// once, using the first part's wrapped height.
         /// </summary>

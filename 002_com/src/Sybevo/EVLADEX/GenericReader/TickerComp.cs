@@ -166,10 +166,9 @@ namespace Sybevo.EVLADEX.GenericReader
                     _textWidth = _text.getLength();
                     break;
                 case APPEND_THEN_REPLACE:
-                // Both append types replace the whole text with the server's text in the same way
-                // as UPDATE.
+                // Both append types add the server's text at the end of the text shown.
                 case APPEND:
-                    _text = new MString(getCSSIdentifier(), response.getTickertext(), int.MaxValue);
+                    _text.append(getCSSIdentifier(), response.getTickertext(), int.MaxValue);
                     _textWidth = _text.getLength();
                     break;
             }
