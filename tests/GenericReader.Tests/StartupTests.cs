@@ -30,13 +30,12 @@ namespace GenericReader.Tests
             Harness.usePort(server.getPort());
             foreach (string cache in Directory.GetDirectories(dir, "cache_*"))
                 Directory.Delete(cache, true);
-            GenericReaderCanvas canvas = null;
-            Thread ui = new Thread(() => { canvas = new GenericReaderCanvas(); Application.Run(canvas); });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+            // the window is shown on the test's own thread, as the other window tests do
+            GenericReaderCanvas canvas = new GenericReaderCanvas();
+            canvas.Show();
             try
             {
-                Harness.waitFor(() => canvas != null && canvas.showing != null);
+                Harness.waitFor(() => { Application.DoEvents(); return canvas.showing != null; });
                 Assert.Equal(1, canvas.showing.id);
                 Assert.Equal(4, canvas.showing.size());
                 Assert.NotNull(canvas.showing.getFooter());
@@ -44,8 +43,9 @@ namespace GenericReader.Tests
             }
             finally
             {
-                canvas.Invoke(new Action(canvas.Close));
-                ui.Join(5000);
+                canvas.ppMIDlet.Dispose();
+                canvas.cleanUp();
+                canvas.Dispose();
                 server.stop();
             }
         }
