@@ -855,9 +855,9 @@ namespace Sybevo.EVLADEX.GenericReader
                     System.Console.Write(e.Message);
                 }
             }
-            _jci.resume();
             cleanBack();
             canvas.RESUMING_POPUP_show("Resuming connection. Please Wait. Press EXIT to quit the application.");
+            _jci.resume();
         }
 
         public void pause()
