@@ -1520,7 +1520,7 @@ namespace Sybevo.EVLADEX.GenericReader
             { 
                 pause(CALL_PAUSE);
             }
-            else if (type == JCI_MSG_MAIN13TH_SESSION_FAILED_UNSPECIFIED || type == JCI_MSG_MAIN13TH_SESSION_FAILED)
+            else if ((type == JCI_MSG_MAIN13TH_SESSION_FAILED_UNSPECIFIED || type == JCI_MSG_MAIN13TH_SESSION_FAILED) && error != JCI.JCI_ERROR_TIMEOUT)
             {
                 if (_jci != null)
                 {
