@@ -1521,6 +1521,7 @@ namespace Sybevo.EVLADEX.GenericReader
 	    	{
 			((PageScreen) currScreen).resetMenuLabels();
 	    	}
+		setNeedsRepaint();
 	}
 
 
