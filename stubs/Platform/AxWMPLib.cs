@@ -55,6 +55,9 @@ namespace AxWMPLib
             _controls = new PlayerControls(this);
             _settings = new PlayerSettings(this);
             BackColor = Color.Black;
+            // The window keeps the keys and takes the focus back when activated, as on the phone;
+            // a selectable child would keep the form's Focus() false under Mono.
+            SetStyle(ControlStyles.Selectable, false);
         }
 
         public PlayerControls Ctlcontrols
