@@ -82,7 +82,17 @@ namespace GenericReader.Tests
 
         private void serve()
         {
-            client = listener.AcceptTcpClient();
+            // a resumed session connects again; Dispose stops the listener
+            try
+            {
+                while (true)
+                    try { serve(client = listener.AcceptTcpClient()); } catch (IOException) { }
+            }
+            catch (Exception) { }
+        }
+
+        private void serve(TcpClient client)
+        {
             NetworkStream s = client.GetStream();
             byte[] head = new byte[7];
             while (fill(s, head))
