@@ -855,9 +855,9 @@ namespace Sybevo.EVLADEX.GenericReader
                     System.Console.Write(e.Message);
                 }
             }
-            _jci.resume();
             cleanBack();
             canvas.RESUMING_POPUP_show("Resuming connection. Please Wait. Press EXIT to quit the application.");
+            _jci.resume();
         }
 
         public void pause()
@@ -1520,7 +1520,7 @@ namespace Sybevo.EVLADEX.GenericReader
             { 
                 pause(CALL_PAUSE);
             }
-            else if (type == JCI_MSG_MAIN13TH_SESSION_FAILED_UNSPECIFIED || type == JCI_MSG_MAIN13TH_SESSION_FAILED)
+            else if ((type == JCI_MSG_MAIN13TH_SESSION_FAILED_UNSPECIFIED || type == JCI_MSG_MAIN13TH_SESSION_FAILED) && error != JCI.JCI_ERROR_TIMEOUT)
             {
                 if (_jci != null)
                 {

@@ -1522,6 +1522,7 @@ namespace Sybevo.EVLADEX.GenericReader
 	    	{
 			((PageScreen) currScreen).resetMenuLabels();
 	    	}
+		setNeedsRepaint();
 	}
 
 
