@@ -151,7 +151,8 @@ namespace JciServer
         private readonly Stream net;
         private readonly ArrayList sessions;
         private readonly Hashtable pushed = new Hashtable();
-        private int width, height;
+        // The client's size outlives a connection, so a resumed session still lays pages out for it.
+        private static int width, height;
         private volatile bool open = true;
 
         public Session(Site site, Stream net, ArrayList sessions)
