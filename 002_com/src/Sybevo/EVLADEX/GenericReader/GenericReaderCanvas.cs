@@ -1971,9 +1971,9 @@ namespace Sybevo.EVLADEX.GenericReader
 		// the menu raises those events.
 		_isResetingMenu = true;
 		
+   		// The same MainMenu is kept and refilled: a MainMenu put in place of another once the
+   		// window is shown is not drawn (Mono), and its items could not be clicked.
    		Menu.MenuItems.Clear();
-   		Menu.Dispose();
-   		Menu = new MainMenu();
    		_nativeLeftMenuItem = new MenuItem();
 		_nativeRightMenuItem = new MenuItem();
 
