@@ -2065,7 +2065,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		// the top. r itself stays on the stack.
 		for (; i < backStack.Count; i++)
 		{
-		    if (requests[i] == (object) r)
+		    if (r.Equals(requests[i]))
 		    {
 			break;
 		    }

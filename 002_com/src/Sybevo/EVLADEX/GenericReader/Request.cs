@@ -220,10 +220,10 @@ namespace Sybevo.EVLADEX.GenericReader
 		}
 		
 		//required for back navigation!
-		public new bool equals(object o)
+		public override bool Equals(object o)
 		{
-			// Only the page number is compared. The cast throws when o is not a Request, and this
-			// method hides object.equals rather than overriding it.
+			// Only the page number is compared, so the back stack finds a page by its number. The
+			// cast throws when o is not a Request.
 			return ((Request) o).page == this.page;
 		}
 	}
