@@ -119,7 +119,7 @@ namespace Sybevo.EVLADEX.GenericReader
             }
             if (getBackKey() == keyCode || getClearKey() == keyCode)
             {
-                if (!showing.getFooter().menuOpen())
+                if (!showing.menuOpen())
                 {
                     bool useClearKey = false;
                     // When only one of back and clear is mapped, that key first asks the page
