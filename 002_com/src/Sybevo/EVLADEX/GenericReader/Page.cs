@@ -330,8 +330,9 @@ namespace Sybevo.EVLADEX.GenericReader
 				}
 
 				// Components in the scroll region are drawn offset by _scroll and clipped to the
-				// viewport. The clip is reset after _endScroll.
-				if (items[i] != null && (items[i].componentInViewCheck(height, scrY)))
+				// viewport. The clip is reset after _endScroll. Only components below the canvas are
+				// skipped: a narrow page is shifted down to the middle of it.
+				if (items[i] != null && (items[i].componentInViewCheck(_canvas.pp_canvas_height, scrY)))
 				{
 					y = Math.Max(y, items[i].draw(g, scrY));
 				}

@@ -90,10 +90,11 @@ namespace Sybevo.EVLADEX.GenericReader
                     underlayPage.draw(g);
                 }
                 // A page narrower than the canvas is drawn on a greyed-out background, like a
-                // dialog.
+                // dialog. The grey-out covers it each time, so all of it is drawn again.
                 if (showing.getWidth() < getCanvasWidth())
                 {
                     greyoutScreen(g);
+                    showing.setNeedsRepaint();
                 }
                 showing.draw(g);
                 if (_state == 1)
