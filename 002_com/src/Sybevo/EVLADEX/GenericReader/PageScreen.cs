@@ -81,6 +81,12 @@ namespace Sybevo.EVLADEX.GenericReader
             if ((showing != null) && (!getMidlet().hasVideo))
             {
                 g.setClip(0, 0, getCanvasWidth(), getCanvasHeight());
+                // While a page slides in or out, both pages move, so both are drawn whole.
+                if (transition != null)
+                {
+                    transition.setNeedsRepaint();
+                    showing.setNeedsRepaint();
+                }
                 if (_state == 0)
                 {
                     transition.draw(g);
