@@ -115,7 +115,6 @@ namespace Sybevo.EVLADEX.GenericReader
                 _lskMenu = null;
             }
             footerTop = canvas.pp_canvas_height;
-            resetMenuLabels();
         }
 
         public Footer(GenericReaderCanvas canvas, string lskLabel, string rskLabel, Request lsk, Request rsk)

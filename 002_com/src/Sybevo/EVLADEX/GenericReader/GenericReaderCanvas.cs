@@ -1733,6 +1733,10 @@ namespace Sybevo.EVLADEX.GenericReader
 		// ppSetScreen disposes the current screen and builds a new PageScreen from showing and
 		// underlayPage. Because of this, showing must be assigned before the call.
 		ppSetScreen(PP_SCREEN_HOME);
+		// The soft keys take the labels of the page now shown (a page parsed ahead, or one with no
+		// footer, does not change them).
+		if (!isPopupShowing())
+		    showing.resetMenuLabels();
 		
 		ppMIDlet.startPrefetch();
     }
