@@ -127,6 +127,7 @@ namespace Sybevo.EVLADEX.GenericReader
             _lskRequest = lsk;
             _lskMenu = null;
             _height = (short)getHeight();
+            _width = canvas.pp_canvas_width;
             // Example: with a canvas height of 320 and a menu height of 26, footerTop is 294.
             footerTop = canvas.pp_canvas_height - _height;
             resetMenuLabels();

@@ -1212,9 +1212,17 @@ namespace Sybevo.EVLADEX.GenericReader
 		pointerX = -1;
 		pointerY = -1;
 
-		if (inTransition || resumingPopup != null || popUpMessage != null || _shoingNativeLoading)
+		if (inTransition || resumingPopup != null || _shoingNativeLoading)
 	    	{
 	    		return;
+		}
+		if (popUpMessage != null)
+		{
+			// A tap on a popup is handled when the pointer is lifted, so the page under it gets
+			// neither half of the tap.
+			popUpMessage.pointerPressed(pp_x_coord, pp_y_coord);
+			setNeedsRepaint();
+			return;
 		}
 		if (currScreen != null)
 		{
