@@ -217,6 +217,9 @@ namespace Sybevo.EVLADEX.GenericReader
                                 int page1 = redirect.getPageid();
                                 if (page1 == 0)
                                 {
+                                    // the page comes back as a refresh, which does not end the
+                                    // loading the followed link began
+                                    canvas.hideLoading();
                                     curRequest = canvas.popBack();
                                     refreshPage();
                                     expectRefresh = true;
