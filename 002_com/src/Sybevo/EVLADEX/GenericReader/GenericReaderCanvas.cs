@@ -1172,7 +1172,9 @@ namespace Sybevo.EVLADEX.GenericReader
 		
 	protected override void OnMouseMove(MouseEventArgs e)
 	{
-		pointerDragged(e.X, e.Y);
+		// Only a move with the button held is a drag (a mouse also moves with no button down).
+		if (e.Button != MouseButtons.None)
+			pointerDragged(e.X, e.Y);
 		base.OnMouseMove(e);
 	}
 	
