@@ -1213,7 +1213,8 @@ namespace Sybevo.EVLADEX.GenericReader
                             if (keep && curRequest != null)
                                 canvas.addBack(curRequest);
                             curRequest = r;
-                            if (r.needsPrefetch())
+                            // a flagged link or the timer page, which startPrefetch fetches ahead
+                            if (prefetchedPages.ContainsKey(r))
                             {
                                 Object o = prefetchedPages[r];
                                 if (o is Page)
