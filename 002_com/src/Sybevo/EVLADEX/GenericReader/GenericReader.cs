@@ -1262,12 +1262,32 @@ namespace Sybevo.EVLADEX.GenericReader
         }
 
 
+        /// <summary>
+        /// Ends this session and starts one for the product app through startApp's reset, as the
+        /// program starts: its setup brings its own first page, style sheet and cache.
+        /// </summary>
         private void newApplication(String app)
         {
+            _jci.disconnect();
+            _jci.Dispose();
+            _jci = null;
+            canvas.clearBack();
+            curRequest = null;
+            fileCache = null;
+            busy = false;
+            firstPage = true;
+            if (canvas.showing != null)
+            {
+                canvas.showing.shutDown();
+                canvas.showing = null;
+            }
+            _resetJci = app;
+            startApp();
         }
 
         private void callApplication(Request r)
         {
+            newApplication(r._params);
         }
 
         private void sendPageMessage(Request r)
