@@ -217,6 +217,9 @@ namespace Sybevo.EVLADEX.GenericReader
                                 int page1 = redirect.getPageid();
                                 if (page1 == 0)
                                 {
+                                    // the page comes back as a refresh, which does not end the
+                                    // loading the followed link began
+                                    canvas.hideLoading();
                                     curRequest = canvas.popBack();
                                     refreshPage();
                                     expectRefresh = true;
@@ -1210,7 +1213,8 @@ namespace Sybevo.EVLADEX.GenericReader
                             if (keep && curRequest != null)
                                 canvas.addBack(curRequest);
                             curRequest = r;
-                            if (r.needsPrefetch())
+                            // a flagged link or the timer page, which startPrefetch fetches ahead
+                            if (prefetchedPages.ContainsKey(r))
                             {
                                 Object o = prefetchedPages[r];
                                 if (o is Page)
@@ -1258,12 +1262,32 @@ namespace Sybevo.EVLADEX.GenericReader
         }
 
 
+        /// <summary>
+        /// Ends this session and starts one for the product app through startApp's reset, as the
+        /// program starts: its setup brings its own first page, style sheet and cache.
+        /// </summary>
         private void newApplication(String app)
         {
+            _jci.disconnect();
+            _jci.Dispose();
+            _jci = null;
+            canvas.clearBack();
+            curRequest = null;
+            fileCache = null;
+            busy = false;
+            firstPage = true;
+            if (canvas.showing != null)
+            {
+                canvas.showing.shutDown();
+                canvas.showing = null;
+            }
+            _resetJci = app;
+            startApp();
         }
 
         private void callApplication(Request r)
         {
+            newApplication(r._params);
         }
 
         private void sendPageMessage(Request r)

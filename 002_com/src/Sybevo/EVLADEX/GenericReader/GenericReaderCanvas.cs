@@ -1173,7 +1173,9 @@ namespace Sybevo.EVLADEX.GenericReader
 		
 	protected override void OnMouseMove(MouseEventArgs e)
 	{
-		pointerDragged(e.X, e.Y);
+		// Only a move with the button held is a drag (a mouse also moves with no button down).
+		if (e.Button != MouseButtons.None)
+			pointerDragged(e.X, e.Y);
 		base.OnMouseMove(e);
 	}
 	
@@ -1213,9 +1215,17 @@ namespace Sybevo.EVLADEX.GenericReader
 		pointerX = -1;
 		pointerY = -1;
 
-		if (inTransition || resumingPopup != null || popUpMessage != null || _shoingNativeLoading)
+		if (inTransition || resumingPopup != null || _shoingNativeLoading)
 	    	{
 	    		return;
+		}
+		if (popUpMessage != null)
+		{
+			// A tap on a popup is handled when the pointer is lifted, so the page under it gets
+			// neither half of the tap.
+			popUpMessage.pointerPressed(pp_x_coord, pp_y_coord);
+			setNeedsRepaint();
+			return;
 		}
 		if (currScreen != null)
 		{
@@ -1735,6 +1745,10 @@ namespace Sybevo.EVLADEX.GenericReader
 		// ppSetScreen disposes the current screen and builds a new PageScreen from showing and
 		// underlayPage. Because of this, showing must be assigned before the call.
 		ppSetScreen(PP_SCREEN_HOME);
+		// The soft keys take the labels of the page now shown (a page parsed ahead, or one with no
+		// footer, does not change them).
+		if (!isPopupShowing())
+		    showing.resetMenuLabels();
 		
 		ppMIDlet.startPrefetch();
     }
@@ -1973,9 +1987,9 @@ namespace Sybevo.EVLADEX.GenericReader
 		// the menu raises those events.
 		_isResetingMenu = true;
 		
+   		// The same MainMenu is kept and refilled: a MainMenu put in place of another once the
+   		// window is shown is not drawn (Mono), and its items could not be clicked.
    		Menu.MenuItems.Clear();
-   		Menu.Dispose();
-   		Menu = new MainMenu();
    		_nativeLeftMenuItem = new MenuItem();
 		_nativeRightMenuItem = new MenuItem();
 
@@ -2067,7 +2081,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		// the top. r itself stays on the stack.
 		for (; i < backStack.Count; i++)
 		{
-		    if (requests[i] == (object) r)
+		    if (r.Equals(requests[i]))
 		    {
 			break;
 		    }

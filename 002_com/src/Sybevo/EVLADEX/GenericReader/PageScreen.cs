@@ -81,6 +81,12 @@ namespace Sybevo.EVLADEX.GenericReader
             if ((showing != null) && (!getMidlet().hasVideo))
             {
                 g.setClip(0, 0, getCanvasWidth(), getCanvasHeight());
+                // While a page slides in or out, both pages move, so both are drawn whole.
+                if (transition != null)
+                {
+                    transition.setNeedsRepaint();
+                    showing.setNeedsRepaint();
+                }
                 if (_state == 0)
                 {
                     transition.draw(g);
@@ -90,10 +96,11 @@ namespace Sybevo.EVLADEX.GenericReader
                     underlayPage.draw(g);
                 }
                 // A page narrower than the canvas is drawn on a greyed-out background, like a
-                // dialog.
+                // dialog. The grey-out covers it each time, so all of it is drawn again.
                 if (showing.getWidth() < getCanvasWidth())
                 {
                     greyoutScreen(g);
+                    showing.setNeedsRepaint();
                 }
                 showing.draw(g);
                 if (_state == 1)
@@ -119,7 +126,7 @@ namespace Sybevo.EVLADEX.GenericReader
             }
             if (getBackKey() == keyCode || getClearKey() == keyCode)
             {
-                if (!showing.getFooter().menuOpen())
+                if (!showing.menuOpen())
                 {
                     bool useClearKey = false;
                     // When only one of back and clear is mapped, that key first asks the page
