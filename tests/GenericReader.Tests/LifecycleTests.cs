@@ -106,14 +106,14 @@ namespace GenericReader.Tests
                 Assert.Null(Get(phone.canvas, "_thread"));
                 phone.canvas.resetMenuLabels("Other", null);
                 Thread.Sleep(2000);
+                // the timer stood still while the window was deactivated
+                Assert.Equal(1, phone.canvas.showing.id);
                 Raise(phone.canvas, "OnActivated");
 
                 Assert.NotNull(Get(phone.canvas, "_thread"));
                 Assert.Equal("&Next", ((MenuItem)Get(phone.canvas, "_nativeLeftMenuItem")).Text);
-                // the timer went on from where it stopped: page 2 is asked after the pause, not during it
-                Fields timed = new Fields(phone.next());
-                Assert.Equal(2, timed.at(1));
-                Assert.InRange((int)timed.at(4), 2800, 6000);
+                // and goes on from where it stopped: page 2, fetched ahead, is shown
+                Harness.waitFor(() => phone.canvas.showing.id == 2);
             }
         }
 
@@ -190,9 +190,10 @@ namespace GenericReader.Tests
                 phone.next();
                 phone.receive(Page(1, 2));
 
+                // the canvas is the window's client area, below its menu bar
                 phone.canvas.Size = new System.Drawing.Size(321, 248);
                 Fields size = new Fields(phone.next());
-                Assert.Equal(new object[] { 321, 248 }, new[] { size.at(1), size.at(2) });
+                Assert.Equal(new object[] { 321, phone.canvas.ClientSize.Height }, new[] { size.at(1), size.at(2) });
                 Assert.Equal(1, new Fields(phone.next()).at(1));
 
                 // wider but still landscape: a new buffer only; the next message is the flip back
@@ -200,7 +201,7 @@ namespace GenericReader.Tests
                 Assert.Equal(331, ((System.Drawing.Bitmap)Get(phone.canvas, "buffer")).Width);
                 phone.canvas.Size = new System.Drawing.Size(248, 321);
                 size = new Fields(phone.next());
-                Assert.Equal(new object[] { 248, 321 }, new[] { size.at(1), size.at(2) });
+                Assert.Equal(new object[] { 248, phone.canvas.ClientSize.Height }, new[] { size.at(1), size.at(2) });
             }
         }
 

@@ -189,7 +189,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			// screen sze changed.
 			if (pp_canvas_width != 0 && pp_canvas_width != Width)
 			{
-				sizeChanged(Width, Height);
+				sizeChanged(Width, ClientSize.Height);
 			}
 		}
 
@@ -1334,8 +1334,10 @@ namespace Sybevo.EVLADEX.GenericReader
 		pp_canvas_height = Height;
 		initNewNativeMenu();
 
-
-		pp_canvas_height = Height;
+		// The menu bar takes its share of the window once the window exists; what is left is the
+		// canvas (on the phone the form itself shrinks, here its client area does).
+		CreateHandle();
+		pp_canvas_height = ClientSize.Height;
 
 		//// new start show some scrollbar.
 		NBsecondPassed = 1000;
@@ -1372,8 +1374,6 @@ namespace Sybevo.EVLADEX.GenericReader
 			// reference.
 			ppSetScreen(PP_SCREEN_SYBEVO);
 	    }
-		// The draw thread posts its repaints to the window, so the window must exist first.
-		CreateHandle();
 		startDrawThread();
 		exiting = false;
 		visible = true;
