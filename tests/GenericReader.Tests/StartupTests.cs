@@ -63,7 +63,8 @@ namespace GenericReader.Tests
 
                 peer.send(JCI.MSG_TYPE_USR_NOTIFY_AUTHENTICATED, 0, 0, 0, 7, 0, 0, 0, 0, 0, 0);
                 Assert.Equal(new byte[] { 1, 2, 3 }, peer.expect(JCI.MSG_TYPE_GME_WKR_MESSAGE));
-                Assert.Contains(JCI.MSG_TYPE_USR_NOTIFY_AUTHENTICATED, peer.notif.commands);
+                lock (peer.notif.commands)
+                    Assert.Contains(JCI.MSG_TYPE_USR_NOTIFY_AUTHENTICATED, peer.notif.commands);
             }
         }
 
