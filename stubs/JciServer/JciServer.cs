@@ -25,7 +25,7 @@
 // bool, short, int, sint, string, bytes (hex digits, or file="..."), shorts, ints, sints (numbers
 // split by spaces), strings (<s>...</s> children) or list (<m> children). A number may be written
 // in hex (0xFF8800) or as $width / $height, the client's size from its last RequestSizeChanged or
-// Handset (0 before either). Handset, AddressBook, Location, Camera and ErrorFeedback need no
+// Handset (before either, 240 x 275, the client's window here). Handset, AddressBook, Location, Camera and ErrorFeedback need no
 // reply; any other request the site has no reply for gets a JCI popup message (8193).
 using System;
 using System.Collections;
@@ -151,8 +151,9 @@ namespace JciServer
         private readonly Stream net;
         private readonly ArrayList sessions;
         private readonly Hashtable pushed = new Hashtable();
-        // The client's size outlives a connection, so a resumed session still lays pages out for it.
-        private static int width, height;
+        // The client's size outlives a connection, so a resumed session still lays pages out for it;
+        // until the client tells it, it is the size of the client's window here.
+        private static int width = 240, height = 275;
         private volatile bool open = true;
 
         public Session(Site site, Stream net, ArrayList sessions)
