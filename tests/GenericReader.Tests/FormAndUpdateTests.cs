@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.IO;
-using System.Reflection;
 using com.sybevo.protocol;
 using Sybevo.EVLADEX.Burro;
 using Sybevo.EVLADEX.GenericReader;
@@ -66,11 +65,6 @@ namespace GenericReader.Tests
             return Comp(id, y, 20, 14, new Msg(14).Str(2, "c" + id).Byte(4, style).Byte(5, 5).Byte(6, behavior));
         }
 
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
         static void Keys(Phone phone, params int[] keys)
         {
             foreach (int k in keys)
@@ -107,7 +101,7 @@ namespace GenericReader.Tests
                 Assert.Equal(ask.getMessage(), phone.next());
 
                 phone.receive(new Msg(33).Int(1, 101).List(3, new Msg(35).Bytes(1, new byte[] { 1 }).Ints(2, 0).Strs(3, "Bob (new)", "99")));
-                MTable table = Field<MTable>(phone.canvas.showing.getLinks()[0], "table");
+                MTable table = (MTable)Phone.get(phone.canvas.showing.getLinks()[0], "table");
                 Assert.Equal(new[] { "Ann", "12", "Bob (new)", "99", "Cy", "30" }, table.getValues());
 
                 Keys(phone, Down, Fire);
@@ -130,7 +124,7 @@ namespace GenericReader.Tests
                 Assert.Equal(ask.getMessage(), phone.next());
 
                 phone.receive(new Msg(33).Int(1, 201).List(2, new Msg(34).Byte(1, 4).Str(2, "cd")));
-                MString text = Field<MString>(Field<Component[]>(phone.canvas.showing, "items")[0], "_text");
+                MString text = (MString)Phone.get(((Component[])Phone.get(phone.canvas.showing, "items"))[0], "_text");
                 Assert.Equal(new MString(201, "ab", int.MaxValue).getLength() + new MString(201, "cd", int.MaxValue).getLength(), text.getLength());
             }
         }
@@ -353,7 +347,7 @@ namespace GenericReader.Tests
             TickerComp t = (TickerComp)Component.parseComponent((IncomingMsgComponent)Comp(201, 0, 20, 24,
                 new Msg(25).Str(2, "ab").Short(3, 100).Byte(4, 5).Byte(5, -1)).Parse());
             Func<string, int> width = s => new MString(201, s, int.MaxValue).getLength();
-            Func<int> length = () => Field<MString>(t, "_text").getLength();
+            Func<int> length = () => ((MString)Phone.get(t, "_text")).getLength();
             Action<int, string> update = (type, s) => t.callBack((IncomingMsgResponseUpdate)new Msg(33).Int(1, 201)
                 .List(2, new Msg(34).Byte(1, type).Str(2, s)).Parse());
 

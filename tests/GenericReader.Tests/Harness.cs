@@ -66,6 +66,18 @@ namespace GenericReader.Tests
             o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
         }
 
+        /// <summary>A field of o, declared by its class or a base class.</summary>
+        public static object get(object o, string field)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                if (f != null)
+                    return f.GetValue(o);
+            }
+            throw new MissingFieldException(field);
+        }
+
         /// <summary>A message from the server, handled as JCI hands it on.</summary>
         public void receive(Msg m)
         {

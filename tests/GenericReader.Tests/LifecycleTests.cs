@@ -39,17 +39,6 @@ namespace GenericReader.Tests
                 .List(11, new Msg(10).Int(1, id * 10).Short(5, 200).Short(6, 20).List(23, new Msg(24).Str(2, "Page " + id)));
         }
 
-        static object Get(object o, string field)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-                if (f != null)
-                    return f.GetValue(o);
-            }
-            throw new MissingFieldException(field);
-        }
-
         /// <summary>What the window system raises on the window: OnActivated, OnDeactivate.</summary>
         static void Raise(GenericReaderCanvas canvas, string handler)
         {
@@ -59,8 +48,8 @@ namespace GenericReader.Tests
         /// <summary>The text of the popup in front (resuming popup first), its wrapped lines joined.</summary>
         static string PopupText(GenericReaderCanvas canvas)
         {
-            object popup = Get(canvas, "resumingPopup") ?? Get(canvas, "popUpMessage");
-            return popup == null ? null : string.Join(" ", ((ArrayList)Get(popup, "message")).ToArray());
+            object popup = Phone.get(canvas, "resumingPopup") ?? Phone.get(canvas, "popUpMessage");
+            return popup == null ? null : string.Join(" ", ((ArrayList)Phone.get(popup, "message")).ToArray());
         }
 
         static bool Shows(Phone phone, string text)
@@ -78,7 +67,7 @@ namespace GenericReader.Tests
         /// <summary>A JCI frame from the server on the phone's current connection.</summary>
         static void Frame(Phone phone, int type, params byte[] payload)
         {
-            Server.writeFrame(((TcpClient)Get(phone, "client")).GetStream(), 4, type, payload);
+            Server.writeFrame(((TcpClient)Phone.get(phone, "client")).GetStream(), 4, type, payload);
         }
 
         static byte[] Utf(byte[] head, string text)
@@ -103,15 +92,15 @@ namespace GenericReader.Tests
 
                 Raise(phone.canvas, "OnActivated");
                 Raise(phone.canvas, "OnDeactivate");
-                Assert.Null(Get(phone.canvas, "_thread"));
+                Assert.Null(Phone.get(phone.canvas, "_thread"));
                 phone.canvas.resetMenuLabels("Other", null);
                 Thread.Sleep(2000);
                 // the timer stood still while the window was deactivated
                 Assert.Equal(1, phone.canvas.showing.id);
                 Raise(phone.canvas, "OnActivated");
 
-                Assert.NotNull(Get(phone.canvas, "_thread"));
-                Assert.Equal("&Next", ((MenuItem)Get(phone.canvas, "_nativeLeftMenuItem")).Text);
+                Assert.NotNull(Phone.get(phone.canvas, "_thread"));
+                Assert.Equal("&Next", ((MenuItem)Phone.get(phone.canvas, "_nativeLeftMenuItem")).Text);
                 // and goes on from where it stopped: page 2, fetched ahead, is shown
                 Harness.waitFor(() => phone.canvas.showing.id == 2);
             }
@@ -123,7 +112,7 @@ namespace GenericReader.Tests
             using (Phone phone = new Phone())
             {
                 phone.receive(Page(1, 2));
-                ((TcpClient)Get(phone, "client")).Close();
+                ((TcpClient)Phone.get(phone, "client")).Close();
                 Harness.waitFor(() => PopupText(phone.canvas) != null);
                 Assert.Contains("Try to resume?", PopupText(phone.canvas));
 
@@ -198,7 +187,7 @@ namespace GenericReader.Tests
 
                 // wider but still landscape: a new buffer only; the next message is the flip back
                 phone.canvas.Size = new System.Drawing.Size(331, 248);
-                Assert.Equal(331, ((System.Drawing.Bitmap)Get(phone.canvas, "buffer")).Width);
+                Assert.Equal(331, ((System.Drawing.Bitmap)Phone.get(phone.canvas, "buffer")).Width);
                 phone.canvas.Size = new System.Drawing.Size(248, 321);
                 size = new Fields(phone.next());
                 Assert.Equal(new object[] { 248, phone.canvas.ClientSize.Height }, new[] { size.at(1), size.at(2) });
@@ -213,10 +202,10 @@ namespace GenericReader.Tests
                 phone.receive(Page(1, MsgProtocol.LINK_EXIT));
                 phone.canvas.keyPressed(phone.canvas.getLSK());
                 Assert.Equal(GenericReaderCanvas.PP_SCREEN_OUTRO, phone.canvas.ppGetScreen());
-                Assert.Null(Get(phone.reader, "_jci"));
+                Assert.Null(Phone.get(phone.reader, "_jci"));
                 // the outro quits after its three seconds; the test stops it there, as the program's
                 // Application.Exit would end the message loops of the tests after it
-                ((Sybevo.EVLADEX.GenericReader.Screen.MyTimer)Get(Get(phone.canvas, "currScreen"), "timer")).deactivate();
+                ((Sybevo.EVLADEX.GenericReader.Screen.MyTimer)Phone.get(Phone.get(phone.canvas, "currScreen"), "timer")).deactivate();
             }
         }
 
@@ -276,7 +265,7 @@ namespace GenericReader.Tests
                 // a JCI popup message (8193): dialog type 1, category EXCEPTION_URL
                 Frame(phone, JCI.MSG_TYPE_CLT_NOTIFY_MESSAGE, Utf(new byte[] { 1, MsgProtocol.EXCEPTION_URL }, "Update at http://127.0.0.1/new"));
                 Harness.waitFor(() => Shows(phone, "Update at"));
-                Request exit = (Request)Get(Get(Get(phone.canvas, "popUpMessage"), "footer"), "_rskRequest");
+                Request exit = (Request)Phone.get(Phone.get(Phone.get(phone.canvas, "popUpMessage"), "footer"), "_rskRequest");
                 Assert.Equal(new object[] { MsgProtocol.LINK_LAUNCHURL, "http://127.0.0.1/new" }, new object[] { exit.page, exit._params });
 
                 // EXCEPTION_QUIT: the page asked for is dropped from the history
