@@ -254,6 +254,21 @@ namespace GenericReader.Tests
         }
 
         [Fact]
+        public void ALinkFollowedWhileAPageIsFetchedAheadIsAskedForOnceThatPageIsIn()
+        {
+            using (Phone phone = new Phone())
+            {
+                phone.receive(Page(2, null, Text(21, 0, Req(3, extra: 6)), Text(22, 20, Req(5, shortcut: '5'))));
+                Assert.Equal(3, PageOf(phone.next()));
+                phone.canvas.keyPressed('5');
+                phone.receive(Link(3, 1));
+                Assert.Equal(5, PageOf(phone.next()));
+                phone.receive(Link(5, 1));
+                Assert.Equal(5, phone.canvas.showing.id);
+            }
+        }
+
+        [Fact]
         public void TheServerRedirectsAndCleansTheHistory()
         {
             using (Phone phone = new Phone())

@@ -357,6 +357,7 @@ namespace Sybevo.EVLADEX.GenericReader
                                 if (prefetching != null)
                                 {
                                     storePrefetch(newPage);
+                                    sendQueueMessage();
                                     break;
                                 }
                                 canvas.firstPassComplete(newPage);
