@@ -12,8 +12,9 @@ using Reader = Sybevo.EVLADEX.GenericReader.GenericReader;
 namespace GenericReader.Tests
 {
     /// <summary>
-    /// Text, panel, shape, images and their caches, image map and rate-it on pages the reader gets
-    /// from a loopback server, as the program builds and drives them. They need a display.
+    /// Text, panel, shape, images and their caches, image map, rate-it and a dock menu's icons on
+    /// pages the reader gets from a loopback server, as the program builds and drives them. They
+    /// need a display.
     /// </summary>
     [Collection("window")]
     public class ComponentTests
@@ -332,6 +333,31 @@ namespace GenericReader.Tests
                 phone.canvas.pointerPressed(45, 5);
                 phone.canvas.pointerReleased(45, 5);
                 Assert.Equal("rate7=5", Sent(phone).at(3));
+            }
+        }
+
+        [Fact]
+        public void ATapOnTheCentreIconOfABottomDockOrOnTheOneRightOfItOpensThatItem()
+        {
+            using (Phone phone = new Phone())
+            {
+                Start(phone, "dock");
+                // four 40 px icons in one strip, which wraps on the wider screen
+                Msg dock = new Msg(30).Byte(4, 0).Int(5, 70).Byte(6, 3).Short(7, 40)
+                    .Strs(2, "a", "b", "c", "d").List(3, Link(3), Link(4), Link(5), Link(6));
+                Msg page = PageMsg(1, Comp(11, 0, 0, 50, 20, 23, new Msg(24).Str(2, "text"))).List(10, new Msg(29).Str(2, "Dock").List(6, dock));
+                phone.receive(page);
+                Assert.Equal(SecondPass(1, 70, 0, 40), phone.next());
+                phone.receive(ImageMsg(70, 0, 40, Png(160, 40, Grey)));
+                int y = phone.canvas.pp_canvas_height - 20, centre = phone.canvas.pp_canvas_width / 2;
+                for (int i = 0; i < 2; i++)
+                {
+                    phone.receive(page);
+                    phone.canvas.keyPressed(GenericReaderCanvas.KEY_LEFT_SOFT);
+                    phone.canvas.pointerPressed(centre + 40 * i, y);
+                    phone.canvas.pointerReleased(centre + 40 * i, y);
+                    Assert.Equal(3 + i, Sent(phone).at(1));
+                }
             }
         }
     }

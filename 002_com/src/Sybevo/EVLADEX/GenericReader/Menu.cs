@@ -49,7 +49,6 @@ namespace Sybevo.EVLADEX.GenericReader
 		private bool _isShowing;
 
 		private GenericReaderCanvas _canvas;
-		private MLink[] menuArea;
 
 		public void Dispose()
 		{
@@ -87,13 +86,6 @@ namespace Sybevo.EVLADEX.GenericReader
 			_size = menu.getNames().Length;
 			_requests = new Request[_size];
 			_items = new string[_size];
-			// One hit rectangle per item. These are filled in only while the bottom-docked strip
-			// is drawn, and all stay empty until then.
-			menuArea = new MLink[_size]; 
-			for(int j=0 ; j<menuArea.Length;j++)
-			{
-				menuArea[j]  = new MLink(0, 0, 0, 0);
-			}
 			int realSize = 0;
 
 			// get rid of any menus for which we don't have enough info to 
@@ -346,15 +338,6 @@ namespace Sybevo.EVLADEX.GenericReader
 							// widths makes only icon sel visible in this slot.
 							g.setClip(le, top - _iconHeight, _iconWidth, _iconHeight);
 							sel = checkIcon(sel);
-
-							// Records where icon sel was drawn, so menuPointerPressed can map a
-							// tap back to that item.
-							menuArea[sel].x = le;
-							menuArea[sel].y = top - _iconHeight;
-							menuArea[sel].w = _iconWidth;
-							menuArea[sel].h = _iconHeight;
-							menuArea[sel].index = (short)sel;
-
 							g.drawImage(_menuImage, 
 													le - (sel * _iconWidth), 
 													top,
@@ -377,13 +360,6 @@ namespace Sybevo.EVLADEX.GenericReader
 								break;
 							g.setClip(le, top - _iconHeight, _iconWidth, _iconHeight);
 							sel = checkIcon(sel);
-
-							menuArea[sel].x = le;
-							menuArea[sel].y = top - _iconHeight;
-							menuArea[sel].w = _iconWidth;
-							menuArea[sel].h = _iconHeight;
-							menuArea[sel].index = (short)sel;
-
 							g.drawImage(_menuImage, 
 													le - (sel * _iconWidth), 
 													top,
@@ -899,18 +875,14 @@ namespace Sybevo.EVLADEX.GenericReader
 		}
 
 		/// <summary>
-		/// Returns the index of the first recorded icon rectangle containing the point, or -1.
+		/// Returns the item drawn in the strip's slot under x. Slots are counted from the centre
+		/// one, which holds the selection, and wrap as draw wraps the strip, so an item drawn
+		/// twice is found at both places.
 		/// </summary>
 		public int menuPointerPressed(int x, int y)
 		{
-			for (int i = 0; i < menuArea.Length; i++) 
-			{
-			   if (menuArea[i].contains(x,y))
-			   {
-				  return menuArea[i].index;
-			   }
-			}
-			return -1;
+			int slot = (int)Math.Floor((double)(x - _iconCurrentPos) / _iconWidth);
+			return ((_selected + slot) % _size + _size) % _size;
 		}
 
 		/// <summary>
