@@ -183,6 +183,29 @@ namespace GenericReader.Tests
         }
 
         [Fact]
+        public void TwoRememberedFieldsSentTogetherAreBothKept()
+        {
+            File.Delete(MemoryFile);
+            try
+            {
+                Msg city = new Msg(10).Int(1, 24).Short(4, 130).Short(5, 200).Short(6, 24).List(25, Input(config: 0x08));
+                Page page = PageWith(Input(config: 0x04), city);
+                Keys(page, "ann");
+                page.keyPressed(GenericReaderCanvas.DOWN, GenericReaderCanvas.DOWN);
+                Keys(page, "tom");
+                page.keyPressed(GenericReaderCanvas.FIRE, GenericReaderCanvas.FIRE);
+                Assert.Equal("q=1|21=ann|24=tom", page.getRequest()._params);
+                string kept = File.ReadAllText(MemoryFile);
+                Assert.Contains(">ann<", kept);
+                Assert.Contains(">tom<", kept);
+            }
+            finally
+            {
+                File.Delete(MemoryFile);
+            }
+        }
+
+        [Fact]
         public void EventCleanupDeletesTheMemoryBesideTheProgram()
         {
             File.WriteAllText(MemoryFile, "<Mem3Tap><ABCDEF21>hello</ABCDEF21></Mem3Tap>");

@@ -1357,7 +1357,8 @@ namespace Sybevo.EVLADEX.GenericReader
 			}
 		}
 		/// <summary>
-		/// Rewrites the whole file. The current text goes first under a new key, followed by up to
+		/// Rewrites the whole file, read again first so that what other fields stored since this
+		/// one was set up stays. The current text goes first under a new key, followed by up to
 		/// MAX_MEMORY - 1 older values for this id, skipping copies of the current text. Entries of
 		/// other ids are always kept. Hashtable order, not age, decides which older values survive.
 		/// An empty buffer writes nothing.
@@ -1367,6 +1368,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			// Writing XML file
 			if (this.buffer.Length > 0)
 			{
+				this.loadMemory();
 				XmlDocument doc = new XmlDocument();
 				string path = Assembly.GetExecutingAssembly().Location;
 				Path.GetDirectoryName(path);
