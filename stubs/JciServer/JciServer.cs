@@ -19,6 +19,10 @@
 //     <sound id="N"> messages </sound>       SecondPass asking for sound N
 //     <sizechanged> messages </sizechanged>  RequestSizeChanged (no reply if left out)
 //   </site>
+// Beside its messages a reply may hold <dialog category="N">text</dialog>, sent after them as the
+// JCI dialog message (8193) of that category: 4 (MsgProtocol.EXCEPTION_URL) shows the text in a
+// popup whose EXIT opens the http: address in it, 5 (EXCEPTION_QUIT) goes back a page and shows
+// it, any other shows it in a plain popup.
 // A message is <m type="Page"> fields </m>: type is a message name of IncomingMessage (M_PAGE is
 // "Page", case ignored) or its number. A field is <kind id="...">value</kind>: id is the field's
 // name in the message class (T_PAGEID is "pageId", case ignored) or its number; kind is byte,
@@ -336,23 +340,35 @@ namespace JciServer
         }
 
         /// <summary>
-        /// Sends the messages of a site element, one per frame, or a popup when there is none.
+        /// Sends the messages of a site element, one per frame, then its dialogs, or a popup when
+        /// there is no element.
         /// </summary>
         private void reply(XmlElement e, string what)
         {
             if (e == null)
             {
                 Console.WriteLine("  no " + what + " on this site: popup sent");
-                send(0, JCI.MSG_TYPE_CLT_NOTIFY_MESSAGE, write(o =>
-                {
-                    o.writeByte(JCI.MSG_TYPE_CLT_NOTIFY_MESSAGE_DIALOG_STRING);
-                    o.writeByte(JCI.MSG_TYPE_CLT_NOTIFY_MESSAGE_CATEGORY_SYSTEM);
-                    o.writeUTF("The site has no " + what + ".");
-                }));
+                dialog(JCI.MSG_TYPE_CLT_NOTIFY_MESSAGE_CATEGORY_SYSTEM, "The site has no " + what + ".");
                 return;
             }
             foreach (byte[] msg in site.messages(e, width, height))
                 send(4, JCI.MSG_TYPE_GME_NOTIFY_WKR_MESSAGE, msg);
+            foreach (XmlNode d in e.ChildNodes)
+                if (d.Name == "dialog")
+                    dialog(int.Parse(((XmlElement)d).GetAttribute("category")), d.InnerText);
+        }
+
+        /// <summary>
+        /// A JCI dialog message (8193): a string dialog of this category.
+        /// </summary>
+        private void dialog(int category, string text)
+        {
+            send(0, JCI.MSG_TYPE_CLT_NOTIFY_MESSAGE, write(o =>
+            {
+                o.writeByte(JCI.MSG_TYPE_CLT_NOTIFY_MESSAGE_DIALOG_STRING);
+                o.writeByte(category);
+                o.writeUTF(text);
+            }));
         }
 
         private static byte[] write(Action<DataOutputStream> w)
