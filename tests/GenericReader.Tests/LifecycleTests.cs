@@ -273,6 +273,10 @@ namespace GenericReader.Tests
                 Harness.waitFor(() => Shows(phone, "Gone"));
                 Assert.False(phone.canvas.hasBack());
 
+                // any other category: the whole text in a plain popup
+                Frame(phone, JCI.MSG_TYPE_CLT_NOTIFY_MESSAGE, Utf(new byte[] { 1, 1 }, "News at http://127.0.0.1/n"));
+                Harness.waitFor(() => Shows(phone, "News at http://127.0.0.1/n"));
+
                 // a message of no known type
                 Frame(phone, JCI.MSG_TYPE_GME_NOTIFY_WKR_MESSAGE, 99, 0, 0);
                 Harness.waitFor(() => (PopupText(phone.canvas) ?? "").EndsWith("(4)"));

@@ -63,8 +63,8 @@ namespace GenericReader.Tests
 
                 peer.send(JCI.MSG_TYPE_USR_NOTIFY_AUTHENTICATED, 0, 0, 0, 7, 0, 0, 0, 0, 0, 0);
                 Assert.Equal(new byte[] { 1, 2, 3 }, peer.expect(JCI.MSG_TYPE_GME_WKR_MESSAGE));
-                lock (peer.notif.commands)
-                    Assert.Contains(JCI.MSG_TYPE_USR_NOTIFY_AUTHENTICATED, peer.notif.commands);
+                // the queue opens with the session id, before the reader is told
+                Harness.waitFor(() => { lock (peer.notif.commands) return peer.notif.commands.Contains(JCI.MSG_TYPE_USR_NOTIFY_AUTHENTICATED); });
             }
         }
 
