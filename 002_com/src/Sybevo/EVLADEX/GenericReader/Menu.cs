@@ -921,9 +921,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					if ((int)y  < _yPos  - _iconHeight)
 						return req;
 
-					int index = menuPointerPressed(x, y);
-					if (index != -1)
-						req = _requests[index];
+					req = _requests[menuPointerPressed(x, y)];
 	            	break;
 
 					case DOCK_TOP:
