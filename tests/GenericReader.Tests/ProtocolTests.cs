@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using com.sybevo.protocol;
+using Sybevo.EVLADEX.Jci;
 using Xunit;
 
 namespace GenericReader.Tests
@@ -57,6 +59,31 @@ namespace GenericReader.Tests
 
             Assert.Equal(3, new Msg(5).size());
             Assert.Equal(new byte[] { 5, 0, 2, 0x21, 0x7F }, new Msg(5).Short(1, 127).getMessage());
+        }
+
+        [Fact]
+        public void StringsAreUtf8AndAMalformedOneIsRejected()
+        {
+            Msg redirect = new Msg(45).Str(3, "a😀b");
+            IncomingMsgEventRedirect r = Assert.IsType<IncomingMsgEventRedirect>(redirect.Parse());
+            Assert.Equal("a😀b", r.getParams());
+
+            // a continuation byte where a character should start
+            byte[] bad = new Msg(45).Str(3, "ab").getMessage();
+            bad[Array.IndexOf(bad, (byte)'a')] = 0x80;
+            Assert.ThrowsAny<Exception>(() => IncomingMessageFactory.parseMessage(new DataInputStream(new MemoryStream(bad))));
+
+            // JCI's own strings, and a read into the middle of a buffer
+            MemoryStream m = new MemoryStream();
+            DataOutputStream d = new DataOutputStream(m);
+            d.writeUTF("Café");
+            d.write(new byte[] { 1, 2, 3 });
+            d.Flush();
+            DataInputStream jci = new DataInputStream(m.ToArray());
+            Assert.Equal("Café", jci.readUTF());
+            sbyte[] buffer = new sbyte[5];
+            jci.read(buffer, 2, 3);
+            Assert.Equal(new sbyte[] { 0, 0, 1, 2, 3 }, buffer);
         }
 
         [Fact]

@@ -76,22 +76,8 @@ namespace Sybevo.EVLADEX.Jci
             byte[] bytes = new byte[2] { (byte)b, (byte)a };
             int utflen = System.BitConverter.ToUInt16(bytes, 0);
 
-            StringBuilder sb = new StringBuilder(utflen);
-            for (int i = 0; i < utflen; i++)
-            {
-                try
-                {
-                    // Each byte is mapped to a single char; multi-byte UTF-8 sequences are not
-                    // combined.
-                    char ch = System.Convert.ToChar(readByte());
-                    sb.Append(ch);
-                }
-                catch (Exception ex)
-                {
-                    Console.Write("ERROR decoing ASCII " + ex.Message);
-                }
-            }
-            return sb.ToString();
+            // The bytes are UTF-8, as DataOutputStream.writeUTF writes them.
+            return Encoding.UTF8.GetString(ReadBytes(utflen));
         }
 
 
@@ -103,13 +89,12 @@ namespace Sybevo.EVLADEX.Jci
 
         public void read(sbyte[] buffer, int index, int count)
         {
-            // The temporary buffer holds count - index bytes, and the copy fills buffer from
-            // position 0.
-            byte[] buffBytes = new byte[count - index];
-            Read(buffBytes, index, count);
+            // Reads count bytes into buffer from position index on.
+            byte[] buffBytes = new byte[count];
+            Read(buffBytes, 0, count);
 
             for (int i = 0; i < buffBytes.Length; i++)
-                buffer[i] = (sbyte)buffBytes[i];
+                buffer[index + i] = (sbyte)buffBytes[i];
         }
 
 

@@ -541,12 +541,12 @@ namespace com.sybevo.protocol
         //aux functions from io.protocol.Codec.  use them instead of the variant ones.
         public static long decodeZigZag64(long n)
         {
-            return (long)(n >> 1) ^ (-(n & 1));
+            return (long)((ulong)n >> 1) ^ (-(n & 1));
         }
 
         public static int decodeZigZag32(int n)
         {
-            return (int)(n >> 1) ^ (-(n & 1));
+            return (int)((uint)n >> 1) ^ (-(n & 1));
         }
 
         /// <summary>
@@ -568,8 +568,8 @@ namespace com.sybevo.protocol
 
         private String convertUTF(sbyte[] buf)
         {
-            // Decodes one-, two- and three-byte UTF-8 sequences; a lead byte of any other form
-            // does not advance i.
+            // Decodes one- to four-byte UTF-8 sequences, four-byte ones as a surrogate pair; a
+            // byte that starts none of them is a format error.
             StringBuilder ret = new StringBuilder((int)(buf.Length >> 3));
             try
             {
@@ -589,6 +589,15 @@ namespace com.sybevo.protocol
                         ret.Append((char)(((buf[i++] & 0x0F) << 12) |
                           ((buf[i++] & 0x3F) << 6) | (buf[i++] & 0x3F)));
 
+                    }
+                    else if ((buf[i] & 0xF8) == 0xF0)
+                    {
+                        ret.Append(Char.ConvertFromUtf32(((buf[i++] & 0x07) << 18) | ((buf[i++] & 0x3F) << 12) |
+                          ((buf[i++] & 0x3F) << 6) | (buf[i++] & 0x3F)));
+                    }
+                    else
+                    {
+                        throw new Exception();
                     }
                 }
             }
