@@ -30,6 +30,31 @@ namespace GenericReader.Tests
             x.Save(file);
         }
 
+        /// <summary>Sets a key of the settings beside the program; null takes it out.</summary>
+        public static void setting(string key, string value)
+        {
+            string file = Path.Combine(dir, "GenericReader.xml");
+            XmlDocument x = new XmlDocument();
+            x.Load(file);
+            XmlElement e = x.DocumentElement[key];
+            if (e != null)
+                x.DocumentElement.RemoveChild(e);
+            if (value != null)
+                x.DocumentElement.AppendChild(x.CreateElement(key)).InnerText = value;
+            x.Save(file);
+        }
+
+        /// <summary>
+        /// Whether the action, run on a background thread of its own, ends within 5 s. One that
+        /// does not is left running: Mono cannot abort it.
+        /// </summary>
+        public static bool ends(Action action)
+        {
+            Thread t = new Thread(() => { try { action(); } catch (Exception) { } }) { IsBackground = true };
+            t.Start();
+            return t.Join(5000);
+        }
+
         public static void waitFor(Func<bool> done)
         {
             for (int i = 0; i < 300 && !done(); i++)

@@ -94,6 +94,85 @@ namespace GenericReader.Tests
             }
         }
 
+        [Fact]
+        public void DisconnectSaysGoodbyeAndAfterTheServersGoodbyeTheClientConnectsAgain()
+        {
+            using (Peer peer = new Peer())
+            {
+                peer.jci.disconnect();
+                peer.expect(JCI.MSG_TYPE_COMM_GOODBYE);
+                peer.send(JCI.MSG_TYPE_COMM_GOODBYE);
+                Harness.waitFor(() => !peer.jci.isDisconnecting() && !peer.jci.isConnected());
+
+                peer.jci.connect();
+                using (TcpClient again = peer.listener.AcceptTcpClient())
+                {
+                    again.ReceiveTimeout = 10000;
+                    int type;
+                    Assert.NotNull(Server.readFrame(again.GetStream(), out type));
+                    Assert.Equal(JCI.MSG_TYPE_USR_AUTHENTICATE, type);
+                    Assert.Empty(peer.notif.errors);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheJciIdComesOverHttpWithTheProxyHeaderAndAFailedPostIsReported()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            HttpListener http = new HttpListener();
+            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            http.Start();
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Harness.usePort(((IPEndPoint)listener.LocalEndpoint).Port);
+            Harness.setting(JCI.JCI_AUTH_URL, "http://127.0.0.1:" + port + "/id");
+            Harness.setting(JCI.JCI_HTTP_PROXY_HEADER, "X-Online-Host");
+            Harness.setting("X-Online-Host", "gateway:80");
+            Recorder notif = new Recorder();
+            JCI jci = new JCI(new Sybevo.EVLADEX.GenericReader.GenericReader(null), notif, null);
+            try
+            {
+                jci.connect();
+                HttpListenerContext post = http.GetContext();
+                Assert.Equal("gateway:80", post.Request.Headers["X-Online-Host"]);
+                MemoryStream answer = new MemoryStream();
+                Server.writeFrame(answer, 0, JCI.MSG_TYPE_USR_NOTIFY_JCI_ID, new byte[] { 0, 4, (byte)'h', (byte)'t', (byte)'t', (byte)'p' });
+                post.Response.ContentLength64 = answer.Length;
+                post.Response.OutputStream.Write(answer.ToArray(), 0, (int)answer.Length);
+                post.Response.Close();
+
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    client.ReceiveTimeout = 10000;
+                    int type;
+                    DataInputStream auth = new DataInputStream(Server.readFrame(client.GetStream(), out type));
+                    Assert.Equal(JCI.MSG_TYPE_USR_AUTHENTICATE, type);
+                    auth.readUTF();
+                    Assert.Equal("http", auth.readUTF());
+                }
+                jci.Dispose();
+
+                // with nothing to answer the post, the session fails and says so
+                http.Stop();
+                jci = new JCI(new Sybevo.EVLADEX.GenericReader.GenericReader(null), notif, null);
+                jci.connect();
+                Harness.waitFor(() => { lock (notif.errors) return notif.errors.Count > 0; });
+            }
+            finally
+            {
+                jci.Dispose();
+                http.Close();
+                listener.Stop();
+                Harness.setting(JCI.JCI_AUTH_URL, null);
+                Harness.setting(JCI.JCI_HTTP_PROXY_HEADER, null);
+                Harness.setting("X-Online-Host", null);
+            }
+        }
+
         private class Recorder : JCINotification
         {
             public readonly List<string> errors = new List<string>();
@@ -112,7 +191,7 @@ namespace GenericReader.Tests
             public readonly JCI jci;
             public readonly TcpClient client;
             public readonly Stream stream;
-            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            public readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 
             public Peer()
             {

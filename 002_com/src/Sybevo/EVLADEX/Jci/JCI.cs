@@ -648,7 +648,8 @@ namespace Sybevo.EVLADEX.Jci
 				long ticks;
 				// keepAlive is used to know the time to wait before checking
 				long waitTime = ( _keepAlive <= 0 ) ? 1000 : _keepAlive+1;
-				while(isConnected() && _writeThread==myThread)
+				// Runs on while a disconnect is in process, so that the goodbye it queued goes out.
+				while(_bConnected && _writeThread==myThread)
 				{
 					ticks = Environment.TickCount;
 
@@ -869,7 +870,8 @@ namespace Sybevo.EVLADEX.Jci
 				sendAuthenticate();
 			}
 
-			while(isConnected() && _readThread==myThread)
+			// Reads on while a disconnect is in process, up to the server's goodbye.
+			while(_bConnected && _readThread==myThread)
 			{
 				ParseIn(_in,0,myThread);
 			}
@@ -983,6 +985,10 @@ namespace Sybevo.EVLADEX.Jci
 						{
 							conn.ContentType = value;
 						}
+						else
+						{
+							conn.Headers[name] = value;
+						}
 					}
 
 					if(bParse)
@@ -1002,11 +1008,7 @@ namespace Sybevo.EVLADEX.Jci
 					WebResponse response = conn.GetResponse();
 					stream = response.GetResponseStream();
 
-					long nLength = conn.ContentLength;
-
-					byte[] buffer = new byte[nLength];
-
-					stream.Read(buffer, 0, (int)nLength);
+					long nLength = response.ContentLength;
 
 					if(bParse)
 					{
@@ -1029,6 +1031,8 @@ namespace Sybevo.EVLADEX.Jci
 				catch( Exception)
 				{
 					Console.Write("ex.toString()");
+					// The caller's error path reports it.
+					throw;
 				}
 				return null;
 		}
