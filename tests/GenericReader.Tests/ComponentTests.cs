@@ -24,18 +24,20 @@ namespace GenericReader.Tests
         private static readonly Color White = Color.FromArgb(255, 255, 255), Navy = Color.FromArgb(0, 0, 128), Orange = Color.FromArgb(255, 136, 0);
         private static readonly Color Red = Color.FromArgb(255, 0, 0), Grey = Color.FromArgb(128, 128, 128);
 
+        private const string ThreeTap = " 0|.,1|abc2|def3|ghi4|jkl5|mno6|pqrs7|tuv8|wxyz9|*|#";
+
         private static int Zigzag(int i)
         {
             return (i << 1) ^ (i >> 31);
         }
 
-        private static Msg StyleSheet()
+        private static Msg StyleSheet(string keys = ThreeTap)
         {
             Func<int, int, Msg> item = (type, pos) => new Msg(4).Byte(1, type).Short(3, pos);
             return new Msg(3).List(1, item(0, 0), item(1, 1), item(3, 0), item(4, 1), item(5, 2))
                 .Ints(4, Zigzag(0xFFFFFF), Zigzag(0x000080), Zigzag(0xFF8800)).Short(5, 2)
                 .List(6, new Msg(7).Bytes(1, new byte[3]).Ints(2, Zigzag(0x303030), Zigzag(0xFFFFFF)).Shorts(3, 0, 1).Bool(4, true))
-                .Str(7, " 0|.,1|abc2|def3|ghi4|jkl5|mno6|pqrs7|tuv8|wxyz9|*|#");
+                .Str(7, keys);
         }
 
         /// <summary>
@@ -43,7 +45,7 @@ namespace GenericReader.Tests
         /// for it, up to its request for the first page; the version's file cache is emptied first
         /// unless kept. Returns the type of its answer to the setup.
         /// </summary>
-        private static int Start(Phone phone, string version, bool keep = false)
+        private static int Start(Phone phone, string version, bool keep = false, Msg styleSheet = null)
         {
             if (!keep)
                 foreach (string d in Directory.GetDirectories(Folder, "cache_*_" + version))
@@ -52,7 +54,7 @@ namespace GenericReader.Tests
             int first = new Fields(phone.next()).getMessageType();
             if (first == 2)
             {
-                phone.receive(StyleSheet());
+                phone.receive(styleSheet ?? StyleSheet());
                 Assert.Equal(4, new Fields(phone.next()).getMessageType());
             }
             return first;
@@ -195,6 +197,34 @@ namespace GenericReader.Tests
         }
 
         [Fact]
+        public void WhatAScrolledPanelHoldsIsDrawnWhereItMovedAndItsLastOneEndsThePanel()
+        {
+            using (Phone phone = new Phone())
+            {
+                Start(phone, "scrolled");
+                int w = phone.canvas.pp_canvas_width, tile = (128 << 8) + 128;
+                // a 40 px view over a bordered text, a one-tile map and a sound ending at 140
+                phone.receive(PageMsg(6,
+                    Comp(1, 0, 0, w, 200, 15, new Msg(16)),
+                    Comp(2, 0, 20, w, 40, 15, new Msg(16).Bool(4, true).Short(5, 40).Short(6, 4)),
+                    Comp(3, 0, 40, 100, 30, 23, new Msg(24).Str(2, "x")).Shorts(9, 2, 2, 2, 2),
+                    Comp(4, 120, 50, 20, 20, 17, new Msg(18).Byte(1, 1).Byte(2, 1).Short(7, 20)),
+                    Comp(5, 0, 90, w, 50, 20, new Msg(21).Str(1, "song.mp3"))));
+                Assert.Equal(SecondPass(6, tile, 20, 4), phone.next());
+                phone.receive(ImageMsg(tile, 20, 4, Png(20, 20, Red)));
+                Draw(phone);
+                phone.canvas.showing.scrollDown(100);
+                Assert.Equal(140 - 20 - 40, phone.canvas.showing.getScroll());
+
+                phone.canvas.showing.scrollUp(60);
+                Bitmap shot = Draw(phone);
+                AssertColor(Navy, shot.GetPixel(50, 20));  // the text's top border, 20 up
+                AssertColor(White, shot.GetPixel(50, 40)); // inside the text
+                AssertColor(Red, shot.GetPixel(130, 35));  // the tile, 20 up
+            }
+        }
+
+        [Fact]
         public void ImagesComeInTheSecondPassThenFromMemoryAndAfterARestartFromDisk()
         {
             Msg page = null;
@@ -264,7 +294,68 @@ namespace GenericReader.Tests
                 string cache = Directory.GetDirectories(Folder, "cache_*_keys").Single();
                 Assert.Equal(new[] { "32896x16x8.sav", "5x20x10.sav", "7x10x10.sav", "_C_.sav", "_L_.sav" },
                     Directory.GetFiles(cache).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+
+                // a file written again moves to the end of the cache's list and stands there once
+                phone.receive(ImageMsg(5, 20, 10, png, null, false));
+                ArrayList content = (ArrayList)Phone.get(Phone.get(phone.reader, "fileCache"), "content");
+                Assert.Equal(5, content.Count);
+                Assert.Equal("5x20x10.sav", Path.GetFileName((string)content[4]));
             }
+        }
+
+        [Fact]
+        public void AStyleSheetFromDiskTypesWithTheTwoTapKeysItCameWith()
+        {
+            const string twoTap = " 0|erER1|tyTY2|uiUI3|dfDF4|ghGH5|jkJK6|cvCV7|bnBN8|mM9|*|#|qwQW!|opOP.|asAS?|lL,|zxZX@";
+            using (Phone phone = new Phone())
+                Start(phone, "twotap", false, StyleSheet(twoTap));
+            Assert.Equal(17, MemoryThreeTap.THREE_TAP.Length);
+            MemoryThreeTap.parseThreeTap(ThreeTap);
+            using (Phone phone = new Phone())
+                Assert.Equal(4, Start(phone, "twotap", true));
+            Assert.Equal(17, MemoryThreeTap.THREE_TAP.Length);
+            MemoryThreeTap.parseThreeTap(ThreeTap);
+        }
+
+        [Fact]
+        public void StyleSheetScopesWhoseNumbersRunTogetherStayApart()
+        {
+            Func<int, int, Msg> item = (type, pos) => new Msg(4).Byte(1, type).Short(3, pos);
+            // page 2 with component 15 and page 21 with component 5
+            MCSS.parseMCSS((IncomingMsgResponseMCSS)new Msg(3).List(1, item(3, 0))
+                .List(3, new Msg(6).Int(1, 2).List(2, new Msg(5).Int(1, 15).List(2, item(3, 1))),
+                         new Msg(6).Int(1, 21).List(2, new Msg(5).Int(1, 5).List(2, item(3, 2))))
+                .Ints(4, Zigzag(0xFFFFFF), Zigzag(0x000080), Zigzag(0xFF8800)).Short(5, 1)
+                .List(6, new Msg(7).Bytes(1, new byte[3]).Ints(2, Zigzag(0x303030)).Shorts(3, 0).Bool(4, true)).Parse());
+            MCSS.page = 2;
+            Assert.Equal(0x000080, MCSS.getColor(15, MCSS.BG_COLOR));
+            MCSS.page = 21;
+            Assert.Equal(0xFF8800, MCSS.getColor(5, MCSS.BG_COLOR));
+            Assert.Equal(0xFFFFFF, MCSS.getColor(15, MCSS.BG_COLOR));
+        }
+
+        [Fact]
+        public void FontsMeasureEveryCharacterAndWrapIntoAnyWidth()
+        {
+            Sybevo.EVLADEX.Burro.MFont.setFontSize(10, 12, 15);
+            Sybevo.EVLADEX.Burro.MFont lite = Sybevo.EVLADEX.Burro.MFont.getDefaultLiteFont();
+            ArrayList lines = null;
+            Assert.True(Harness.ends(() => lines = lite.wrap("ab", 1)), "wrap did not end");
+            Assert.Equal(new[] { "a", "b" }, lines.Cast<string>());
+
+            // a bitmap font without accents: 94 glyphs 4 px wide, then the strip
+            byte[] strip = Png(94 * 4, 10, Grey);
+            MemoryStream blob = new MemoryStream();
+            blob.Write(new byte[] { 1, 0, 0, 0, 10, 8, 3, 0 }, 0, 8);
+            for (int i = 0; i < 95; i++)
+                blob.Write(new byte[] { (byte)(i * 4 >> 8), (byte)(i * 4) }, 0, 2);
+            blob.Write(new byte[] { (byte)(strip.Length >> 8), (byte)strip.Length, 0, 0, 0xFF, 0xFF, 0, 0 }, 0, 8);
+            blob.Write(strip, 0, strip.Length);
+            Sybevo.EVLADEX.Burro.MFont font = new Sybevo.EVLADEX.Burro.MFont((sbyte[])(Array)blob.ToArray(), 0, false);
+            Assert.Equal(font.stringWidth("."), font.stringWidth("ß"));
+            using (Bitmap b = new Bitmap(40, 20))
+            using (Graphics g = Graphics.FromImage(b))
+                Assert.Equal(8, font.drawString(new Sybevo.EVLADEX.Burro.Graphics(g, 20), "ç¿", 0, 0, 20));
         }
 
         [Fact]
@@ -349,6 +440,20 @@ namespace GenericReader.Tests
                 phone.receive(page);
                 Assert.Equal(SecondPass(1, 70, 0, 40), phone.next());
                 phone.receive(ImageMsg(70, 0, 40, Png(160, 40, Grey)));
+
+                // back, with no page to go back to, is dropped: the selection wraps over two items
+                Msg twoLeft = new Msg(30).Byte(4, 0).Int(5, 71).Byte(6, 3).Short(7, 40)
+                    .Strs(2, "a", "back", "c").List(3, Link(3), Link(-9997), Link(5));
+                phone.receive(PageMsg(1, Comp(11, 0, 0, 50, 20, 23, new Msg(24).Str(2, "text"))).List(10, new Msg(29).Str(2, "Dock").List(6, twoLeft)));
+                Assert.Equal(SecondPass(1, 71, 0, 40), phone.next());
+                phone.receive(ImageMsg(71, 0, 40, Png(80, 40, Grey)));
+                phone.canvas.keyPressed(GenericReaderCanvas.KEY_LEFT_SOFT);
+                phone.canvas.keyPressed(GenericReaderCanvas.RIGHT);
+                phone.canvas.keyPressed(GenericReaderCanvas.RIGHT);
+                Draw(phone);
+                phone.canvas.keyPressed(GenericReaderCanvas.FIRE);
+                Assert.Equal(3, Sent(phone).at(1));
+
                 int y = phone.canvas.pp_canvas_height - 20, centre = phone.canvas.pp_canvas_width / 2;
                 for (int i = 0; i < 2; i++)
                 {

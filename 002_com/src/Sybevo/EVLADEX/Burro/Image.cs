@@ -105,10 +105,10 @@ namespace Sybevo.EVLADEX.Burro
 		public static Image createImage(sbyte[] imageData, int imageOffset, int imageLength)
 		{
 			// convert the data to bytes
-			byte[] data = new byte[imageData.Length];
-			for(int i=0; i< imageData.Length; i++)
+			byte[] data = new byte[imageLength];
+			for(int i=0; i< imageLength; i++)
 			{
-				data[i] = (byte) imageData[i];
+				data[i] = (byte) imageData[imageOffset + i];
 			}
 
 			convertTransparencyToMagenta(data);
@@ -118,12 +118,14 @@ namespace Sybevo.EVLADEX.Burro
 		}
 	
 	    /// <summary>
-	    /// The caller's array is modified in place before decoding.
+	    /// The image is decoded from a copy of its imageLength bytes at imageOffset.
 	    /// </summary>
 	    public static Image createImage(byte[] imageData, int imageOffset, int imageLength)
 	    {
-	       convertTransparencyToMagenta(imageData);
-			MemoryStream ms = new MemoryStream (imageData);
+			byte[] data = new byte[imageLength];
+			Array.Copy(imageData, imageOffset, data, 0, imageLength);
+	       convertTransparencyToMagenta(data);
+			MemoryStream ms = new MemoryStream (data);
 			System.Drawing.Bitmap img = new System.Drawing.Bitmap(ms);
 			return new Image(img);
 	    }
@@ -134,9 +136,12 @@ namespace Sybevo.EVLADEX.Burro
 			MemoryStream ms = new MemoryStream();
 			
 			img.Save(ms, System.Drawing.Imaging.ImageFormat.Png);			
+			img.Dispose();
 			
-			// The stream's own buffer is rewritten, so the Bitmap reads the patched bytes.
+			// The stream's own buffer is rewritten, so the Bitmap reads the patched bytes from the
+			// start.
 			convertTransparencyToMagenta(ms.GetBuffer());
+			ms.Position = 0;
 			return new Image(new System.Drawing.Bitmap(ms));
 		}
 

@@ -186,8 +186,8 @@ public class MFont: IDisposable {
             leading  = 1;
             space    = fs.ReadByte();
             border   = fs.ReadByte();
-            // 95 glyph boundaries cover printable chars from 33 upward plus the extra 0x7f-0x82
-            // glyphs; accented fonts add 9 entries read from index 98 on by drawSubstring.
+            // 95 glyph boundaries cover the printable chars 33 to 126; accented fonts add 9
+            // entries, for the extra 0x7f-0x82 glyphs and the accents read from index 98 on.
             offset   = new short[95+(emea?9:0)];
             for(int idx = 0; idx<(95+(emea?9:0));idx++) {
                 int b0 = fs.ReadByte();
@@ -244,14 +244,14 @@ public class MFont: IDisposable {
 
 
     /// <summary>
-    /// Each glyph overlaps its neighbour by border pixels, so the border is subtracted per
-    /// character, including spaces.
+    /// Each glyph overlaps its neighbour by border pixels, so the border is subtracted per glyph;
+    /// a space advances by its own width, as drawSubstring draws them.
     /// </summary>
     private int substringWidth(char[] array, int offset, int len) {
         int width = 0;
         int endOffset = offset+len;
         for(int i=offset;i<endOffset;i++) {
-            width += charWidth(array[i]) - border;
+            width += charWidth(array[i]) - ((array[i] > ' ' && array[i] < 256) ? border : 0);
         }
         return width;
     }
@@ -308,6 +308,8 @@ public class MFont: IDisposable {
                         ch = '.';
                     break;
                 }
+                // A font without the accent glyphs has none for 0x7f-0x82 either.
+                if (ch - 33 + 1 >= offset.Length) ch = '.';
             }
             // Index ch - 33 works because offset[0] is the left edge of '!'; e.g. 'A' (65) uses
             // offset[33] and offset[32].
@@ -593,6 +595,7 @@ public class MFont: IDisposable {
                             ch = '.';
                         break;
                     }
+                    if (ch - 33 + 1 >= this.offset.Length) ch = '.';
                 }
 
                 // The font image is a strip of glyphs; pos is the glyph's left edge in it.
@@ -681,7 +684,8 @@ public class MFont: IDisposable {
     
     /// <summary>
     /// Splits text into lines no wider than width, breaking at '\n' or the last space before the
-    /// overflow; a word with no space is cut at the overflowing char, which moves to the next line.
+    /// overflow; a word with no space is cut at the overflowing char, which moves to the next line,
+    /// and a char wider than the whole width gets a line of its own.
     /// </summary>
     public ArrayList wrap(string str,int width, bool skipSpaceAfterBreak) {
         // Remove tabs, used to stop wrapping of text in the editbox.
@@ -733,7 +737,7 @@ public class MFont: IDisposable {
                     return strings;
                 }
                 char ch = array[endOffset];
-                w += charWidth(ch);
+                w += charWidth(ch) - ((ch > ' ' && ch < 256) ? border : 0);
 
                 if(ch == '\n') {
                     nextOffset = endOffset + 1;
@@ -756,7 +760,7 @@ public class MFont: IDisposable {
                         strings.Add(new String(array, startOffset, endOffset - startOffset));
                     } else {
                         // No space in text
-                        nextOffset = startOffset + count - 1;
+                        nextOffset = startOffset + Math.Max(count - 1, 1);
                         strings.Add(new String(array, startOffset, nextOffset - startOffset));
                     }
 

@@ -340,16 +340,15 @@ namespace Sybevo.EVLADEX.GenericReader
                 // used unless a subclass assigns it.
                 if ((this.borderStyle & STROKE_ROUNDED) != 0)
                 {
-                    g.drawRoundRect(xpos, ypos, width, height, 5, 5);
+                    g.drawRoundRect(xpos, ypos - scroll, width, height, 5, 5);
                 }
                 else
                 {
-                    // The four edge strips are drawn at ypos without subtracting scroll, unlike
-                    // the background fill below.
-                    g.fillRect(xpos, ypos, width, borderWidth[TOP_EDGE]);
-                    g.fillRect(xpos + width - borderWidth[RIGHT_EDGE], ypos, borderWidth[RIGHT_EDGE], height);
-                    g.fillRect(xpos, ypos + height - borderWidth[BOTTOM_EDGE], width, borderWidth[BOTTOM_EDGE]);
-                    g.fillRect(xpos, ypos, borderWidth[LEFT_EDGE], height);
+                    // The four edge strips move with scroll, as the background fill below does.
+                    g.fillRect(xpos, ypos - scroll, width, borderWidth[TOP_EDGE]);
+                    g.fillRect(xpos + width - borderWidth[RIGHT_EDGE], ypos - scroll, borderWidth[RIGHT_EDGE], height);
+                    g.fillRect(xpos, ypos - scroll + height - borderWidth[BOTTOM_EDGE], width, borderWidth[BOTTOM_EDGE]);
+                    g.fillRect(xpos, ypos - scroll, borderWidth[LEFT_EDGE], height);
                 }
 
                 // Inner area excludes all four borders, e.g. width 100 with left 2 and right 3

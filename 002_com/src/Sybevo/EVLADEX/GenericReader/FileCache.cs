@@ -29,7 +29,7 @@ namespace Sybevo.EVLADEX.GenericReader
         {
             content.Clear();
 
-            string codeBase = Assembly.GetExecutingAssembly().GetName().CodeBase;
+            string codeBase = Assembly.GetExecutingAssembly().Location;
             string appName = Path.GetFileNameWithoutExtension(codeBase);
             string folderPath = Path.GetDirectoryName(codeBase);
 
@@ -138,7 +138,8 @@ namespace Sybevo.EVLADEX.GenericReader
         /// </summary>
         private void updateList(String name)
         {
-            if (contains(name))
+            // name is already the full path, which contains would extend again.
+            if (content.Contains(name))
             {
                 content.Remove(name);
             }

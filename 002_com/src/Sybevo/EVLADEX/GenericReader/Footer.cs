@@ -284,9 +284,8 @@ namespace Sybevo.EVLADEX.GenericReader
             }
             else if (_lskMenu != null && _lskMenu.isShowing())
             {
-                // Unlike the right menu, the left menu always gets true here instead of a value
-                // from backOnLeft.
-                request = _lskMenu.pointerPressed(x, y, true);
+                // The side given is the one drawFooter draws the left menu on.
+                request = _lskMenu.pointerPressed(x, y, _canvas.backOnLeft());
             }
             return request;
         }

@@ -20,6 +20,8 @@ namespace Sybevo.EVLADEX.GenericReader
     public class GenericReader : MIDlet, JCINotification, JCIDialogNotification
     {
         private const String REQUEST_SETUP = "setup2";
+        // the key layout of a style sheet that types with two taps
+        private const String TWO_TAP = " 0|erER1|tyTY2|uiUI3|dfDF4|ghGH5|jkJK6|cvCV7|bnBN8|mM9|*|#|qwQW!|opOP.|asAS?|lL,|zxZX@";
         private const String PROTOCOL_VERSION = "2.2.6";
         private const sbyte SUCCESS = 0;
         private const sbyte OUT_OF_MEMORY = 2;
@@ -164,7 +166,7 @@ namespace Sybevo.EVLADEX.GenericReader
                                 store(incomingData1.getBuffer(), "_C_");
                                 MCSS.parseMCSS(incomingData1);
                                 String Compressedthreetap = incomingData1.getThreetap();
-                                if (Compressedthreetap.Equals(" 0|erER1|tyTY2|uiUI3|dfDF4|ghGH5|jkJK6|cvCV7|bnBN8|mM9|*|#|qwQW!|opOP.|asAS?|lL,|zxZX@"))
+                                if (Compressedthreetap.Equals(TWO_TAP))
                                     MemoryThreeTap.parseTwoTap(Compressedthreetap);
                                 else
                                     MemoryThreeTap.parseThreeTap(Compressedthreetap);
@@ -1001,7 +1003,10 @@ namespace Sybevo.EVLADEX.GenericReader
                     IncomingMsgResponseMCSS m = new IncomingMsgResponseMCSS(new DataInputStream(new MemoryStream(myArray)), 0);
                     m.read();
                     MCSS.parseMCSS(m);
-                    MemoryThreeTap.parseThreeTap(m.getThreetap());
+                    if (m.getThreetap().Equals(TWO_TAP))
+                        MemoryThreeTap.parseTwoTap(m.getThreetap());
+                    else
+                        MemoryThreeTap.parseThreeTap(m.getThreetap());
                     msg.setNeedmcss(false);
                     MCSS.parseMCSS(m);
                 }

@@ -162,14 +162,14 @@ namespace Sybevo.EVLADEX.GenericReader
 		*/
 		public override int draw(Graphics g, int scroll)
 		{
-			MCSS.fillRect(g, this.bgcolor, xpos, ypos, width, height);
+			MCSS.fillRect(g, this.bgcolor, xpos, ypos - scroll, width, height);
 			int clipWidth = g.getClipWidth();
 			int clipHeight = g.getClipHeight();
 			int clipx = g.getClipX();
 			int clipy = g.getClipY();
 			// Narrows the clip so edge tiles cannot spill over neighbouring components; the saved
 			// clip is restored after drawing.
-			g.clipRect(xpos, ypos, width, height);
+			g.clipRect(xpos, ypos - scroll, width, height);
 			
             for (int i = 0; i < this.pics.Count; i++)
 			{
@@ -177,7 +177,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				// Unloaded pieces are skipped and leave the background showing. The row offset is
 				// starty - gridY because grid Y grows upward while screen y grows downward.
 				if (aux.isLoaded())
-					g.drawImage(aux.getPic(), xpos + (aux.getGridX() - this.startx) * this.pieceDim, ypos + (this.starty - aux.getGridY()) * this.pieceDim, Graphics.TOP | Graphics.LEFT);
+					g.drawImage(aux.getPic(), xpos + (aux.getGridX() - this.startx) * this.pieceDim, ypos - scroll + (this.starty - aux.getGridY()) * this.pieceDim, Graphics.TOP | Graphics.LEFT);
 			}
 			g.setClip(clipx, clipy, clipWidth, clipHeight);
 			return ypos + height;

@@ -40,8 +40,9 @@ namespace Sybevo.EVLADEX.GenericReader
 		private static int[] COLORS;
 		
 		/// <summary>
-		/// Keys are concatenated decimal strings: [page]+[component id]+type, e.g. page 2,
-		/// component 15, SELECT_COLOR 5 -&gt; "2155".
+		/// Keys are decimal strings: [page]:[component id].type, [component id].type, [page]:type
+		/// or type, e.g. page 2, component 15, SELECT_COLOR 5 -&gt; "2:15.5"; the separators keep
+		/// the scopes apart.
 		/// </summary>
 		private static Hashtable lookup;
 
@@ -76,9 +77,9 @@ namespace Sybevo.EVLADEX.GenericReader
 					for (int j=0; j<items.Length; j++)
 					{
 						if(items[j].getGradient()>256 * 128 - 1) {
-							lookup.Add(cssIdentifier+items[j].getType(),items[j].getGradient());	
+							lookup.Add(cssIdentifier+"."+items[j].getType(),items[j].getGradient());	
 						} else {
-							lookup.Add(cssIdentifier+items[j].getType(),items[j].getPos());	
+							lookup.Add(cssIdentifier+"."+items[j].getType(),items[j].getPos());	
 						}
 					}
 				}
@@ -92,15 +93,15 @@ namespace Sybevo.EVLADEX.GenericReader
 
 					for (int k=0; k<comps.Length; k++)
 					{
-						String cssIdentifier = pageIdentifier+Convert.ToString(comps[k].getId());
+						String cssIdentifier = pageIdentifier+":"+Convert.ToString(comps[k].getId());
 						items = comps[k].getItems();
                     
 						for (int j=0; j<items.Length; j++)
 						{
 							if(items[j].getGradient()>256 * 128 - 1) {
-								lookup.Add(cssIdentifier+items[j].getType(),items[j].getGradient());	
+								lookup.Add(cssIdentifier+"."+items[j].getType(),items[j].getGradient());	
 							} else {
-								lookup.Add(cssIdentifier+items[j].getType(),items[j].getPos());	
+								lookup.Add(cssIdentifier+"."+items[j].getType(),items[j].getPos());	
 							}
 						}
 					}
@@ -139,20 +140,20 @@ namespace Sybevo.EVLADEX.GenericReader
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			// Lookup order: page+component+type, page+component+default, component+type,
 			// component+default, page+type, type, default; 0 if all miss.
-			sb.Append(page).Append(cssIdentifier).Append(colorType);
+			sb.Append(page).Append(':').Append(cssIdentifier).Append('.').Append(colorType);
 			Object index;
 			if ((index=lookup[sb.ToString()])==null) {
 				sb.Remove(0,sb.Length);
-				sb.Append(page).Append(cssIdentifier).Append(DEFAULT_COLOR);
+				sb.Append(page).Append(':').Append(cssIdentifier).Append('.').Append(DEFAULT_COLOR);
 				if ((index=lookup[sb.ToString()])==null) {
 					sb.Remove(0,sb.Length);
-					sb.Append(cssIdentifier).Append(colorType);
+					sb.Append(cssIdentifier).Append('.').Append(colorType);
 					if ((index=lookup[sb.ToString()])==null) {
 						sb.Remove(0,sb.Length);
-						sb.Append(cssIdentifier).Append(DEFAULT_COLOR);
+						sb.Append(cssIdentifier).Append('.').Append(DEFAULT_COLOR);
 						if ((index=lookup[sb.ToString()])==null) {
 							sb.Remove(0,sb.Length);
-							sb.Append(page).Append(colorType);
+							sb.Append(page).Append(':').Append(colorType);
 							if ((index=lookup[sb.ToString()])==null) {
 								sb.Remove(0,sb.Length);
 								sb.Append(colorType);
@@ -206,17 +207,17 @@ namespace Sybevo.EVLADEX.GenericReader
 			}
 			
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
-			sb.Append(page).Append(cssIdentifier).Append(fontType);
+			sb.Append(page).Append(':').Append(cssIdentifier).Append('.').Append(fontType);
 			Object index;
 			if ((index=lookup[sb.ToString()])==null) {
 				sb.Remove(0,sb.Length);
-				sb.Append(page).Append(cssIdentifier).Append(MFONT_DEFAULT);
+				sb.Append(page).Append(':').Append(cssIdentifier).Append('.').Append(MFONT_DEFAULT);
 				if ((index=lookup[sb.ToString()])==null) {
 					sb.Remove(0,sb.Length);
-					sb.Append(cssIdentifier).Append(fontType);
+					sb.Append(cssIdentifier).Append('.').Append(fontType);
 					if ((index=lookup[sb.ToString()])==null) {
 						sb.Remove(0,sb.Length);
-						sb.Append(cssIdentifier).Append(MFONT_DEFAULT);
+						sb.Append(cssIdentifier).Append('.').Append(MFONT_DEFAULT);
 						if ((index=lookup[sb.ToString()])==null) {
 							sb.Remove(0,sb.Length);
 							sb.Append(fontType);

@@ -104,10 +104,11 @@ namespace Sybevo.EVLADEX.GenericReader
 				}
 			}
 		
-			// Trims both arrays to the entries that produced a request, keeping them the same
-			// length.
+			// Trims both arrays to the entries that produced a request, keeping them and _size the
+			// same length.
 			if (realSize != _size)
 			{
+				_size = realSize;
 				string[] tmpItems = new string[realSize];
 				System.Array.Copy(_items, tmpItems, realSize);
 				_items = tmpItems;
@@ -143,7 +144,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				for (int i = _startItem; i < _items.Length; i++)
 				{
 					// Only the first ten rows are measured with a number prefix. Later rows are
-					// measured by the name alone.
+					// measured by the name alone, after the number column draw leaves for them.
 					if (i < 10) //prefix "0. "
 					{
 						_width = System.Math.Max(_unselFont.stringWidth(i + ". " + _items[i]) +
@@ -151,8 +152,8 @@ namespace Sybevo.EVLADEX.GenericReader
 					}
 					else
 					{
-						_width = System.Math.Max(_unselFont.stringWidth(_items[i]) +
-								 8, _width);
+						_width = System.Math.Max(_itemOffset + _unselFont.stringWidth(_items[i]) +
+								 4, _width);
 					}
 				}
 
@@ -1009,6 +1010,11 @@ namespace Sybevo.EVLADEX.GenericReader
 					this.scrollDown();
 					return null;
 				}
+			}
+			else
+			{
+				// Without arrows the rows start below the rounded top border, as draw puts them.
+				top += ROUNDED_CORNER_SIZE;
 			}
 			// Converts the tap to an item. For example, y 40 pixels below the first row with
 			// 15-pixel lines and scroll 2 gives 40/15 + 2 = 4.

@@ -295,7 +295,7 @@ namespace Sybevo.EVLADEX.GenericReader
             _player.drawControl(g, xpos, ypos - scroll, width, _font, _volfont,
                                 _selectColor, _unselectColor, _borderColor, focused, scroll);
 
-            return height;
+            return ypos + height;
         }
 
 
