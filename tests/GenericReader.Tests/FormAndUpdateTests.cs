@@ -90,7 +90,8 @@ namespace GenericReader.Tests
         {
             using (Phone phone = new Phone())
             {
-                phone.receive(PageMsg(1, Comp(101, 30, 70, 22, Table(1))));
+                Msg page = PageMsg(1, Comp(101, 30, 100, 22, Table(1)));
+                phone.receive(page);
 
                 OutgoingMsgRequestUpdate ask = OutgoingMessageFactory.mk_RequestUpdate();
                 ask.setId(101);
@@ -109,6 +110,14 @@ namespace GenericReader.Tests
                 Assert.Equal(9, request.at(1));
                 Assert.Equal(2, request.at(2)); // row 1, zigzag coded
                 Assert.Equal("from=table", request.at(3));
+
+                // taps on the header and below the last row pick no row; one on the last row does
+                phone.receive(page);
+                int top = 30 + table.getHeaderHeight() + 3, row = table.getRowHeight() + 3;
+                Tap(phone, 50, 31);
+                Tap(phone, 50, top + 3 * row + 1);
+                Tap(phone, 50, top + 2 * row + 1);
+                Assert.Equal(4, NextPage(phone).at(2));
             }
         }
 
@@ -117,7 +126,9 @@ namespace GenericReader.Tests
         {
             using (Phone phone = new Phone())
             {
-                phone.receive(PageMsg(2, Comp(201, 30, 20, 24, new Msg(25).Str(2, "ab").Short(3, 100).Byte(4, 2).Byte(5, 1))));
+                // the second ticker moves every 50 ms, a step of its own each time
+                phone.receive(PageMsg(2, Comp(201, 30, 20, 24, new Msg(25).Str(2, "ab").Short(3, 100).Byte(4, 2).Byte(5, 1)),
+                    Comp(202, 60, 20, 24, new Msg(25).Str(2, "fast").Short(3, 50).Byte(4, 2).Byte(5, -1))));
 
                 OutgoingMsgRequestUpdate ask = OutgoingMessageFactory.mk_RequestUpdate();
                 ask.setId(201);
@@ -234,6 +245,17 @@ namespace GenericReader.Tests
                 int h = MCSS.getFont(401, MCSS.MFONT_UNSEL).getHeight();
                 Tap(phone, 1, 30 + 3 * (h + 2) + (h + 3) + 1);
                 Assert.Equal("from=calendar|calendar3=1/4/2024", NextPage(phone).at(3));
+
+                // without a request of its own FIRE and a tapped day send nothing; the date goes
+                // with the other link of its group
+                phone.receive(PageMsg(4, Comp(401, 30, 170, 12, new Msg(11).Short(1, 2024).Byte(2, 1).Byte(5, 4).Byte(6, 3)),
+                    Text(402, 210, "Send", 4, Link(9, "from=send"))));
+                Component calendar = phone.canvas.showing.getLinks()[0];
+                Assert.True(calendar.hasFocus());
+                Assert.Null(calendar.keyPressed(Fire, 0));
+                Assert.Null(calendar.pointerPressed(1, 30 + 3 * (h + 2) + (h + 3) + 1));
+                Tap(phone, 10, 215);
+                Assert.Equal("from=send|calendar3=1/4/2024", NextPage(phone).at(3));
             }
         }
 

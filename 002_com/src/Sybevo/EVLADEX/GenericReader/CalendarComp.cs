@@ -83,7 +83,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			linkID = Request.getRequest(d.getLaunchrequest(), _gid);
 
 			// Without a launch request the picker keeps no initial selection and FIRE/tap on a day
-			// would return null.
+			// returns null.
 			if(linkID!=null) {
 
 				CALENDAR_Selected = CALENDAR_SELECT_YEAR;
@@ -183,7 +183,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
 		public override Request keyPressed(int gameAction, int key){
 			if (focused) {
-				if (gameAction == GenericReaderCanvas.FIRE) {
+				if (gameAction == GenericReaderCanvas.FIRE && linkID != null) {
 					switch (CALENDAR_Selected) {
 						// FIRE on year or month sends day 1, since the day is not yet chosen.
 						case CALENDAR_SELECT_YEAR:
@@ -331,7 +331,7 @@ namespace Sybevo.EVLADEX.GenericReader
 						CALENDAR_SelectedC = oR;
 						CALENDAR_SelectedR = oC;
 						CALENDAR_Calendar.setSelection(oC, oR);
-					} else
+					} else if (linkID != null)
 					{
 						linkID.clearAddedParams();
 						linkID.addParam("calendar" + _calendarid + "=" + CALENDAR_Month + "/" + day + "/" + CALENDAR_Year);

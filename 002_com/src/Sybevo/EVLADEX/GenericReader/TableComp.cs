@@ -17,8 +17,8 @@ namespace Sybevo.EVLADEX.GenericReader
 		/// Counts ticks against _delayFactor. The sentinel -999 keeps the count below any
 		/// threshold, which halts refreshing until it is reset.
 		/// </summary>
-		private short _delayFactor;		// tenth of seconds
-		private short _tickCount;
+		private int _delayFactor;		// tenth of seconds
+		private int _tickCount;
 
 		public TableComp(com.sybevo.protocol.IncomingMsgComponent comp)
 			: base(comp)
@@ -31,13 +31,13 @@ namespace Sybevo.EVLADEX.GenericReader
 			{
 				// A negative delay is kept as-is, and canTick then reports false, so the table
 				// never refreshes.
-				_delayFactor = (short)delay;
+				_delayFactor = delay;
 			}
 			else
 			{
 				// Converts the delay into tenth-second ticks. For example, a delay of 3 gives
-				// (3*1000)/100 = 30 ticks. Large delays can overflow the short.
-				_delayFactor = (short)((delay * 1000) / 100);
+				// (3*1000)/100 = 30 ticks.
+				_delayFactor = (delay * 1000) / 100;
 			}
 			int rows = tcomp.getNumrows();
 			int cols = tcomp.getNumcolumns();
@@ -141,8 +141,11 @@ namespace Sybevo.EVLADEX.GenericReader
 				// grid, a tap 30 px below the top gives (30-15)/13 = row 1.
 				int headerHeight = table.getHeaderHeight() + 2 + 1;
 				int rowHeight = table.getRowHeight() + 2 + (table.usesGrid() ? 1 : 0);
-				// A tap on the header, or above it, can produce row 0 or a negative value, and it
-				// is sent without a range check.
+				// A tap on the header or below the last row picks no row.
+				if (y < i + headerHeight || (y - (i + headerHeight)) / rowHeight >= table.numberOfRows())
+				{
+					return null;
+				}
 				selectedRow = (sbyte)((y - (i + headerHeight)) / rowHeight); // row pressed
 				table.setSelection(selectedRow, -2);
 				linkID.clearAddedParams();

@@ -204,10 +204,7 @@ namespace Sybevo.EVLADEX.GenericReader
         public override void setFocus(MLink prev)
         {
             focused = true;
-            if (prev == null)
-            {
-                table.setSelection(selectedRow, -2);
-            }
+            table.setSelection(selectedRow, -2);
         }
 
         public override bool hasCompData()

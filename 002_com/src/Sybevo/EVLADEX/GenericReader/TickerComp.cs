@@ -47,9 +47,8 @@ namespace Sybevo.EVLADEX.GenericReader
             _yoffset = (sbyte)((height - _text.getHeight()) / 2);
             _currentScroll = width >> 1;
             // Pixels moved per tick, derived from the tick delay in hundredths. Example: 6 pixels
-            // per tick with a 300 ms delay gives 6 / 3 = 2 pixels. A delay under 100 makes the
-            // divisor zero and throws.
-            _scrollStep = Math.Max(1, tick.getPixelspertick() / (tick.getTickdelay() / 100));
+            // per tick with a 300 ms delay gives 6 / 3 = 2 pixels. A delay under 100 counts as 100.
+            _scrollStep = Math.Max(1, tick.getPixelspertick() / Math.Max(1, tick.getTickdelay() / 100));
             _textWidth = _text.getLength();
             int delay = tick.getUpdatedelay();
             // A negative update delay turns off server updates, because tick only asks when

@@ -56,7 +56,8 @@ namespace Sybevo.EVLADEX.GenericReader
 				_currentScroll = 0;
 			}
 			_tickCount++;
-			if (_tickCount >= _delayFactor)
+			// A negative delay means no updates from the server.
+			if (_delayFactor >= 0 && _tickCount >= _delayFactor)
 			{
 				if (MIDLET.sendTickerCompUpdate(this))
 				{
