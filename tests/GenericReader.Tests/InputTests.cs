@@ -105,6 +105,33 @@ namespace GenericReader.Tests
         }
 
         [Fact]
+        public void ADirectKeyLayoutTypesWhereTheCursorStands()
+        {
+            MemoryThreeTap.parseThreeTap("0123456789");
+            try
+            {
+                Page page = PageWith(Input());
+                Keys(page, "ac");
+                page.keyPressed(GenericReaderCanvas.LEFT, GenericReaderCanvas.LEFT);
+                Keys(page, "b");
+                Ticks(page, 1);
+                Keys(page, "d");
+                Assert.Equal("abdc", Text(page));
+
+                // a key that types no digit leaves the cursor where it is
+                page = PageWith(Input(config: 0x02));
+                Keys(page, "13");
+                page.keyPressed(GenericReaderCanvas.LEFT, GenericReaderCanvas.LEFT);
+                Keys(page, "x2");
+                Assert.Equal("123", Text(page));
+            }
+            finally
+            {
+                MemoryThreeTap.parseThreeTap(ThreeTap);
+            }
+        }
+
+        [Fact]
         public void FireFollowsTheSelectedRequestWithTheText()
         {
             Page page = PageWith(Input());

@@ -603,6 +603,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					{
 						if (this.buffer.Length < len)
 						{
+							int size = this.buffer.Length;
 							if (this.alphaNumeric)
 								this.insertChar((char)keyCode);
 							else
@@ -612,8 +613,13 @@ namespace Sybevo.EVLADEX.GenericReader
 										this.insertChar((char)(i + 48));
 								}
 
-							this.lastKey = keyCode;
-							this.forwardCursor();
+							// What was typed is committed at once, as a one-letter key is: the
+							// cursor moves past it here and not again when tick accepts the key.
+							if (this.buffer.Length > size)
+							{
+								this.forwardCursor();
+								this.lastKey = -2;
+							}
 						}
 					}
 					else
