@@ -107,6 +107,25 @@ namespace GenericReader.Tests
         }
 
         [Fact]
+        public void ATimerThatRanOutIsNotStartedAgainByAPauseAndResume()
+        {
+            using (Phone phone = new Phone())
+            {
+                // page 2, asked for ahead, does not come
+                phone.receive(Page(1, 5).Int(8, 300).List(9, Req(2)));
+                Assert.Equal(2, new Fields(phone.next()).at(1));
+                object screen = Phone.get(phone.canvas, "currScreen");
+                Thread.Sleep(1000);
+
+                Raise(phone.canvas, "OnActivated");
+                Raise(phone.canvas, "OnDeactivate");
+                Raise(phone.canvas, "OnActivated");
+                Assert.Same(screen, Phone.get(phone.canvas, "currScreen"));
+                Assert.Null(Phone.get(screen, "timer"));
+            }
+        }
+
+        [Fact]
         public void ALostSessionResumesOnYesAndAPausedOneReplaysThePendingRequest()
         {
             using (Phone phone = new Phone())

@@ -74,6 +74,8 @@ namespace Sybevo.EVLADEX.GenericReader
 					// If thead wasn't died before end of timer
 					if (!_deactivated)
 					{
+						// A timer that ran out is over: a pause and resume must not start it again.
+						screen.stopTimer();
 						// Runs on the timer thread, not the UI thread.
 						screen.timerExpired();
 					}
@@ -104,7 +106,9 @@ namespace Sybevo.EVLADEX.GenericReader
 				{
 					remainTime = 500;
 				}
+				int remain = remainTime;
 				stopTimer();
+				remainTime = remain;
 			}
 			
 			doPause();
@@ -147,6 +151,8 @@ namespace Sybevo.EVLADEX.GenericReader
 				timer.deactivate();
 				timer = null;
 			}
+			// A stopped timer is not started again by resume.
+			remainTime = 0;
 		}
 		
 		//---------------------
