@@ -283,9 +283,9 @@ namespace Sybevo.EVLADEX.GenericReader
 		if (axWindowsMediaPlayer1 != null)
 		{
 		    axWindowsMediaPlayer1.Enabled = false;
-		    // This loops until the form takes focus, with the player disabled so it cannot hold on
-		    // to the focus.
-		    do {} while (!Focus());
+		    // The form takes the focus, with the player disabled so it cannot hold on to it. One
+		    // try is enough: nothing on this thread changes between tries.
+		    Focus();
 
 		    axWindowsMediaPlayer1.Enabled = true;
                     
@@ -345,7 +345,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					if (!Focused)
 					{
 						axWindowsMediaPlayer1.Enabled = false;
-						do {} while (Focus());
+						Focus();
 					}
 				}
 			}
@@ -768,9 +768,9 @@ namespace Sybevo.EVLADEX.GenericReader
 								key = 97;
 								break;
 						}
-						// The + check keeps the shift from turning + into another character. On
-						// this branch none of the mapped values is 43.
-						if (key != 43) //+
+						// The + and 0 checks keep the shift from turning + or 0 into a control
+						// code; only the letters have an uppercase.
+						if (key != 43 && key != KEY_NUM0) //+
 						{	
 							if (shiftKey)
 							{
@@ -925,12 +925,12 @@ namespace Sybevo.EVLADEX.GenericReader
 		else if (e.KeyValue == 131) /* trackwheel */
 		{
 			// The trackwheel key does not carry a direction. It reuses the direction of the last
-			// arrow key, and with no prior UP or DOWN it is dropped.
-			if (lastKeyPressed == UP)
+			// arrow or wheel key, and with no prior UP or DOWN it is dropped.
+			if (lastKeyPressed == UP || lastKeyPressed == WHEEL_UP)
 			{
 				return WHEEL_UP;
 			}
-			else if (lastKeyPressed == DOWN)
+			else if (lastKeyPressed == DOWN || lastKeyPressed == WHEEL_DOWN)
 			{
 				return WHEEL_DOWN;
 			}
@@ -2126,7 +2126,7 @@ namespace Sybevo.EVLADEX.GenericReader
             		}
 			
 	    }
-		do {} while (!Focus());
+		Focus();
                this.startDrawThread();
                ((PageScreen)currScreen).resetMenuLabels();
         
@@ -2323,9 +2323,16 @@ namespace Sybevo.EVLADEX.GenericReader
 
 		// The exit dialog appears only once three errors have been counted. Cancel leaves the
 		// reader running and the count keeps growing.
-		if ( ! messageBoxCurrentlyShowing && (mediaErrorCount >=3 ) && (DialogResult.OK == MessageBox.Show("No connection currently available. Please try again later. Press OK to exit.", "Error"))) 
+		if ( ! messageBoxCurrentlyShowing && (mediaErrorCount >=3 ) )
 		{
-			ppMIDlet.quit();
+			// Errors raised while the dialog is open show no second one.
+			messageBoxCurrentlyShowing = true;
+			DialogResult result = MessageBox.Show("No connection currently available. Please try again later. Press OK to exit.", "Error");
+			messageBoxCurrentlyShowing = false;
+			if (DialogResult.OK == result)
+			{
+				ppMIDlet.quit();
+			}
 		}
 	}
 
