@@ -14,7 +14,7 @@ namespace Microsoft.WindowsMobile.Forms
         Still
     }
 
-    public class CameraCaptureDialog
+    public class CameraCaptureDialog : System.ComponentModel.Component
     {
         public Control Owner { get; set; }
         public string InitialDirectory { get; set; }

@@ -92,6 +92,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				{
 					components.Dispose();
 				}
+				_camera.Dispose();
 			}
 			base.Dispose( disposing );
 		}

@@ -253,7 +253,7 @@ namespace Sybevo.EVLADEX.GenericReader
             }
             else if (_isVideo)
             {
-                font.drawString(g, _playerStatus, w >> 1, y1, Graphics.HCENTER | Graphics.TOP);
+                font.drawString(g, _playerStatus, x + (w >> 1), y1, Graphics.HCENTER | Graphics.TOP);
             }
         }
 
@@ -311,7 +311,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 volume[4].w = 80 * width / 100;
                 volume[5].w = 100 * width / 100;
              
-                if ((_style & PROGRESS_CONTROL_V2) != 0) { 
+                if ((_style & VOLUME_CONTROL_V2) != 0) { 
                     // The level is a percent of the bar width; a level of 60 on a bar 150 wide
                     // fills 90 px.
                     MCSS.fillRect(g, color, x, y, (getLevel() * width / 100), h); 

@@ -19,6 +19,11 @@ namespace Sybevo.EVLADEX.GenericReader
         private int loadHeight;
         public override void Dispose()
         {
+            if (SYBEVO0 != null)
+                SYBEVO0.Dispose();
+            if (SYBEVO1 != null)
+                SYBEVO1.Dispose();
+            OutroFont.Dispose();
         }
         public Outro(GenericReaderCanvas canvas)
             : base(canvas)

@@ -667,7 +667,7 @@ namespace Sybevo.EVLADEX.GenericReader
 									int val = (cur.y - nxtLink.y) << 5;
 									if (cur.x > nxtLink.x)
 									{ //cur is under next
-										val += System.Math.Abs(cur.x + cur.w - nxtLink.x + nxtLink.w);
+										val += System.Math.Abs(cur.x + cur.w - (nxtLink.x + nxtLink.w));
 									}
 									else if (cur.x < nxtLink.x)
 									{ //next is under cur

@@ -22,6 +22,7 @@ namespace Sybevo.EVLADEX.GenericReader {
         private Int32 borderColor;
         private Int32 bgColor;
         private ArrayList message;
+        private string text;
         private MFont font;
         private Int32 ypos;
         private Footer footer;
@@ -45,6 +46,7 @@ namespace Sybevo.EVLADEX.GenericReader {
             // Wraps at canvas width minus eight, giving the four pixel left inset used in draw
             // plus an equal right margin.
             this.message = font.wrap(message, getCanvasWidth() - 8);
+            text = message;
 
             borderColor = MCSS.getColor(-3, 4);
             bgColor = MCSS.getColorPos(-3, 3);
@@ -63,7 +65,7 @@ namespace Sybevo.EVLADEX.GenericReader {
                         rsk = "OK";
                         quit = null;
                     }
-                    else if (quitURL.StartsWith("http:")) {
+                    else if (quitURL.StartsWith("http:") || quitURL.StartsWith("https:")) {
                         quit = new Request(-9998, 0, quitURL, 0);
                         rsk = "EXIT";
                     }
@@ -236,13 +238,8 @@ namespace Sybevo.EVLADEX.GenericReader {
         }
 
         public override void sizeChanged() {
-            // Joins the wrapped lines with no separator and rewraps for the new width; spaces lost
-            // at earlier wrap points are not restored.
-            string all = "";
-            foreach (string msg in message)
-                all += msg;
-
-            message = font.wrap(all, getCanvasWidth() - 8);
+            // Wraps the text again, as given, for the new width.
+            message = font.wrap(text, getCanvasWidth() - 8);
 
             height = font.getHeight(message) + footer.getHeight() + font.getHeight();
             ypos = getCanvasHeight() - height;

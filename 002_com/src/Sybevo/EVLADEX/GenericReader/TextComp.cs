@@ -45,7 +45,7 @@ namespace Sybevo.EVLADEX.GenericReader {
             int textHeight = niceText.getHeight() - 2;
             switch (align & Component.ALIGN_V) {
                 case TOP: default: yoffset += 2; break;
-                case BOTTOM: yoffset += (Int16)Math.Max(2, height - textHeight); break;
+                case BOTTOM: yoffset += (Int16)Math.Max(2, height - getBufferHeight() - niceText.getHeight() - 2); break;
                 case VCENTER: yoffset += (Int16)Math.Max(2, (height - textHeight) >> 1); break;
             }
         }
