@@ -354,8 +354,8 @@ namespace GenericReader.Tests
             string site = Path.Combine(Path.GetTempPath(), "nav-site.xml");
             File.WriteAllText(site, AppSite);
             StringWriter log = new StringWriter();
-            TextWriter stdout = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(log));
+            TextWriter stdout = Console.Out, synced = TextWriter.Synchronized(log);
+            Console.SetOut(synced);
             Server server = new Server(site, 0);
             server.start();
             Harness.usePort(server.getPort());
@@ -363,7 +363,8 @@ namespace GenericReader.Tests
             Thread ui = new Thread(() => { canvas = new GenericReaderCanvas(); Application.Run(canvas); });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
-            Func<string, int> sessions = product => log.ToString().Split(new[] { "product=" + product + " " }, StringSplitOptions.None).Length - 1;
+            // the log is read under the lock its writes take
+            Func<string, int> sessions = product => { lock (synced) return log.ToString().Split(new[] { "product=" + product + " " }, StringSplitOptions.None).Length - 1; };
             try
             {
                 // the loading ends just after the page is shown
