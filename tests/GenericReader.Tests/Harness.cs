@@ -23,11 +23,7 @@ namespace GenericReader.Tests
         /// </summary>
         public static void usePort(int port)
         {
-            string file = Path.Combine(dir, "GenericReader.xml");
-            XmlDocument x = new XmlDocument();
-            x.Load(file);
-            x.DocumentElement["JCI-Port"].InnerText = port.ToString();
-            x.Save(file);
+            setting("JCI-Port", port.ToString());
         }
 
         /// <summary>Sets a key of the settings beside the program; null takes it out.</summary>
