@@ -1468,7 +1468,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		{
 		    // The GREYOUT image is tiled row by row from the top left until the canvas height is
 		    // covered. The last column and row may overrun the edges.
-		    g.drawImage(GREYOUT, x, y, 20);
+		    g.drawImage(GREYOUT, x, y, Burro.Graphics.TOP | Burro.Graphics.LEFT);
 
 		    x += rwidth;
 		    if (x >= this.pp_canvas_width)

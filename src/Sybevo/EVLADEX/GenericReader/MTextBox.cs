@@ -125,7 +125,7 @@ namespace Sybevo.EVLADEX.GenericReader
             int cw = g.getClipWidth();
             int ch = g.getClipHeight();
             g.clipRect(x, y + 1, width, height - 1);
-            font.drawString(g, hidden ? new string('*', text.Length) : text, x + 2, y + 3, 20);
+            font.drawString(g, hidden ? new string('*', text.Length) : text, x + 2, y + 3, Graphics.TOP | Graphics.LEFT);
             g.setClip(cx, cy, cw, ch);
             return height;
         }

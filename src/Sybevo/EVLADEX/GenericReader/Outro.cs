@@ -100,10 +100,10 @@ namespace Sybevo.EVLADEX.GenericReader
                 // 16777215 is 0xFFFFFF, white text on the black fill.
                 g.setColor(16777215);
                 g.setFont(OutroFont);
-                // Anchor 17 centers the text horizontally at the top edge of the given point.
-                g.drawString("(c) 2008 Sample", base.getCanvasWidth() >> 1, y, 17);
+                // The anchor centers the text horizontally at the top edge of the given point.
+                g.drawString("(c) 2008 Sample", base.getCanvasWidth() >> 1, y, Graphics.TOP | Graphics.HCENTER);
                 y += g.getFontHeight() + 1;
-                g.drawString("Studios Ltd.", base.getCanvasWidth() >> 1, y, 17);
+                g.drawString("Studios Ltd.", base.getCanvasWidth() >> 1, y, Graphics.TOP | Graphics.HCENTER);
                 y += g.getFontHeight() + 1;
                 // Space left for the logo between the two header lines and the bottom URL line,
                 // with a 3 pixel margin.
@@ -114,13 +114,13 @@ namespace Sybevo.EVLADEX.GenericReader
                     // at the top.
                     if (middleHeight < SYBEVO0.getHeight() + SYBEVO1.getHeight() - this.loadHeight)
                     {
-                        g.drawImage(SYBEVO0, base.getCanvasWidth() >> 1, y, 17);
+                        g.drawImage(SYBEVO0, base.getCanvasWidth() >> 1, y, Graphics.TOP | Graphics.HCENTER);
                     }
                     else
                     {
                         g.drawImage(SYBEVO0, base.getCanvasWidth() >> 1,
                             y + (middleHeight >> 1) - ((SYBEVO0.getHeight() >> 1) + (SYBEVO1.getHeight() >> 1)),
-                            17);
+                            Graphics.TOP | Graphics.HCENTER);
 
                         // The clip cuts loadHeight pixels off the bottom of the second image.
                         g.setClip(0, y + (middleHeight >> 1) + (SYBEVO0.getHeight() >> 1) - (SYBEVO1.getHeight() >> 1),
@@ -128,16 +128,16 @@ namespace Sybevo.EVLADEX.GenericReader
 
                         g.drawImage(SYBEVO1, base.getCanvasWidth() >> 1,
                                 y + (middleHeight >> 1) + (SYBEVO0.getHeight() >> 1) - (SYBEVO1.getHeight() >> 1),
-                                17);
+                                Graphics.TOP | Graphics.HCENTER);
 
                         // The full-screen clip is restored so the URL below is not cut off.
                         g.setClip(0, 0, getCanvasWidth(), getCanvasHeight());
 
                     }
                 }
-                // Anchor 33 centers the URL horizontally with its bottom on the given y, 2 pixels
+                // The anchor centers the URL horizontally with its bottom on the given y, 2 pixels
                 // above the canvas bottom.
-                g.drawString(OutroUrl, base.getCanvasWidth() >> 1, base.getCanvasHeight() - 2, 33);
+                g.drawString(OutroUrl, base.getCanvasWidth() >> 1, base.getCanvasHeight() - 2, Graphics.BOTTOM | Graphics.HCENTER);
             }
         }
 

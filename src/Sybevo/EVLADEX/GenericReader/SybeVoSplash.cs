@@ -99,11 +99,11 @@ namespace Sybevo.EVLADEX.GenericReader
 			// Draw current pic
 			if (SYBEVO0 != null && SYBEVO1 != null)
 			{
-				g.drawImage(SYBEVO0, left, top, 20);
+				g.drawImage(SYBEVO0, left, top, Graphics.TOP | Graphics.LEFT);
 				// The clip hides the bottom loadHeight rows of the second image while the caption
 				// is off, which makes the loading text blink.
 				g.setClip(0, wordTop, getCanvasWidth(), (showLoadingText)?SYBEVO1.getHeight():(SYBEVO1.getHeight() - loadHeight));
-				g.drawImage(SYBEVO1, wordLeft, wordTop, 20);
+				g.drawImage(SYBEVO1, wordLeft, wordTop, Graphics.TOP | Graphics.LEFT);
 			}
 		}
 		
