@@ -136,7 +136,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
         private bool messageBoxCurrentlyShowing;
         private bool _isResetingMenu;
-        private short NBsecondPassed;
+        private short msSinceScrollBarShown;
         private bool _needResumePlay;
         private string deviceModel;
 
@@ -449,7 +449,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				// thread, and posting it means this thread is not blocked.
 				BeginInvoke(new EventHandler(delegateRepaint));
 				// scrollbar auto-hiding
-				if ( NBsecondPassed >= 1000 )
+				if ( msSinceScrollBarShown >= SCROLLBAR_HIDE_IN_MSECONDS )
 				{
 					if ( _showScrollBar )
 					{
@@ -459,7 +459,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				}
 			else
 			{
-					NBsecondPassed += MILLIS_PER_TICK;
+					msSinceScrollBarShown += MILLIS_PER_TICK;
 			}
 			// The sleep pads each tick up to MILLIS_PER_TICK. A 30 ms tick sleeps 70 ms, and a
 			// tick of 100 ms or more does not sleep at all.
@@ -1124,7 +1124,7 @@ namespace Sybevo.EVLADEX.GenericReader
 	    if (!this._nativeLeftMenuItem.Text.Equals("&CLOSE") && !this._nativeRightMenuItem.Text.Equals("&CLOSE"))
 	    {
 		_showScrollBar = true;
-		NBsecondPassed = 0;
+		msSinceScrollBarShown = 0;
 	    }
 	}
 
@@ -1340,7 +1340,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		pp_canvas_height = ClientSize.Height;
 
 		//// new start show some scrollbar.
-		NBsecondPassed = 1000;
+		msSinceScrollBarShown = SCROLLBAR_HIDE_IN_MSECONDS;
 
 
 		canvasPaused = false;
