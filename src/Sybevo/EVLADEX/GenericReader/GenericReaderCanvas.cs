@@ -984,11 +984,11 @@ namespace Sybevo.EVLADEX.GenericReader
 		{
 			// While a player exists, the wheel codes 1000 and 1001 change the volume. These codes
 			// still fall through to normal key handling below.
-			if (pp_key_code == 1000)
+			if (pp_key_code == WHEEL_UP)
 			{
 				mediaVolumeUp();
 			}
-			else if (pp_key_code == 1001)
+			else if (pp_key_code == WHEEL_DOWN)
 			{
 				mediaVolumeDown();
 			}
