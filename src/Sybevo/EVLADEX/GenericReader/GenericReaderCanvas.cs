@@ -1235,10 +1235,10 @@ namespace Sybevo.EVLADEX.GenericReader
 
 	public virtual void pointerDragged(int pp_x_coord, int pp_y_coord) 
 	{
-		// Movements smaller than 15 pixels on both axes (the value of KEY_CLEAR) are treated as a
+		// Movements smaller than 15 pixels on both axes are treated as a
 		// tap and not as a drag. After a release, pointerX and pointerY are -1, so nearly any move
 		// passes this test.
-		if (Math.Abs(pointerX - pp_x_coord) < KEY_CLEAR && Math.Abs(pointerY - pp_y_coord) < KEY_CLEAR)
+		if (Math.Abs(pointerX - pp_x_coord) < 15 && Math.Abs(pointerY - pp_y_coord) < 15)
 		{
 			//slop
 			return;
@@ -1316,14 +1316,14 @@ namespace Sybevo.EVLADEX.GenericReader
 		if (this.Height > 400 && this.Width > 400)
 		{
 			//high-res displays like PPC6800
-			SCROLLBAR_WIDTH = OPTIMAL_FPS;
+			SCROLLBAR_WIDTH = 10;
 
 			MFont.setFontSize(11, 13, 0x10);
 		}
 		else
 		{
 			SCROLLBAR_WIDTH = 5;
-			MFont.setFontSize(OPTIMAL_FPS, 12, KEY_CLEAR);
+			MFont.setFontSize(10, 12, 15);
 		}
 
 		MinimizeBox = false;
