@@ -14,7 +14,7 @@ namespace Sybevo.EVLADEX.GenericReader
     {
 
         //-----screen key codes
-        public const int UNKNOW_KEY = 0;
+        public const int UNKNOWN_KEY = 0;
         public const int UP = 1;
         public const int DOWN = 6;
         public const int LEFT = 2;
@@ -112,7 +112,7 @@ namespace Sybevo.EVLADEX.GenericReader
         private int rightSoftKey;
         private int backKey;
         private int clearKey;
-        private int _scollBarFadeColor = 0xffffff;
+        private int _scrollBarFadeColor = 0xffffff;
         private bool _backOnLeft;
         private bool hasTransitions;
         private bool fullScreenFooled;
@@ -127,7 +127,7 @@ namespace Sybevo.EVLADEX.GenericReader
         private MenuItem _nativeRightMenuItem;
         
         //Native loading
-        private bool _shoingNativeLoading;
+        private bool _showingNativeLoading;
         private int _indexHeight;
         private int _scrollBarHeight;
 
@@ -528,7 +528,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					popUpMessage.draw(g);
 				}
 				
-				if (_shoingNativeLoading)
+				if (_showingNativeLoading)
 				{
 					Cursor.Current = Cursors.WaitCursor;
 				}
@@ -1034,7 +1034,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			    setNeedsRepaint();
 			return;
 	    	}
-	    if (_shoingNativeLoading)
+	    if (_showingNativeLoading)
 	    {
 		return;
 	    }
@@ -1201,7 +1201,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		{
 			return;
 		}
-		if (_shoingNativeLoading) 
+		if (_showingNativeLoading) 
 		{
 			return;
 		}
@@ -1215,7 +1215,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		pointerX = -1;
 		pointerY = -1;
 
-		if (inTransition || resumingPopup != null || _shoingNativeLoading)
+		if (inTransition || resumingPopup != null || _showingNativeLoading)
 	    	{
 	    		return;
 		}
@@ -1244,7 +1244,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			return;
 		}
 
-		if (inTransition || resumingPopup != null || popUpMessage != null || _shoingNativeLoading)
+		if (inTransition || resumingPopup != null || popUpMessage != null || _showingNativeLoading)
 	    	{
 	    		return;
 		}
@@ -1489,13 +1489,13 @@ namespace Sybevo.EVLADEX.GenericReader
 	{
 		if (!supress)
 		{
-			_shoingNativeLoading = true;
+			_showingNativeLoading = true;
 		}
 	}
 	
 	public void hideLoading()
 	{
-		_shoingNativeLoading = false;
+		_showingNativeLoading = false;
 	}
 
 	public void hidePopup()
@@ -1850,7 +1850,7 @@ namespace Sybevo.EVLADEX.GenericReader
 	    }
 	    else
 	    {
-		    if (showing != null && showing.hasTick() && !_shoingNativeLoading
+		    if (showing != null && showing.hasTick() && !_showingNativeLoading
 				  && ! popupShowing())
 		    {
 			    showing.tick();
@@ -2044,7 +2044,7 @@ namespace Sybevo.EVLADEX.GenericReader
 	
 	public void setScrollBarFadeColor(int color)
 	{	
-		_scollBarFadeColor = color;
+		_scrollBarFadeColor = color;
 	}
 	
 	public void drawScrollBar(Sybevo.EVLADEX.Burro.Graphics g)
