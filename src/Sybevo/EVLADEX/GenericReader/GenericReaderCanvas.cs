@@ -50,7 +50,7 @@ namespace Sybevo.EVLADEX.GenericReader
         public const int PP_OVERLAY_LOADING = 3;
         public const int PP_OVERLAY_POPUP = 6;
 
-        public const int PP__MENU = 4;
+        public const int PP_MENU = 4;
         public const int MILLIS_PER_TICK = 100;
         public const sbyte RESUMING_POPUP_ERROR = 3;
 
@@ -222,9 +222,9 @@ namespace Sybevo.EVLADEX.GenericReader
 		// This is true when the new width and height give a different orientation from the stored
 		// isLandscape. Only an orientation flip resizes the page and popups. A size change that
 		// keeps the orientation only rebuilds the buffer.
-		bool wasPortrait = (isLandscape && pp_canvas_width <= pp_canvas_height) || (isLandscape == false && pp_canvas_width > pp_canvas_height);
+		bool orientationChanged = (isLandscape && pp_canvas_width <= pp_canvas_height) || (isLandscape == false && pp_canvas_width > pp_canvas_height);
 	    isLandscape = pp_canvas_width > pp_canvas_height;
-		if (wasPortrait && showing != null)
+		if (orientationChanged && showing != null)
 		{
 			showing.resize();
 			forceEndTransition();
@@ -1914,8 +1914,8 @@ namespace Sybevo.EVLADEX.GenericReader
     {
     	if (this.InvokeRequired)
     	{	
-		    DoRepositionControls dAdd = new DoRepositionControls(this.repositionControls);
-		    this.Invoke(dAdd, 
+		    DoRepositionControls dReposition = new DoRepositionControls(this.repositionControls);
+		    this.Invoke(dReposition, 
 		    		new object[] {name,
 		    				x, 
 		    				y
