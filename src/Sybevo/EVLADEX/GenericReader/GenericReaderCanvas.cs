@@ -1874,8 +1874,8 @@ namespace Sybevo.EVLADEX.GenericReader
 	return r;
     }
 
-    public delegate void DoAddingNativeInputBox(string name, int x, int y, int width, int Height, string text, int maxLength, int selColor, int unselColor);
-    public void addingNativeInputBox(string name, int x, int y, int width, int Height, string text, int maxLength, int selColor, int unselColor)
+    public delegate void DoAddingNativeInputBox(string name, int x, int y, int width, int height, string text, int maxLength, int selColor, int unselColor);
+    public void addingNativeInputBox(string name, int x, int y, int width, int height, string text, int maxLength, int selColor, int unselColor)
     {
     	if (this.InvokeRequired)
     	{	
@@ -1885,7 +1885,7 @@ namespace Sybevo.EVLADEX.GenericReader
 	    				x, 
 	    				y, 
 	    				width, 
-	    				Height, 
+	    				height, 
 	    				text, 
 	    				maxLength, 
 	    				selColor, 
@@ -1897,7 +1897,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		tBox.MaxLength = maxLength;
 		tBox.Text = text;
 		tBox.Width = width;
-		tBox.Height = Height;
+		tBox.Height = height;
 		tBox.Left = x;
 		tBox.Top = y; //offset the scrollbar
 		tBox.Name = name;
