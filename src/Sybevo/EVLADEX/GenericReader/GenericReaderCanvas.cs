@@ -2002,8 +2002,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			{
 				// The label gets an "&" prefix. keyPressed and showScrollBar compare the text with
 				// "&CLOSE", so a label of "CLOSE" arrives there as "&CLOSE".
-				string newLeft = "&" + left;
-				_nativeLeftMenuItem.Text = newLeft; 
+				_nativeLeftMenuItem.Text = "&" + left;
 				_nativeLeftMenuItem.Enabled = true;
 			}
 			else
@@ -2013,8 +2012,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			}
 			if (right != null)
 			{
-				string newRight = "&" + right;
-				_nativeRightMenuItem.Text = newRight;
+				_nativeRightMenuItem.Text = "&" + right;
 				_nativeRightMenuItem.Enabled = true;
 			}
 			else
