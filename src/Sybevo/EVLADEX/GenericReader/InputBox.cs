@@ -19,7 +19,7 @@ namespace Sybevo.EVLADEX.GenericReader
         /// <summary>
         /// Draws at x,y and returns an int whose meaning is set by the implementation.
         /// </summary>
-        int paint(Sybevo.EVLADEX.Burro.Graphics g, int x, int y, int height, bool focused);
+        int paint(Sybevo.EVLADEX.Burro.Graphics g, int x, int y, int bottom, bool focused);
         bool keyPressed(int keyCode, int gameAction);
         void setWordList(WordList wl, bool dropdown);
         bool isNative();
