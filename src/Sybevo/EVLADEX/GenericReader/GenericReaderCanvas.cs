@@ -1023,7 +1023,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		}
 		catch(Exception e)
 		{
-			key = 0;
+			key = UNKNOWN_KEY;
 		}
 	    
 	    	// Input goes to the first owner in this order: resuming popup, then the loading state
