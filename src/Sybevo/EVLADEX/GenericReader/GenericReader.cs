@@ -29,10 +29,10 @@ namespace Sybevo.EVLADEX.GenericReader
         private const int JCI_TIMEOUT = 1000 * 70;
         // JCI hands on raw frame types: NOTIFY_AUTHENTICATED once the session is up, the server's
         // worker messages, and its critical and HTTP errors.
-        private const int JCI_MSG_MAIN6TH_SESSION_CONNECTED = JCI.MSG_TYPE_USR_NOTIFY_AUTHENTICATED;
-        private const int JCI_MSG_MAIN12TH_RECEIVE_DATA = JCI.MSG_TYPE_GME_NOTIFY_WKR_MESSAGE;
-        private const int JCI_MSG_MAIN13TH_SESSION_FAILED = JCI.MSG_TYPE_CLT_NOTIFY_CRITICAL_ERROR;
-        private const int JCI_MSG_MAIN13TH_SESSION_FAILED_UNSPECIFIED = JCI.MSG_TYPE_CLT_HTML_ERROR;
+        private const int JCI_MSG_SESSION_CONNECTED = JCI.MSG_TYPE_USR_NOTIFY_AUTHENTICATED;
+        private const int JCI_MSG_RECEIVE_DATA = JCI.MSG_TYPE_GME_NOTIFY_WKR_MESSAGE;
+        private const int JCI_MSG_SESSION_FAILED = JCI.MSG_TYPE_CLT_NOTIFY_CRITICAL_ERROR;
+        private const int JCI_MSG_SESSION_FAILED_UNSPECIFIED = JCI.MSG_TYPE_CLT_HTML_ERROR;
         public GenericReaderCanvas canvas;
         private JCI _jci;
         private ArrayList messageQueue;
@@ -130,7 +130,7 @@ namespace Sybevo.EVLADEX.GenericReader
             {
                 switch (type)
                 {
-                    case JCI_MSG_MAIN6TH_SESSION_CONNECTED:
+                    case JCI_MSG_SESSION_CONNECTED:
                         if (!_isPaused)
                             sendAppSelect();
                         else
@@ -141,7 +141,7 @@ namespace Sybevo.EVLADEX.GenericReader
                         }
                         resumeThread(1);
                         break;
-                    case JCI_MSG_MAIN12TH_RECEIVE_DATA:
+                    case JCI_MSG_RECEIVE_DATA:
                         m = IncomingMessageFactory.parseMessage(data);
                         switch (m.getMessageType())
                         {
@@ -1130,7 +1130,7 @@ namespace Sybevo.EVLADEX.GenericReader
                         byte[] cachedData = null;
                         if ((cachedData = fileCache.getData(Convert.ToString(id) + "x" + Convert.ToString(holder.getWidth()) + "x" + Convert.ToString(holder.getHeight()))) != null)
                         {
-                            processCommand(JCI_MSG_MAIN12TH_RECEIVE_DATA, new DataInputStream(new MemoryStream(cachedData)));
+                            processCommand(JCI_MSG_RECEIVE_DATA, new DataInputStream(new MemoryStream(cachedData)));
                         }
                         else
                         {
@@ -1550,7 +1550,7 @@ namespace Sybevo.EVLADEX.GenericReader
             { 
                 pause(CALL_PAUSE);
             }
-            else if ((type == JCI_MSG_MAIN13TH_SESSION_FAILED_UNSPECIFIED || type == JCI_MSG_MAIN13TH_SESSION_FAILED) && error != JCI.JCI_ERROR_TIMEOUT)
+            else if ((type == JCI_MSG_SESSION_FAILED_UNSPECIFIED || type == JCI_MSG_SESSION_FAILED) && error != JCI.JCI_ERROR_TIMEOUT)
             {
                 if (_jci != null)
                 {
