@@ -162,14 +162,14 @@ namespace Sybevo.EVLADEX.GenericReader
                                 getStartupInfo(msgSetup.getLitefont(), msgSetup.getAnimloading());
                                 break;
                             case MsgProtocol.MESSAGE_TYPE_RESPONSE_MCSS:
-                                IncomingMsgResponseMCSS incomingData1 = (IncomingMsgResponseMCSS)m;
-                                store(incomingData1.getBuffer(), "_C_");
-                                MCSS.parseMCSS(incomingData1);
-                                String Compressedthreetap = incomingData1.getThreetap();
-                                if (Compressedthreetap.Equals(TWO_TAP))
-                                    MemoryThreeTap.parseTwoTap(Compressedthreetap);
+                                IncomingMsgResponseMCSS mcssMsg = (IncomingMsgResponseMCSS)m;
+                                store(mcssMsg.getBuffer(), "_C_");
+                                MCSS.parseMCSS(mcssMsg);
+                                String compressedThreeTap = mcssMsg.getThreetap();
+                                if (compressedThreeTap.Equals(TWO_TAP))
+                                    MemoryThreeTap.parseTwoTap(compressedThreeTap);
                                 else
-                                    MemoryThreeTap.parseThreeTap(Compressedthreetap);
+                                    MemoryThreeTap.parseThreeTap(compressedThreeTap);
                                 if (expectLoading)
                                     break;
 
@@ -178,9 +178,9 @@ namespace Sybevo.EVLADEX.GenericReader
                                 getPage(curRequest, false);
                                 break;
                             case MsgProtocol.MESSAGE_TYPE_RESPONSE_LOADING:
-                                IncomingMsgResponseLoading incomingData2 = (IncomingMsgResponseLoading)m;
-                                store(incomingData2.getBuffer(), "_L_");
-                                canvas.parseLoading(incomingData2);
+                                IncomingMsgResponseLoading loadingMsg = (IncomingMsgResponseLoading)m;
+                                store(loadingMsg.getBuffer(), "_L_");
+                                canvas.parseLoading(loadingMsg);
                                 resumeThread(2);
                                 getPage(curRequest, false);
                                 break;
@@ -216,8 +216,8 @@ namespace Sybevo.EVLADEX.GenericReader
                                 busy = false;
                                 IncomingMsgEventRedirect redirect = (IncomingMsgEventRedirect)m;
 
-                                int page1 = redirect.getPageid();
-                                if (page1 == 0)
+                                int pageId = redirect.getPageid();
+                                if (pageId == 0)
                                 {
                                     // the page comes back as a refresh, which does not end the
                                     // loading the followed link began
@@ -228,8 +228,8 @@ namespace Sybevo.EVLADEX.GenericReader
                                     break;
                                 }
 
-                                Request newRequest1 = new Request(page1, redirect.getContentid(), redirect.getParams(), redirect.getExtra());
-                                getPage(newRequest1, false);
+                                Request newRequest = new Request(pageId, redirect.getContentid(), redirect.getParams(), redirect.getExtra());
+                                getPage(newRequest, false);
                                 break;
                             case MsgProtocol.MESSAGE_TYPE_EVENT_REFRESH:
                                 if (canvas.showing == null)
@@ -239,9 +239,9 @@ namespace Sybevo.EVLADEX.GenericReader
                                 int uniqId = refreshMsg.getUniqid();
                                 int[] ids = refreshMsg.getId();
 
-                                for (int x1 = 0; x1 < ids.Length; x1++)
+                                for (int x = 0; x < ids.Length; x++)
                                 {
-                                    if (uniqId == -1 || (uniqId != 0 && canvas.showing.uniqId == uniqId || canvas.showing.id == ids[x1]))
+                                    if (uniqId == -1 || (uniqId != 0 && canvas.showing.uniqId == uniqId || canvas.showing.id == ids[x]))
                                     {
                                         refreshPage();
                                         expectRefresh = true;
@@ -372,16 +372,16 @@ namespace Sybevo.EVLADEX.GenericReader
                                 sendQueueMessage();
                                 break;
                             case MsgProtocol.MESSAGE_TYPE_RESPONSE_SOUND:
-                                IncomingMsgResponseSound incomingData3 = (IncomingMsgResponseSound)m;
-                                sound.loadSound(incomingData3);
+                                IncomingMsgResponseSound soundMsg = (IncomingMsgResponseSound)m;
+                                sound.loadSound(soundMsg);
                                 canvas.showPage(expectRefresh);
                                 expectRefresh = false;
                                 break;
                             case MsgProtocol.MESSAGE_TYPE_EVENT_SOUND:
-                                IncomingMsgEventSound incomingData4 = (IncomingMsgEventSound)m;
+                                IncomingMsgEventSound soundEventMsg = (IncomingMsgEventSound)m;
                                 if (sound != null)
                                 {
-                                    switch (incomingData4.getEvent())
+                                    switch (soundEventMsg.getEvent())
                                     {
                                         case MsgProtocol.SOUND_RESUME:
                                             break;
@@ -506,8 +506,8 @@ namespace Sybevo.EVLADEX.GenericReader
                             case MsgProtocol.MESSAGE_TYPE_RESPONSE_UPDATE:
                                 if (canvas.showing == null)
                                     break;
-                                IncomingMsgResponseUpdate incomingData5 = (IncomingMsgResponseUpdate)m;
-                                canvas.showing.callBack(incomingData5);
+                                IncomingMsgResponseUpdate updateMsg = (IncomingMsgResponseUpdate)m;
+                                canvas.showing.callBack(updateMsg);
                                 break;
                         }
                         break;
