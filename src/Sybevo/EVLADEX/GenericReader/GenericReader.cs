@@ -908,7 +908,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
         private DataOutputStream getWorkerMessage()
         {
-            DataOutputStream dos = _jci.getMessage(4, 2067);
+            DataOutputStream dos = _jci.getMessage(JCI.MSG_GROUP_GAME_SERVER, JCI.MSG_TYPE_GME_WKR_MESSAGE);
             if (dos == null)
                 throw new IOException("JCI get message is null.  Try later");
             return dos;
@@ -1589,7 +1589,7 @@ namespace Sybevo.EVLADEX.GenericReader
             {
                 sbyte[] b = msg.getBuffer();
                 sbyte[] store = new sbyte[b.Length + 1];
-                store[0] = 31;
+                store[0] = MsgProtocol.MESSAGE_TYPE_RESPONSE_IMAGE;
                 System.Buffer.BlockCopy(b,0,store,1,b.Length);
                 fileCache.addData(name, store);
             }

@@ -79,8 +79,8 @@ namespace Sybevo.EVLADEX.GenericReader {
             public InnerString(int cid , short x , short y , string text , int width) {
                 // Wrapping uses the unselected font, so the selected font is assumed to have the
                 // same metrics.
-                unselFont = MCSS.getFont(cid , 2);
-                selFont = MCSS.getFont(cid , 1);
+                unselFont = MCSS.getFont(cid , MCSS.MFONT_UNSEL);
+                selFont = MCSS.getFont(cid , MCSS.MFONT_SEL);
                 xpos = x;
                 ypos = y;
                 this.text = unselFont.wrap(text,width);
