@@ -163,7 +163,7 @@ namespace Sybevo.EVLADEX.GenericReader
                                 break;
                             case MsgProtocol.MESSAGE_TYPE_RESPONSE_MCSS:
                                 IncomingMsgResponseMCSS mcssMsg = (IncomingMsgResponseMCSS)m;
-                                store(mcssMsg.getBuffer(), "_C_");
+                                store(mcssMsg.getBuffer(), FileCache.CSS);
                                 MCSS.parseMCSS(mcssMsg);
                                 String compressedThreeTap = mcssMsg.getThreetap();
                                 if (compressedThreeTap.Equals(TWO_TAP))
@@ -179,7 +179,7 @@ namespace Sybevo.EVLADEX.GenericReader
                                 break;
                             case MsgProtocol.MESSAGE_TYPE_RESPONSE_LOADING:
                                 IncomingMsgResponseLoading loadingMsg = (IncomingMsgResponseLoading)m;
-                                store(loadingMsg.getBuffer(), "_L_");
+                                store(loadingMsg.getBuffer(), FileCache.LOADING);
                                 canvas.parseLoading(loadingMsg);
                                 resumeThread(2);
                                 getPage(curRequest, false);
@@ -997,7 +997,7 @@ namespace Sybevo.EVLADEX.GenericReader
             {
                 OutgoingMsgRequestStartup msg = OutgoingMessageFactory.mk_RequestStartup();
                 bool needStyleSheet = false;
-                byte[] myArray = fileCache.getData("_C_");
+                byte[] myArray = fileCache.getData(FileCache.CSS);
                 if (myArray != null)
                 {
                     IncomingMsgResponseMCSS m = new IncomingMsgResponseMCSS(new DataInputStream(new MemoryStream(myArray)), 0);
@@ -1015,7 +1015,7 @@ namespace Sybevo.EVLADEX.GenericReader
                     msg.setNeedmcss(true);
                     needStyleSheet = true;
                 }
-                myArray = fileCache.getData("_L_");
+                myArray = fileCache.getData(FileCache.LOADING);
                 if (myArray != null)
                 {
                     IncomingMsgResponseLoading m = new IncomingMsgResponseLoading(new DataInputStream(new MemoryStream(myArray)), 0);
