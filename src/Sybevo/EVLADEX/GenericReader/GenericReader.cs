@@ -327,7 +327,7 @@ namespace Sybevo.EVLADEX.GenericReader
                                     // if an old component with the same ID was found, use the old data
                                     if (expectRefresh && prevData != null)
                                     {
-                                        Object oldData = prevData[(Object)loadedComp.getId()];
+                                        Object oldData = prevData[loadedComp.getId()];
                                         prevData.Remove(loadedComp.getId());
                                         if (oldData != null)
                                             loadedComp.setCompData(oldData);
@@ -443,7 +443,7 @@ namespace Sybevo.EVLADEX.GenericReader
                                 for (int x = inMemoryCache.Count - 1; x >= 0; x--)
                                 {
                                     ImageHolder h = (ImageHolder)inMemoryCache[x];
-                                    Image2Pass pic = (Image2Pass)h.getAnElement();
+                                    Image2Pass pic = h.getAnElement();
                                     if (pic.getId() == imageid && pic.getWidth() == width && pic.getHeight() == height)
                                     {
                                         if (pic.cacheImage())
@@ -747,7 +747,6 @@ namespace Sybevo.EVLADEX.GenericReader
         public void startPrefetch()
         {
             int value = 0;
-            value = 0;
             if (canvas.showing == null)
             {
                 return;
@@ -981,7 +980,6 @@ namespace Sybevo.EVLADEX.GenericReader
 
                 for (int i = 32; i < 127; i++)
                 {
-                    char c = Convert.ToChar(i);
                     message[idx++] = (short)g.MeasureString("" + Convert.ToChar(i), f).ToSize().Width;
                 }
                 g.Dispose();
@@ -1124,7 +1122,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
                         h = new ImageHolder(img);
                         inMemoryCache.Add(h);
-                        Image2Pass holder = (Image2Pass)h.getAnElement();
+                        Image2Pass holder = h.getAnElement();
                         int id = holder.getId();
 
                         byte[] cachedData = null;
@@ -1165,7 +1163,6 @@ namespace Sybevo.EVLADEX.GenericReader
 
         public bool getPage(Request r, bool keep)
         {
-            bool rtn = true;
             try
             {
                 if (r.isConfirmed())
@@ -1232,7 +1229,7 @@ namespace Sybevo.EVLADEX.GenericReader
                                     sendQueueMessage();
                                     return true;
                                 }
-                                else if (((object)r == (object)prefetching))
+                                else if (r == prefetching)
                                 {
                                     prefetching = null;
                                     prefetchedPages.Clear();
@@ -1255,7 +1252,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 ex.ToString();
             }
             prefetchedPages.Clear();
-            return rtn;
+            return true;
         }
 
 
