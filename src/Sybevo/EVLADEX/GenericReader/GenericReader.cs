@@ -995,10 +995,10 @@ namespace Sybevo.EVLADEX.GenericReader
             {
                 OutgoingMsgRequestStartup msg = OutgoingMessageFactory.mk_RequestStartup();
                 bool needStyleSheet = false;
-                byte[] myArray = fileCache.getData(FileCache.CSS);
-                if (myArray != null)
+                byte[] cachedData = fileCache.getData(FileCache.CSS);
+                if (cachedData != null)
                 {
-                    IncomingMsgResponseMCSS m = new IncomingMsgResponseMCSS(new DataInputStream(new MemoryStream(myArray)), 0);
+                    IncomingMsgResponseMCSS m = new IncomingMsgResponseMCSS(new DataInputStream(new MemoryStream(cachedData)), 0);
                     m.read();
                     MCSS.parseMCSS(m);
                     if (m.getThreetap().Equals(TWO_TAP))
@@ -1013,10 +1013,10 @@ namespace Sybevo.EVLADEX.GenericReader
                     msg.setNeedmcss(true);
                     needStyleSheet = true;
                 }
-                myArray = fileCache.getData(FileCache.LOADING);
-                if (myArray != null)
+                cachedData = fileCache.getData(FileCache.LOADING);
+                if (cachedData != null)
                 {
-                    IncomingMsgResponseLoading m = new IncomingMsgResponseLoading(new DataInputStream(new MemoryStream(myArray)), 0);
+                    IncomingMsgResponseLoading m = new IncomingMsgResponseLoading(new DataInputStream(new MemoryStream(cachedData)), 0);
                     m.read();
                     canvas.parseLoading(m);
                     expectLoading = false;
@@ -1122,20 +1122,20 @@ namespace Sybevo.EVLADEX.GenericReader
 
                         h = new ImageHolder(img);
                         inMemoryCache.Add(h);
-                        Image2Pass holder = h.getAnElement();
-                        int id = holder.getId();
+                        Image2Pass pic = h.getAnElement();
+                        int id = pic.getId();
 
                         byte[] cachedData = null;
-                        if ((cachedData = fileCache.getData(Convert.ToString(id) + "x" + Convert.ToString(holder.getWidth()) + "x" + Convert.ToString(holder.getHeight()))) != null)
+                        if ((cachedData = fileCache.getData(Convert.ToString(id) + "x" + Convert.ToString(pic.getWidth()) + "x" + Convert.ToString(pic.getHeight()))) != null)
                         {
                             processCommand(JCI_MSG_RECEIVE_DATA, new DataInputStream(new MemoryStream(cachedData)));
                         }
                         else
                         {
                             OutgoingMsgImage omgImage = OutgoingMessageFactory.mk_Image();
-                            omgImage.setImageid(holder.getId());
-                            omgImage.setParam1(holder.getWidth());
-                            omgImage.setParam2(holder.getHeight());
+                            omgImage.setImageid(pic.getId());
+                            omgImage.setParam1(pic.getWidth());
+                            omgImage.setParam2(pic.getHeight());
                             imgs.Add(omgImage);
                         }
                     }
