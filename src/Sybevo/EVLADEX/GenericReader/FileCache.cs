@@ -30,8 +30,6 @@ namespace Sybevo.EVLADEX.GenericReader
             content.Clear();
 
             string codeBase = Assembly.GetExecutingAssembly().Location;
-            string appName = Path.GetFileNameWithoutExtension(codeBase);
-            string folderPath = Path.GetDirectoryName(codeBase);
 
             string path = Path.GetDirectoryName(codeBase);
 
@@ -50,9 +48,7 @@ namespace Sybevo.EVLADEX.GenericReader
             // <assembly dir>/<name>.sav.
             if (!name.StartsWith("//"))
             {
-                string currentDir = folder;
-
-                path = Path.Combine(currentDir, name + ".sav");
+                path = Path.Combine(folder, name + ".sav");
             }
             else
             {
@@ -71,9 +67,7 @@ namespace Sybevo.EVLADEX.GenericReader
         {
             FileStream fs = null;
 
-            string currentDir = folder;
-
-            string path = Path.Combine(currentDir, name + ".sav");
+            string path = Path.Combine(folder, name + ".sav");
 
 
             try
@@ -105,9 +99,7 @@ namespace Sybevo.EVLADEX.GenericReader
             byte[] buffer = null;
             FileStream fs = null;
 
-            string currentDir = folder;
-
-            string path = Path.Combine(currentDir, name + ".sav");
+            string path = Path.Combine(folder, name + ".sav");
 
             try
             {
