@@ -75,7 +75,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				//additionally, if the page is BACK we remove
 				//it when point of backing (set when we create the page)
 				//is set to null.
-                if (rv.page == Sybevo.EVLADEX.GenericReader.Request.BACK && !Component.MIDLET.canvas.hasBack())
+                if (rv.page == BACK && !Component.MIDLET.canvas.hasBack())
 				{
 					rv = null;
 				}
