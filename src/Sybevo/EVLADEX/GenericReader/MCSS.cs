@@ -263,11 +263,9 @@ namespace Sybevo.EVLADEX.GenericReader
 			{
 				if (count != null) 
 				{
-					int x = Convert.ToInt32(count)+1;
-					keyCount[key] = x;
+					keyCount[key] = Convert.ToInt32(count)+1;
 				} else {
-					int x = 1;
-					keyCount.Add(key, x);
+					keyCount.Add(key, 1);
 				}
 			}
 			catch (Exception ex) {
