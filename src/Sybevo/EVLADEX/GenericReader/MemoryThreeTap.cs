@@ -821,12 +821,12 @@ namespace Sybevo.EVLADEX.GenericReader
 		}
 
 		/// <summary>
-		/// Only direction 999999 while the popup shows returns an area, covering the box and the
+		/// Only direction Component.TOUCH while the popup shows returns an area, covering the box and the
 		/// popup above it; every other case returns null.
 		/// </summary>
 		public MLink getCursor( int direction )
 		{
-			if (this.boxShowing && direction == 999999)
+			if (this.boxShowing && direction == Component.TOUCH)
 				return new MLink(this.xpos, (this.ypos - this.boxHeight), this.width, (this.height + this.boxHeight));
 
 			return null;

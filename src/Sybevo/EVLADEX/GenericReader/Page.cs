@@ -119,7 +119,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				// footer.
 				if (width != canvas.pp_canvas_width)
 				{
-					_footer = new Footer(canvas, null, "CLOSE", null, new Request(-9997, 0, null, 0));
+					_footer = new Footer(canvas, null, "CLOSE", null, new Request(Request.BACK, 0, null, 0));
 				}
 				else _footer = null;
 			}
@@ -522,7 +522,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				// Tap y is converted to content coordinates for components in the scroll region.
 				// The later items, drawn on top, are tried first.
 				int temp_y = y + (items[i].inScroll() ? _scroll : 0);
-				MLink cursor = items[i].getCursor(999999);
+				MLink cursor = items[i].getCursor(Component.TOUCH);
 				if (cursor.contains(x, temp_y))
 				{
 					pendingRequest = items[i].pointerPressed(x, temp_y);
@@ -538,7 +538,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			for (j = 0; j < links.Length; j++)
 			{
 				int temp_y = y + (links[j].inScroll() ? _scroll : 0);
-				cur = links[j].getCursor(999999);
+				cur = links[j].getCursor(Component.TOUCH);
 				if (cur.contains(x, temp_y))
 				{
 					value = true;

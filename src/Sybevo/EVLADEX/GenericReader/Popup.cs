@@ -66,22 +66,22 @@ namespace Sybevo.EVLADEX.GenericReader {
                         quit = null;
                     }
                     else if (quitURL.StartsWith("http:") || quitURL.StartsWith("https:")) {
-                        quit = new Request(-9998, 0, quitURL, 0);
+                        quit = new Request(Request.LAUNCH, 0, quitURL, 0);
                         rsk = "EXIT";
                     }
                     else {
-                        quit = new Request(-9999, 0, null, 0);
+                        quit = new Request(Request.EXIT, 0, null, 0);
                         rsk = "EXIT";
                     }
                     footer = new Footer(canvas, null, rsk, null, quit);
                     break;
                 case POPUP_ERROR:
-                    Request req_quit = new Request(-9999, 0, null, 0);
+                    Request req_quit = new Request(Request.EXIT, 0, null, 0);
                     footer = new Footer(canvas, "YES", "NO", null, req_quit);
                     break;
                 // Covers POPUP_RESUMING and any other unlisted type.
                 default:
-                    Request req_resuming = new Request(-9999, 0, null, 0);
+                    Request req_resuming = new Request(Request.EXIT, 0, null, 0);
                     footer = new Footer(canvas, null, "EXIT", null, req_resuming);
                     break;
             }
