@@ -916,7 +916,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			// clipRect narrows the current clip, and the saved clip is restored after the text and
 			// cursor are drawn.
 			g.clipRect(x, y + 1, this.width, this.height - 1);
-			this.font.drawString(g, this.wrapped, x + 2, (y + 3 - this.scroll), screenHeight, 20);
+			this.font.drawString(g, this.wrapped, x + 2, (y + 3 - this.scroll), screenHeight, Graphics.TOP | Graphics.LEFT);
 			
 			if (this.cursorVisible)
 			{
@@ -982,7 +982,7 @@ namespace Sybevo.EVLADEX.GenericReader
 						g.fillRect(x, tmpY, this.width + 1, this.lineHeight);
 					}
 
-					this.font.drawString(g, this.memory[i], x + 2, tmpY + 1, 20);
+					this.font.drawString(g, this.memory[i], x + 2, tmpY + 1, Graphics.TOP | Graphics.LEFT);
 					tmpY += this.lineHeight;
 				}
 

@@ -342,7 +342,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							g.drawImage(_menuImage, 
 													le - (sel * _iconWidth), 
 													top,
-													36);
+													Graphics.BOTTOM | Graphics.LEFT);
 							g.setClip(clipX, clipY, clipW, clipH);
 							le += _iconWidth;
 							// Resetting count keeps the loop going past _size icons. It stops only
@@ -364,7 +364,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							g.drawImage(_menuImage, 
 													le - (sel * _iconWidth), 
 													top,
-													36);
+													Graphics.BOTTOM | Graphics.LEFT);
 							g.setClip(clipX, clipY, clipW, clipH);
 							le -= _iconWidth;
 							// The backward pass resets one step earlier, having started one item
@@ -411,7 +411,7 @@ namespace Sybevo.EVLADEX.GenericReader
 											_items[_selected], 
 											( _displayWidth >>1) - (_selFont.stringWidth(_items[_selected]) >> 1),
 											top - _height - _lineHeight - 3,
-											20);
+											Graphics.TOP | Graphics.LEFT);
 						break;
 					case DOCK_TOP: /// Draw doc from top to bottom
 						int yTop = 0;
@@ -426,7 +426,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							g.drawImage(_menuImage, 
 													le - (sel * _iconWidth), 
 													yTop,
-													20);
+													Graphics.TOP | Graphics.LEFT);
 							g.setClip(clipX, clipY, clipW, clipH);
 							le += _iconWidth;
 							if (count == (_size-1))
@@ -446,7 +446,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							g.drawImage(_menuImage, 
 													le - (sel * _iconWidth), 
 													yTop,
-													20);
+													Graphics.TOP | Graphics.LEFT);
 							g.setClip(clipX, clipY, clipW, clipH);
 							le -= _iconWidth;
 							if (count == (_size-2))
@@ -485,7 +485,7 @@ namespace Sybevo.EVLADEX.GenericReader
 											_items[_selected], 
 											(_displayWidth >>1) - (_selFont.stringWidth(_items[_selected]) >> 1),
 											yTop + _height + 6,
-											20);
+											Graphics.TOP | Graphics.LEFT);
 						break;
 	
 					case DOCK_LEFT://draw the menu at left hand side
@@ -500,7 +500,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							if (le > _displayHeight+_iconHeight)
 								break;
 							sel = checkIcon(sel);
-							g.drawImage(_menuImage, -(sel*_iconWidth), le, 20);
+							g.drawImage(_menuImage, -(sel*_iconWidth), le, Graphics.TOP | Graphics.LEFT);
 
 							le += _iconHeight;
 							if (count == (_size-1))
@@ -516,7 +516,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							if (le < -_iconHeight)
 								break;
 							sel = checkIcon(sel);
-							g.drawImage(_menuImage, -(sel*_iconWidth), le, 20);
+							g.drawImage(_menuImage, -(sel*_iconWidth), le, Graphics.TOP | Graphics.LEFT);
 
 							le -= _iconHeight;
 							if (count == (_size-1))
@@ -557,7 +557,7 @@ namespace Sybevo.EVLADEX.GenericReader
 											_items[_selected], 
 											_width + 6,
 											( _displayHeight >>1) - (_selFont.getHeight() >> 1) + 1,
-											20);
+											Graphics.TOP | Graphics.LEFT);
 						break;
 					case DOCK_RIGHT://draw the menu at right hand side
 						dockHeight = _yPos;
@@ -571,7 +571,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							if (le > _displayHeight+_iconHeight)
 								break;
 							sel = checkIcon(sel);
-							g.drawImage(_menuImage, _displayWidth-_iconWidth -(sel*_iconWidth), le, 20);
+							g.drawImage(_menuImage, _displayWidth-_iconWidth -(sel*_iconWidth), le, Graphics.TOP | Graphics.LEFT);
 
 							le += _iconHeight;
 							if (count == (_size-1))
@@ -587,7 +587,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							if (le < -_iconHeight)
 								break;
 							sel = checkIcon(sel);
-							g.drawImage(_menuImage, (_displayWidth - _iconWidth) -(sel*_iconWidth), le, 20);
+							g.drawImage(_menuImage, (_displayWidth - _iconWidth) -(sel*_iconWidth), le, Graphics.TOP | Graphics.LEFT);
 							le -= _iconHeight;
 							if (count == (_size-1))
 								count = 0;
@@ -627,7 +627,7 @@ namespace Sybevo.EVLADEX.GenericReader
 											_items[_selected], 
 											_displayWidth - (_width + 6),
 											( _displayHeight >>1) - (_selFont.getHeight() >> 1) + 1,
-											24);
+											Graphics.TOP | Graphics.RIGHT);
 						break;
 					}
 					
@@ -694,9 +694,9 @@ namespace Sybevo.EVLADEX.GenericReader
 					if (j < 9)
 					{
 						string counter = System.Convert.ToString(j+1) + ". ";
-						font.drawString(g, counter, left + 4, top + 1, 20);
+						font.drawString(g, counter, left + 4, top + 1, Graphics.TOP | Graphics.LEFT);
 					}
-					font.drawString(g, _items[j], left + _itemOffset, top + 1, 20);
+					font.drawString(g, _items[j], left + _itemOffset, top + 1, Graphics.TOP | Graphics.LEFT);
 					top += _lineHeight;
 				}
 			
