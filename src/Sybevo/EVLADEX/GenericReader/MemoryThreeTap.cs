@@ -455,12 +455,12 @@ namespace Sybevo.EVLADEX.GenericReader
 			{
 
 				// Accept all keys except 0 - 9
-				if (keyCode < 48 || keyCode > 57)
+				if (keyCode < GenericReaderCanvas.KEY_NUM0 || keyCode > GenericReaderCanvas.KEY_NUM9)
 				{
 					switch (gameAction)
 					{
 						// LEFT
-						case 2:
+						case GenericReaderCanvas.LEFT:
 							this.acceptKey();
 							if (this.buffer.Length > 0)
 								this.backCursor();
@@ -468,25 +468,25 @@ namespace Sybevo.EVLADEX.GenericReader
 							break;
 
 						// RIGHT
-						case 5:
+						case GenericReaderCanvas.RIGHT:
 							this.acceptKey();
 							this.forwardCursor();
 							break;
 
 						// UP
-						case 1:
+						case GenericReaderCanvas.UP:
 							this.acceptKey();
 							returnValue = this.upCursor();
 							break;
 
 						// DOWN
-						case 6:
+						case GenericReaderCanvas.DOWN:
 							this.acceptKey();
 							returnValue = this.downCursor();
 							break;
 
 						// SELECT
-						case 8:
+						case GenericReaderCanvas.FIRE:
 							if (this.boxShowing && this.wordSelected != -1)
 							{
 								this.acceptComplete();
@@ -522,12 +522,12 @@ namespace Sybevo.EVLADEX.GenericReader
 			else
 			{
 				// Cursor movement without numbers
-				if (keyCode < 48 || keyCode > 57)
+				if (keyCode < GenericReaderCanvas.KEY_NUM0 || keyCode > GenericReaderCanvas.KEY_NUM9)
 				{
 					switch (gameAction)
 					{
 						// LEFT
-						case 2:
+						case GenericReaderCanvas.LEFT:
 							this.acceptKey();
 							if (this.buffer.Length > 0 && this.cursorPos > 0)
 							{
@@ -541,25 +541,25 @@ namespace Sybevo.EVLADEX.GenericReader
 							break;
 
 						// RIGHT
-						case 5:
+						case GenericReaderCanvas.RIGHT:
 							this.acceptKey();
 							this.forwardCursor();
 							break;
 
 						// UP
-						case 1:
+						case GenericReaderCanvas.UP:
 							this.acceptKey();
 							returnValue = this.upCursor();
 							break;
 
 						// DOWN
-						case 6:
+						case GenericReaderCanvas.DOWN:
 							this.acceptKey();
 							returnValue = this.downCursor();
 							break;
 
 						// SELECT
-						case 8:
+						case GenericReaderCanvas.FIRE:
 							if (this.boxShowing && this.wordSelected != -1)
 							{
 								this.acceptComplete();
@@ -634,7 +634,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							switch (keyCode)
 							{
 								// #
-								case 35:
+								case GenericReaderCanvas.KEY_POUND:
 									if (this.buffer.Length < len && this.alphaNumeric)
 									{
 										this.insertChar(MemoryThreeTap.THREE_TAP[11][0]);
@@ -643,7 +643,7 @@ namespace Sybevo.EVLADEX.GenericReader
 									break;
 
 								// *
-								case 42:
+								case GenericReaderCanvas.KEY_STAR:
 									if (this.buffer.Length < len && this.alphaNumeric)
 									{
 										this.insertChar(MemoryThreeTap.THREE_TAP[10][0]);
@@ -791,7 +791,7 @@ namespace Sybevo.EVLADEX.GenericReader
 									break;
 
 								// *
-								case 42:
+								case GenericReaderCanvas.KEY_STAR:
 									if (this.buffer.Length < len && this.alphaNumeric)
 									{
 										this.insertChar(MemoryThreeTap.THREE_TAP[10][0]);
@@ -800,7 +800,7 @@ namespace Sybevo.EVLADEX.GenericReader
 									break;
 
 								// #
-								case 35:
+								case GenericReaderCanvas.KEY_POUND:
 									if (this.buffer.Length < len && this.alphaNumeric)
 									{
 										this.insertChar(MemoryThreeTap.THREE_TAP[11][0]);

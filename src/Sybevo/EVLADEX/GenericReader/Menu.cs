@@ -843,11 +843,11 @@ namespace Sybevo.EVLADEX.GenericReader
 		public Request keyPressed(int keyCode, int gameAction)
 		{
 			int index = -1;
-			if ((!isDocked()) && (keyCode >= 49 && keyCode <= 57))
+			if ((!isDocked()) && (keyCode >= GenericReaderCanvas.KEY_NUM1 && keyCode <= GenericReaderCanvas.KEY_NUM9))
 			{
-				index = keyCode - 49;
+				index = keyCode - GenericReaderCanvas.KEY_NUM1;
 			}
-			else if (gameAction == 8)
+			else if (gameAction == GenericReaderCanvas.FIRE)
 			{
 				index = getSelected();
 			}
@@ -864,11 +864,11 @@ namespace Sybevo.EVLADEX.GenericReader
 					return req;
 				}
 			}
-			else if (gameAction == 2 || gameAction == 1)
+			else if (gameAction == GenericReaderCanvas.LEFT || gameAction == GenericReaderCanvas.UP)
 			{
 				selectPrevItem();
 			}
-			else if (gameAction == 5 || gameAction == 6)
+			else if (gameAction == GenericReaderCanvas.RIGHT || gameAction == GenericReaderCanvas.DOWN)
 			{
 				selectNextItem();
 			}
@@ -943,7 +943,7 @@ namespace Sybevo.EVLADEX.GenericReader
 						{
 							  // Opens the current selection through the same path as the select
 							  // key.
-							  req = keyPressed(0, 8);		
+							  req = keyPressed(0, GenericReaderCanvas.FIRE);		
 						}
 						break;
 
@@ -961,7 +961,7 @@ namespace Sybevo.EVLADEX.GenericReader
 						}
 						else
 						{
-							  req = keyPressed(0, 8);		
+							  req = keyPressed(0, GenericReaderCanvas.FIRE);		
 						}
 						break;
 
@@ -980,7 +980,7 @@ namespace Sybevo.EVLADEX.GenericReader
 						}
 						else
 						{
-							  req = keyPressed(0, 8);		
+							  req = keyPressed(0, GenericReaderCanvas.FIRE);		
 						}
 						break;
 				}				
@@ -1022,7 +1022,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			if (pressItem < _items.Length)
 			{
 				this._selected = pressItem;
-				req = this.keyPressed(0, 8);
+				req = this.keyPressed(0, GenericReaderCanvas.FIRE);
 			}
 
 			return req;
