@@ -213,8 +213,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		/// </summary>
 		private void calcImages()
 		{
-			int newHeight = _menuImage.getHeight();
-			_iconHeight = newHeight;
+			_iconHeight = _menuImage.getHeight();
 			_iconWidth = _menuImage.getWidth()/_size;
 
 			_height =  _iconHeight;
@@ -783,8 +782,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		/// </summary>
 		public void selectNextItem()
 		{
-			sbyte temp = _style;
-			if ( temp == DOCK)
+			if ( _style == DOCK)
 			{
 				_selected ++;
 				if (_selected >= _size) 
@@ -810,8 +808,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		/// </summary>
 		public void selectPrevItem()
 		{
-			sbyte temp = _style;
-			if (temp == DOCK)
+			if (_style == DOCK)
 			{
 				_selected --;
 				if ( _selected < 0) 
@@ -912,21 +909,20 @@ namespace Sybevo.EVLADEX.GenericReader
 		public Request pointerPressed(int x, int y, bool menuOnLeft)
 		{
 		    Request req = null;
-			sbyte temp = this._style;
 
-			if (temp == DOCK)
+			if (_style == DOCK)
 			{
 				switch (_orientation)
 				{
 					case DOCK_BOTTOM:
-					if ((int)y  < _yPos  - _iconHeight)
+					if (y  < _yPos  - _iconHeight)
 						return req;
 
 					req = _requests[menuPointerPressed(x, y)];
 	            	break;
 
 					case DOCK_TOP:
-						if ((int)y > _iconHeight)
+						if (y > _iconHeight)
 						{
 							return req;
 						}
@@ -948,14 +944,14 @@ namespace Sybevo.EVLADEX.GenericReader
 						break;
 
 					case DOCK_LEFT:
-						if ((int)x  > _iconWidth)
+						if (x  > _iconWidth)
 							return req;
 
 						if (y < (_displayHeight >> 1) - (_iconHeight>>1) )
 						{
 							  selectPrevItem();
 						}
-						else if ((int)y > (_displayHeight >> 1) + (_iconHeight>>1) )
+						else if (y > (_displayHeight >> 1) + (_iconHeight>>1) )
 						{
 							selectNextItem();
 						}
@@ -967,7 +963,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
 					case DOCK_RIGHT:
 						int rightEdge = _displayWidth - _iconWidth;
-						if ((int)x < rightEdge)
+						if (x < rightEdge)
 							return req;
 			
 						if (y < (_displayHeight >> 1) - (_iconHeight>>1) )
@@ -992,7 +988,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
 			//Check area only left and bottom of menu
 			if ((menuOnLeft ? x > this._width : x < (this._displayWidth - this._width))
-					|| (int)y < (int)top )
+					|| y < top )
 			{
 				return req;
 			}
