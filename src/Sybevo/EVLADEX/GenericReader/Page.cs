@@ -297,7 +297,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			// Example: 200/800 on a 320px canvas gives 80px. A zero _scrollableHeight gives an
 			// infinite ratio.
 			float newPercentage = (float)_scrollableViewPortHeight / (float)_scrollableHeight;
-			float newPixHeight = newPercentage * (float)(_canvas.pp_canvas_height);
+			float newPixHeight = newPercentage * _canvas.pp_canvas_height;
 			_canvas.setScrollBarHeight((int)newPixHeight);
 		}
 
@@ -883,12 +883,12 @@ namespace Sybevo.EVLADEX.GenericReader
 		{
 			// Index position is the fraction of content shown through the viewport bottom, scaled
 			// to the canvas height.
-			float newPercentage = (float)((_scroll + _scrollableViewPortHeight) / (float)_scrollableHeight);
-			float newPixHeight = newPercentage * (float)(_canvas.pp_canvas_height);
+			float newPercentage = (_scroll + _scrollableViewPortHeight) / (float)_scrollableHeight;
+			float newPixHeight = newPercentage * _canvas.pp_canvas_height;
 			_canvas.setScrollBarIndexHeight((int)newPixHeight);
 
 			newPercentage = (float)_scrollableViewPortHeight / (float)_scrollableHeight;
-			newPixHeight = newPercentage * (float)(_canvas.pp_canvas_height);
+			newPixHeight = newPercentage * _canvas.pp_canvas_height;
 			_canvas.setScrollBarHeight((int)newPixHeight);
 		}
 
@@ -1101,7 +1101,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			{
 				if (items[i] != null && items[i].hasCompData())
 				{
-					ht.Add((object)items[i].getId(), (object)items[i].getCompData());
+					ht.Add(items[i].getId(), items[i].getCompData());
 				}
 			}
 
