@@ -783,7 +783,7 @@ namespace Sybevo.EVLADEX.GenericReader
 										}
 										else
 										{
-											char c = (char)(keyCode - 48 + 48);
+											char c = (char)keyCode;
 											this.insertChar(c);
 											this.forwardCursor();
 										}
@@ -1082,8 +1082,7 @@ namespace Sybevo.EVLADEX.GenericReader
 							a.Add(this.record[key]);
 						}
 					}
-					this.memory = null;
-					this.memory = (String[])a.ToArray(typeof(String)); ;
+					this.memory = (String[])a.ToArray(typeof(String));
 					this.wordSelected = -1;
 				}
 			}
@@ -1193,13 +1192,13 @@ namespace Sybevo.EVLADEX.GenericReader
 
 		private void forwardCursor( )
 		{
-			this.cursorPos = Math.Min(this.cursorPos = this.cursorPos + 1, this.buffer.Length);
+			this.cursorPos = Math.Min(this.cursorPos + 1, this.buffer.Length);
 			this.calcCursor();
 		}
 
 		private void backCursor( )
 		{
-			this.cursorPos = Math.Max(this.cursorPos = this.cursorPos - 1, 0);
+			this.cursorPos = Math.Max(this.cursorPos - 1, 0);
 			this.calcCursor();
 		}
 
@@ -1330,7 +1329,6 @@ namespace Sybevo.EVLADEX.GenericReader
 
 			//Reset path
 			string path = Assembly.GetExecutingAssembly().Location;
-			Path.GetDirectoryName(path);
 			string userpath = Path.GetDirectoryName(path);
 
 
@@ -1377,7 +1375,6 @@ namespace Sybevo.EVLADEX.GenericReader
 				this.loadMemory();
 				XmlDocument doc = new XmlDocument();
 				string path = Assembly.GetExecutingAssembly().Location;
-				Path.GetDirectoryName(path);
 				string userpath = Path.GetDirectoryName(path);
 
 				XmlWriter w = new XmlTextWriter(Path.Combine(userpath, storageFileName), Encoding.Unicode);
