@@ -91,7 +91,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			private System.Threading.Thread _myThread;
 		}
 		
-		private long timeElapsed = 0;
+		private long timerStart = 0;
 		private int remainTime = 0;
 		
 		protected abstract void doPause();
@@ -101,7 +101,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			{
 				// Takes the time already run off the remaining time; it is floored at 500 ms so a
 				// resumed timer never fires at once.
-				remainTime -= (int) ( Environment.TickCount - timeElapsed );
+				remainTime -= (int) ( Environment.TickCount - timerStart );
 				if (remainTime < 500)
 				{
 					remainTime = 500;
@@ -123,7 +123,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			// otherwise.
 			if (remainTime > 0)
 			{
-				timeElapsed = Environment.TickCount;
+				timerStart = Environment.TickCount;
 				startTimer(remainTime);
 				getMidlet().startPrefetch();
 			}
@@ -138,7 +138,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				timer = new MyTimer(this, time);
 				timer.start();
 				
-				timeElapsed = Environment.TickCount;
+				timerStart = Environment.TickCount;
 			}
 		}
 
