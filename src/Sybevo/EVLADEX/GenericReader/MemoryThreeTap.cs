@@ -1305,10 +1305,10 @@ namespace Sybevo.EVLADEX.GenericReader
 				else
 				{
 					this.cursorPos += spare;
-					int up = ((String)this.wrapped[tp + 1]).Length;
-					if (up < tmp)
+					int nextLength = ((String)this.wrapped[tp + 1]).Length;
+					if (nextLength < tmp)
 					{
-						this.cursorPos += up - 1;
+						this.cursorPos += nextLength - 1;
 					}
 					else
 					{
@@ -1337,10 +1337,10 @@ namespace Sybevo.EVLADEX.GenericReader
 			try
 			{
 				doc.Load(Path.Combine(userpath, storageFileName));
-				XmlNode bookprenode = doc.DocumentElement;
-				if (bookprenode.Name.Equals("Mem3Tap"))
+				XmlNode root = doc.DocumentElement;
+				if (root.Name.Equals("Mem3Tap"))
 				{
-					IEnumerator child = bookprenode.GetEnumerator();
+					IEnumerator child = root.GetEnumerator();
 					this.record = new Hashtable();
 					ArrayList ids = new ArrayList();
 
@@ -1382,10 +1382,10 @@ namespace Sybevo.EVLADEX.GenericReader
 
 				StringBuilder rnd = new StringBuilder();
 				Random R = new Random();
-				char ch; int contin;
+				char ch; int i;
 				// Six random letters A-Z (codes 65-90) put before the id give element names that
 				// start with a letter, as XML names require; Substring(6) strips them again.
-				for (contin = 0; contin < 6; contin++)
+				for (i = 0; i < 6; i++)
 				{
 					ch = Convert.ToChar(Convert.ToInt32(Math.Floor(26 * R.NextDouble() + 65)));
 					rnd.Append(ch);
