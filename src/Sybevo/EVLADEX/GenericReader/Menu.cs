@@ -703,13 +703,13 @@ namespace Sybevo.EVLADEX.GenericReader
 				if (_size > _maxDisplay) {
 					if (_startItem + _scroll + _maxDisplay < _items.Length) {
 						g.setColor(_selFont.getColor());
-						int gapToUp = ((_arrowHeight-1)<<1)+1;
+						int arrowWidth = ((_arrowHeight-1)<<1)+1;
 						top++;//pixel gap between border and arrow
 						for (int i = 0; i < _arrowHeight; i++) {
 
-							g.drawLine(left + (_width >> 1) - (gapToUp >> 1), top,
-										left + (_width >> 1) + (gapToUp >> 1), top);
-							gapToUp -= 2;
+							g.drawLine(left + (_width >> 1) - (arrowWidth >> 1), top,
+										left + (_width >> 1) + (arrowWidth >> 1), top);
+							arrowWidth -= 2;
 							top++;
 						}
 						top++;

@@ -532,7 +532,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
 			if (links == null) return;
 
-			bool value = false;
+			bool found = false;
 			int j;
 			MLink cur = null;
 			for (j = 0; j < links.Length; j++)
@@ -541,12 +541,12 @@ namespace Sybevo.EVLADEX.GenericReader
 				cur = links[j].getCursor(Component.TOUCH);
 				if (cur.contains(x, temp_y))
 				{
-					value = true;
+					found = true;
 					break;
 				}
 			}
 
-			if (value)
+			if (found)
 			{
 				if ((linkIdx != j) || (!(links[linkIdx].hasFocus())))
 				{
