@@ -61,14 +61,14 @@ namespace Sybevo.EVLADEX.GenericReader
 			IncomingMsgCalendarComp d = comp.getCalendar();
 
 			//Get Text Settings --------------------------------------	
-			MFont bodyFont = MCSS.getFont(getCSSIdentifier(),(sbyte)MCSS.MFONT_UNSEL);
-			int unselectColor = MCSS.getColorPos(getCSSIdentifier(), (sbyte)MCSS.UNSELECT_COLOR);
+			MFont bodyFont = MCSS.getFont(getCSSIdentifier(),MCSS.MFONT_UNSEL);
+			int unselectColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.UNSELECT_COLOR);
 
 			this.bodyFont =bodyFont;
 
-			int backgroundColor = MCSS.getColorPos(getCSSIdentifier(), (sbyte)MCSS.BG_COLOR);
-			selectColor = MCSS.getColorPos(getCSSIdentifier(), (sbyte)MCSS.SELECT_COLOR);
-			arrowColor = MCSS.getColor(getCSSIdentifier(), (sbyte)MCSS.BORDER_COLOR);
+			int backgroundColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.BG_COLOR);
+			selectColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.SELECT_COLOR);
+			arrowColor = MCSS.getColor(getCSSIdentifier(), MCSS.BORDER_COLOR);
 
 			CALENDAR_Year = d.getYear();
 			CALENDAR_Month = d.getMonth();

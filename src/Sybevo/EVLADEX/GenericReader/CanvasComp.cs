@@ -482,7 +482,7 @@ namespace Sybevo.EVLADEX.GenericReader
                     MLink shape = (MLink)_item;
 
                     // The shape colour is looked up by the item id, so ids double as style keys.
-                    int cpos = MCSS.getColorPos(id, 3);
+                    int cpos = MCSS.getColorPos(id, MCSS.BG_COLOR);
                     //circle of diameter w
                     if (shape.h <= 0)
                     {
@@ -496,7 +496,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 }
                 else if (_item is string)
                 {
-                    MFont font = MCSS.getFont(id, 2);
+                    MFont font = MCSS.getFont(id, MCSS.MFONT_UNSEL);
                     font.drawString(g, (string)_item, xpos, ypos - scroll, Graphics.LEFT | Graphics.TOP);
                 }
             }

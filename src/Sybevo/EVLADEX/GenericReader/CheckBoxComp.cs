@@ -22,10 +22,10 @@ namespace Sybevo.EVLADEX.GenericReader
             : base(comp)
         {
             com.sybevo.protocol.IncomingMsgCheckBoxComp checkBox = comp.getCheckbox();
-            Sybevo.EVLADEX.Burro.MFont boxFont = MCSS.getFont(getCSSIdentifier(), 1);
-            _focusedColor = MCSS.getColorPos(getCSSIdentifier(), 5);
-            _boxColor = MCSS.getColorPos(getCSSIdentifier(), 6);
-            _checkColor = MCSS.getColor(getCSSIdentifier(), 4);
+            Sybevo.EVLADEX.Burro.MFont boxFont = MCSS.getFont(getCSSIdentifier(), MCSS.MFONT_SEL);
+            _focusedColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.SELECT_COLOR);
+            _boxColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.UNSELECT_COLOR);
+            _checkColor = MCSS.getColor(getCSSIdentifier(), MCSS.BORDER_COLOR);
             _isChecked = checkBox.getIschecked();
             _style = checkBox.getStyle();
             _gid = checkBox.getGroupid();

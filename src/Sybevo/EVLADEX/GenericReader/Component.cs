@@ -174,7 +174,7 @@ namespace Sybevo.EVLADEX.GenericReader
             paddingLeft = comp.getPaddingwidthleft();
             // Colour slot 3 of this element's style entry is the background; draw uses slot 4 for
             // the border.
-            bgcolor = MCSS.getColorPos(this.getCSSIdentifier(), 3); // start at background color
+            bgcolor = MCSS.getColorPos(this.getCSSIdentifier(), MCSS.BG_COLOR); // start at background color
             _inScroll = false;
             this.needsRepaint = true;
         }
@@ -335,7 +335,7 @@ namespace Sybevo.EVLADEX.GenericReader
             // inner area so it does not cover them.
             if (borderWidth != null)
             { // draw rectangle first if there's borders
-                g.setColor(MCSS.getColor(this.getCSSIdentifier(), 4));//borderColor );
+                g.setColor(MCSS.getColor(this.getCSSIdentifier(), MCSS.BORDER_COLOR));//borderColor );
                 // borderStyle is never set in this class, so it stays 0 and the square edges are
                 // used unless a subclass assigns it.
                 if ((this.borderStyle & STROKE_ROUNDED) != 0)

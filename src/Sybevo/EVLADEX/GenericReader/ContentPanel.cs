@@ -27,7 +27,7 @@ namespace Sybevo.EVLADEX.GenericReader
         public ContentPanel(IncomingMsgComponent comp):base(comp)
         {
             IncomingMsgContentPanel panel = comp.getPanel();
-            focusedColor = MCSS.getColorPos(getCSSIdentifier(), 5);
+            focusedColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.SELECT_COLOR);
             _hasImage = panel.getHasbgimage();
             linkID = Request.getRequest(panel.getSelectablelink(), panel.getGroupid());
         }

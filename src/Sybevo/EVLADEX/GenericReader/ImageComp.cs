@@ -37,8 +37,8 @@ namespace Sybevo.EVLADEX.GenericReader
         public ImageComp(IncomingMsgComponent comp):base(comp)
         {
             IncomingMsgImageComp image = comp.getImage();
-            _selectColor = MCSS.getColor(getCSSIdentifier(), 5);
-            _borderColor = MCSS.getColor(getCSSIdentifier(), 4);
+            _selectColor = MCSS.getColor(getCSSIdentifier(), MCSS.SELECT_COLOR);
+            _borderColor = MCSS.getColor(getCSSIdentifier(), MCSS.BORDER_COLOR);
             _gid = image.getGroupid();
             selected = Request.getRequest(image.getSelected(), _gid);
             _frames = image.getFrames();

@@ -40,7 +40,7 @@ namespace Sybevo.EVLADEX.GenericReader
             : base(comp)
         {
             IncomingMsgRateItComp m = comp.getRateit();
-            this._selectColor = MCSS.getColor(getCSSIdentifier(), 5);
+            this._selectColor = MCSS.getColor(getCSSIdentifier(), MCSS.SELECT_COLOR);
 
             this._minRating = m.getMinrating();
             this._maxRating = m.getMaxrating();

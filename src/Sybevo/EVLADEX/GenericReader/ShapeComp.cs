@@ -18,7 +18,7 @@ namespace Sybevo.EVLADEX.GenericReader
             com.sybevo.protocol.IncomingMsgShapeComp win = comp.getShape();
             // The shape is filled with colour slot 4 of this element's style, the slot the base
             // class uses for borders.
-            this.color = MCSS.getColorPos(this.getCSSIdentifier(), 4);
+            this.color = MCSS.getColorPos(this.getCSSIdentifier(), MCSS.BORDER_COLOR);
 
             this.type = win.getType();
             int sw = win.getWidth();

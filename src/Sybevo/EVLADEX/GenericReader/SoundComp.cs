@@ -32,11 +32,11 @@ namespace Sybevo.EVLADEX.GenericReader
             loops = sound.getLoops();
 
             startPlaying = false;
-            _font = MCSS.getFont(getCSSIdentifier(), 1);
-            _volfont = MCSS.getFont(getCSSIdentifier(), 2);
-            _borderColor = MCSS.getColor(getCSSIdentifier(), 4);
-            _unselectColor = MCSS.getColorPos(getCSSIdentifier(), 6);
-            _selectColor = MCSS.getColorPos(getCSSIdentifier(), 5);
+            _font = MCSS.getFont(getCSSIdentifier(), MCSS.MFONT_SEL);
+            _volfont = MCSS.getFont(getCSSIdentifier(), MCSS.MFONT_UNSEL);
+            _borderColor = MCSS.getColor(getCSSIdentifier(), MCSS.BORDER_COLOR);
+            _unselectColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.UNSELECT_COLOR);
+            _selectColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.SELECT_COLOR);
 
             // With no source, the style is forced to CONTROL so the player still shows a control.
             if (_source == null)

@@ -33,11 +33,11 @@ namespace Sybevo.EVLADEX.GenericReader {
 			
 			IncomingMsgTabComp icomp = comp.getTab();
 						
-			selFont		        = MCSS.getFont( getCSSIdentifier(), 1 );
-			unselFont		    = MCSS.getFont( getCSSIdentifier(), 2 );
-			borderColor		    = MCSS.getColor( getCSSIdentifier(), 4 );
-			selectColor		    = MCSS.getColorPos( getCSSIdentifier(), 5 );
-			unselectColor	    = MCSS.getColor( getCSSIdentifier(), 6 );
+			selFont		        = MCSS.getFont( getCSSIdentifier(), MCSS.MFONT_SEL );
+			unselFont		    = MCSS.getFont( getCSSIdentifier(), MCSS.MFONT_UNSEL );
+			borderColor		    = MCSS.getColor( getCSSIdentifier(), MCSS.BORDER_COLOR );
+			selectColor		    = MCSS.getColorPos( getCSSIdentifier(), MCSS.SELECT_COLOR );
+			unselectColor	    = MCSS.getColor( getCSSIdentifier(), MCSS.UNSELECT_COLOR );
 			
 			// End zone width follows the bar height; for height 20 it is 12 pixels.
 			TAB_BAR_ENDS_WIDTH	= (height / 2) + 2;

@@ -24,7 +24,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			: base(comp)
 		{
 			com.sybevo.protocol.IncomingMsgTableComp tcomp = comp.getTable();
-			MFont font = MCSS.getFont(getCSSIdentifier(), 2);
+			MFont font = MCSS.getFont(getCSSIdentifier(), MCSS.MFONT_UNSEL);
 
 			int delay = tcomp.getDelay();
 			if (delay < 0)
@@ -49,8 +49,8 @@ namespace Sybevo.EVLADEX.GenericReader
 			// If there is a header (the name is not null), use it
 			if (tcomp.getHeadertext() != null)
 			{
-				MFont headerFont = MCSS.getFont(tcomp.getHeadercid(), 2);
-				table.setHeader(headerFont, MCSS.getColorPos(tcomp.getHeadercid(), 6), tcomp.getHeadertext());
+				MFont headerFont = MCSS.getFont(tcomp.getHeadercid(), MCSS.MFONT_UNSEL);
+				table.setHeader(headerFont, MCSS.getColorPos(tcomp.getHeadercid(), MCSS.UNSELECT_COLOR), tcomp.getHeadertext());
 				for (int x = 0; x < minWidth.Length; ++x)
 				{
 					// Header text must hold at least cols entries, since one is read for every
@@ -61,11 +61,11 @@ namespace Sybevo.EVLADEX.GenericReader
 
 			if (tcomp.getUsesgrid())
 			{
-				table.useGrid(MCSS.getColor(getCSSIdentifier(), 4));
+				table.useGrid(MCSS.getColor(getCSSIdentifier(), MCSS.BORDER_COLOR));
 			}
 			for (int row = 0; row < rows; ++row)
 			{
-				table.setRowColor(row, MCSS.getColorPos(tcomp.getRowcolor()[row], 3));
+				table.setRowColor(row, MCSS.getColorPos(tcomp.getRowcolor()[row], MCSS.BG_COLOR));
 				for (int col = 0; col < cols; ++col)
 				{
 					// Body text is row-major. The cell at row r, column c is at index r*cols + c.
@@ -93,8 +93,8 @@ namespace Sybevo.EVLADEX.GenericReader
 			if (linkID != null)
 			{
 				selectedRow = 0;
-				table.setSelectionColor(MCSS.getColorPos(getCSSIdentifier(), 5));
-				table.setSelectionFont(MCSS.getFont(getCSSIdentifier(), 1));
+				table.setSelectionColor(MCSS.getColorPos(getCSSIdentifier(), MCSS.SELECT_COLOR));
+				table.setSelectionFont(MCSS.getFont(getCSSIdentifier(), MCSS.MFONT_SEL));
 			}
 
 			// Layout runs last so that it sees every width, alignment and selection font set
@@ -342,7 +342,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 if (css_num > 0)
                 {
                     table.setRowColor(row[i], MCSS.getColorPos(css_num,
-                            3));
+                            MCSS.BG_COLOR));
                 }
                 // Set the text of the new row
                 for (int j = 0; j < table.numberOfColumns(); ++j)

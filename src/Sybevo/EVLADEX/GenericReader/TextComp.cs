@@ -20,7 +20,7 @@ namespace Sybevo.EVLADEX.GenericReader {
             IncomingMsgTextComp text = comp.getText();
 
             // Position 5 of this item's style supplies the background colour used while focused.
-            focusedColor = MCSS.getColorPos(getCSSIdentifier(), 5);
+            focusedColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.SELECT_COLOR);
 
             // check for nicetext
             if (text.getText() != null)

@@ -27,11 +27,11 @@ namespace Sybevo.EVLADEX.GenericReader {
 			// The control area starts below the video's source height within this component.
 			_controlYPos = ypos + video.getSourceheight();
 
-			_font =  MCSS.getFont(getCSSIdentifier(), 1);
-			_volfont =  MCSS.getFont(getCSSIdentifier(), 2);
-			_borderColor = MCSS.getColor(getCSSIdentifier() , 4);
-			_unselectColor = MCSS.getColorPos(getCSSIdentifier() , 6);
-            _selectColor = MCSS.getColorPos(getCSSIdentifier(), 5);
+			_font =  MCSS.getFont(getCSSIdentifier(), MCSS.MFONT_SEL);
+			_volfont =  MCSS.getFont(getCSSIdentifier(), MCSS.MFONT_UNSEL);
+			_borderColor = MCSS.getColor(getCSSIdentifier() , MCSS.BORDER_COLOR);
+			_unselectColor = MCSS.getColorPos(getCSSIdentifier() , MCSS.UNSELECT_COLOR);
+            _selectColor = MCSS.getColorPos(getCSSIdentifier(), MCSS.SELECT_COLOR);
 		}
 
 		
