@@ -131,8 +131,8 @@ namespace Sybevo.EVLADEX.GenericReader
 					}
 				}
 				
-				// Anchor 17 centres the text horizontally at x+(maxwidth>>1), top-aligned.
-				bodyFont.drawString(g,Convert.ToString(CALENDAR_Year),x+(maxwidth>>1),y+2-scroll, 17);
+				// The anchor centres the text horizontally at x+(maxwidth>>1), top-aligned.
+				bodyFont.drawString(g,Convert.ToString(CALENDAR_Year),x+(maxwidth>>1),y+2-scroll, Graphics.TOP | Graphics.HCENTER);
 
 				y+=fHeight;
 
@@ -148,7 +148,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					}
 				}
 
-				bodyFont.drawString(g,MONTH_NAMES[CALENDAR_Month],x+(maxwidth>>1),y+2-scroll, 17);
+				bodyFont.drawString(g,MONTH_NAMES[CALENDAR_Month],x+(maxwidth>>1),y+2-scroll, Graphics.TOP | Graphics.HCENTER);
 				y+=fHeight;
 				// Remembered so getCursor can place the day-row cursor in page coordinates.
 				CALENDAR_CalendarTop = y;

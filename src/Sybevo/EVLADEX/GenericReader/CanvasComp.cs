@@ -473,9 +473,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
                 if (_item is Image)
                 {
-                    // The anchor value 3 is passed straight through, unlike the named flags used
-                    // for the background.
-                    g.drawImage(getPic(), xpos, ypos - scroll, 3);
+                    g.drawImage(getPic(), xpos, ypos - scroll, Graphics.HCENTER | Graphics.VCENTER);
                 }
                 else if (_item is MLink)
                 {

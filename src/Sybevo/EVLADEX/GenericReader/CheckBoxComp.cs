@@ -65,7 +65,7 @@ namespace Sybevo.EVLADEX.GenericReader
                     g.fillRect(xpos + 3, ypos + 3 - scroll, _boxHeight - 4, _boxHeight - 4);
                 }
             }
-            niceText.drawString(g, xpos + 4 + _boxHeight, ypos + 2, scroll, align & 13 | 16, focused);
+            niceText.drawString(g, xpos + 4 + _boxHeight, ypos + 2, scroll, align & ALIGN_H | TOP, focused);
             return ypos + height;
         }
 

@@ -49,16 +49,16 @@ namespace Sybevo.EVLADEX.GenericReader
                     MCSS.fillRect(g, focusedColor, xpos, ypos - scroll, width, height);
                     if (bgSelPic != null)
                     {
-                        g.drawImage(bgSelPic, xpos + xAlign, (ypos - yStart) - scroll, 20);
+                        g.drawImage(bgSelPic, xpos + xAlign, (ypos - yStart) - scroll, Graphics.TOP | Graphics.LEFT);
                     }
                     else if (bgImage != null)
                     {
-                        g.drawImage(bgImage, xpos + xAlign, (ypos - yStart) - scroll, 20);
+                        g.drawImage(bgImage, xpos + xAlign, (ypos - yStart) - scroll, Graphics.TOP | Graphics.LEFT);
                     }
                 }
                 else if (bgImage != null)
                 {
-                    g.drawImage(bgImage, xpos + xAlign, (ypos - yStart) - scroll, 20);
+                    g.drawImage(bgImage, xpos + xAlign, (ypos - yStart) - scroll, Graphics.TOP | Graphics.LEFT);
                 }
                 g.setClip(oldX, oldY, oldW, oldH);
                 needsRepaint = false;

@@ -184,13 +184,13 @@ namespace Sybevo.EVLADEX.GenericReader
                     {
                         if (selPic != null)
                         {
-                            g.drawImage(selPic, xpos, ypos - scroll, 20);
+                            g.drawImage(selPic, xpos, ypos - scroll, Graphics.TOP | Graphics.LEFT);
                         }
                         else
                         {
                             // The strip is moved left by currentFrame widths so that only the
                             // current frame falls inside the clip.
-                            g.drawImage(pic, xpos - ((_currentFrame * width)), ypos - scroll, 20);
+                            g.drawImage(pic, xpos - ((_currentFrame * width)), ypos - scroll, Graphics.TOP | Graphics.LEFT);
                             g.setColor(_selectColor);
                             g.drawRect(xpos,ypos - scroll, width - 1, height - 1);
                             // Two nested rectangles make a 2-pixel focus border when there is no
@@ -200,11 +200,11 @@ namespace Sybevo.EVLADEX.GenericReader
                     }
                     else if (_alwaysAnimate)
                     {
-                        g.drawImage(pic, xpos - ((_currentFrame * width)), ypos - scroll, 20);
+                        g.drawImage(pic, xpos - ((_currentFrame * width)), ypos - scroll, Graphics.TOP | Graphics.LEFT);
                     }
                     else
                     {
-                        g.drawImage(pic, xpos, ypos - scroll, 20);
+                        g.drawImage(pic, xpos, ypos - scroll, Graphics.TOP | Graphics.LEFT);
                     }
                 }
                 g.setClip(ox, oy, ow, oh);
@@ -220,7 +220,7 @@ namespace Sybevo.EVLADEX.GenericReader
                     MCSS.fillRect(g, bgcolor, xpos - this._captionOffset, captionTop - scroll, _captionWidth, _captionHeight);
                     g.setColor(_borderColor);
                     g.drawRect(xpos - this._captionOffset, captionTop - scroll, _captionWidth - 1, _captionHeight - 1);
-                    _caption.drawString(g, xpos - _captionOffset + 2, captionTop + 3, scroll, 20, focused);
+                    _caption.drawString(g, xpos - _captionOffset + 2, captionTop + 3, scroll, Graphics.TOP | Graphics.LEFT, focused);
                     g.setClip(ox, oy, ow, oh);
                 }
                 needsRepaint = false;

@@ -94,7 +94,7 @@ namespace Sybevo.EVLADEX.GenericReader
             // just keep mouth closed and accept the entry until the control is removed
             if ((playerClosed()) || (getDuration() < 0) || (getMediaTime() < 0))
             {
-                font.drawString(g, "--:--", x, y, 24);
+                font.drawString(g, "--:--", x, y, Graphics.TOP | Graphics.RIGHT);
                 return;
             }
             long time;
@@ -110,7 +110,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
             // Example: 125 s gives "02:05".
             string aTime = formatNumber(time / 60) + ":" + formatNumber(time % 60);
-            font.drawString(g, aTime, x, y, 24);
+            font.drawString(g, aTime, x, y, Graphics.TOP | Graphics.RIGHT);
         }
 
         private long getMediaTime()

@@ -108,7 +108,7 @@ namespace Sybevo.EVLADEX.GenericReader
             g.clipRect(xpos, ypos - scroll, width, height);
             // The text is drawn starting at the right edge and moved left by _currentScroll,
             // clipped to the component's box.
-            _text.drawString(g, xpos - _currentScroll + width, posY, scroll, 20, true);
+            _text.drawString(g, xpos - _currentScroll + width, posY, scroll, Graphics.TOP | Graphics.LEFT, true);
             g.setClip(oldX, oldY, oldW, oldH);
             return ypos + height;
         }
