@@ -365,9 +365,9 @@ namespace Sybevo.EVLADEX.GenericReader
 					cursor = new MLink(xpos, CALENDAR_Calendar.getSelectionTop() + CALENDAR_CalendarTop, width, CALENDAR_Calendar.getRowHeight());					
 				}
 			} else {
-				// Direction 1 entering from above targets the selected day row; selection is set
+				// UP, entering from below, targets the selected day row; selection is set
 				// only to measure it and then cleared.
-				if (direction==1) {
+				if (direction==GenericReaderCanvas.UP) {
 					CALENDAR_Calendar.setSelection(CALENDAR_SelectedR,CALENDAR_SelectedC);
 					cursor = new MLink(xpos, CALENDAR_Calendar.getSelectionTop() + CALENDAR_CalendarTop, width,CALENDAR_Calendar.getRowHeight());
 					CALENDAR_Calendar.unsetSelection();

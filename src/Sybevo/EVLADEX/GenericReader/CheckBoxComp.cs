@@ -83,8 +83,8 @@ namespace Sybevo.EVLADEX.GenericReader
 
         public override Request keyPressed(int gameAction, int key)
         {
-            // Only game action 8 toggles, and only while this control has focus.
-            if (gameAction == 8 && focused)
+            // Only FIRE toggles, and only while this control has focus.
+            if (gameAction == GenericReaderCanvas.FIRE && focused)
             {
                 if (_behaviorId > 0)
                 {

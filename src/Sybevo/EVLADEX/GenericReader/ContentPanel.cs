@@ -74,9 +74,9 @@ namespace Sybevo.EVLADEX.GenericReader
 
         public override Request keyPressed(int gameAction, int key)
         {
-            // Game action 8 follows the link only when the panel has focus; other keys are checked
+            // FIRE follows the link only when the panel has focus; other keys are checked
             // against the link's shortcut.
-            if (gameAction == 8)
+            if (gameAction == GenericReaderCanvas.FIRE)
             {
                 resetParams(linkID);
                 if (!focused)

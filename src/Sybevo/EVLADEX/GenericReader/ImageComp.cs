@@ -236,8 +236,8 @@ namespace Sybevo.EVLADEX.GenericReader
 
         public override Request keyPressed(int gameAction, int key)
         {
-            // Game action 8 selects; the link is returned only when this component has focus.
-            if (gameAction == 8)
+            // FIRE selects; the link is returned only when this component has focus.
+            if (gameAction == GenericReaderCanvas.FIRE)
             {
                 resetParams(selected);
                 if (!focused)

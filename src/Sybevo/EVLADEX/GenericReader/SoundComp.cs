@@ -251,8 +251,8 @@ namespace Sybevo.EVLADEX.GenericReader
                         // handle two tap events
                         switch (gameAction)
                         {
-                            // Game action 8 starts playback; '#' and '*' change the volume.
-                            case 8:
+                            // FIRE starts playback; '#' and '*' change the volume.
+                            case GenericReaderCanvas.FIRE:
                                 play();
                                 break;
                         }

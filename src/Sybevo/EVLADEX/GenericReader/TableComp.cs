@@ -120,9 +120,9 @@ namespace Sybevo.EVLADEX.GenericReader
 
 		public override Request keyPressed(int gameAction, int key)
 		{
-			// Game action 8 fires the link. Focus is only possible when linkID is non-null, so
+			// FIRE fires the link. Focus is only possible when linkID is non-null, so
 			// dereferencing it here relies on focused staying false otherwise.
-			if (focused && gameAction == 8)
+			if (focused && gameAction == GenericReaderCanvas.FIRE)
 			{
 				linkID.clearAddedParams();
 				linkID.addId(selectedRow);
@@ -168,24 +168,24 @@ namespace Sybevo.EVLADEX.GenericReader
 				// keep that row in view.
 				r = new Sybevo.EVLADEX.Burro.MLink(xpos, ypos + table.getSelectionTop(), width, table.getRowHeight());
 			}
-			else if (direction == 1)
+			else if (direction == GenericReaderCanvas.UP)
 			{
-				// Entering from below (direction 1) selects the last row, and entering from above
-				// (direction 6) selects the first. The selection is set only to measure its top
+				// Entering from below (UP) selects the last row, and entering from above
+				// (DOWN) selects the first. The selection is set only to measure its top
 				// and is cleared straight away.
 				selectedRow = (sbyte)(table.numberOfRows() - 1);
 				table.setSelection(selectedRow, -2);
 				r = new Sybevo.EVLADEX.Burro.MLink(xpos, ypos + table.getSelectionTop(), width, table.getRowHeight());
 				table.unsetSelection();
 			}
-			else if (direction == 6)
+			else if (direction == GenericReaderCanvas.DOWN)
 			{
 				selectedRow = 0;
 				table.setSelection(selectedRow, -2);
 				r = new Sybevo.EVLADEX.Burro.MLink(xpos, ypos + table.getSelectionTop(), width, table.getRowHeight());
 				table.unsetSelection();
 			}
-			else if (direction == 2 || direction == 5)
+			else if (direction == GenericReaderCanvas.LEFT || direction == GenericReaderCanvas.RIGHT)
 			{
 				r = new Sybevo.EVLADEX.Burro.MLink(xpos, ypos, width, height);
 			}

@@ -134,7 +134,7 @@ namespace Sybevo.EVLADEX.GenericReader
         private bool typesDirectly(int key)
         {
             if (_box.isNative() || (_config & (NUMERIC | DROPDOWN)) != 0 || key < 0x20 || key > 0x7e
-                || MemoryThreeTap.THREE_TAP.Length == 10 || (key >= 48 && key <= 57) || key == KEY_STAR || key == KEY_POUND)
+                || MemoryThreeTap.THREE_TAP.Length == 10 || (key >= GenericReaderCanvas.KEY_NUM0 && key <= GenericReaderCanvas.KEY_NUM9) || key == KEY_STAR || key == KEY_POUND)
             {
                 return false;
             }
