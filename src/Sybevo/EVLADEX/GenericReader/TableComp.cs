@@ -44,7 +44,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			_tickCount = 0;
 			int[] minWidth = new int[cols];
 			// Width minus 2 leaves room for the border that draw fills.
-			table = new MTable(rows, cols, font, bgcolor, 4, width - 2);
+			table = new MTable(rows, cols, font, bgcolor, Graphics.LEFT, width - 2);
 
 			// If there is a header (the name is not null), use it
 			if (tcomp.getHeadertext() != null)
@@ -79,7 +79,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				// The column named by getExtraspace gets width -1 instead of its measured width.
 				if (col == tcomp.getExtraspace()) // special case to make the grid right
 				{
-					table.setColumnWidth(col, -1);
+					table.setColumnWidth(col, MTable.EXTRA_SPACE);
 				}
 				else
 				{
@@ -147,7 +147,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					return null;
 				}
 				selectedRow = (sbyte)((y - (i + headerHeight)) / rowHeight); // row pressed
-				table.setSelection(selectedRow, -2);
+				table.setSelection(selectedRow, MTable.SELECT_ENTIRE_ROW);
 				linkID.clearAddedParams();
 				linkID.addId(selectedRow);
 				return linkID;
@@ -174,14 +174,14 @@ namespace Sybevo.EVLADEX.GenericReader
 				// (DOWN) selects the first. The selection is set only to measure its top
 				// and is cleared straight away.
 				selectedRow = (sbyte)(table.numberOfRows() - 1);
-				table.setSelection(selectedRow, -2);
+				table.setSelection(selectedRow, MTable.SELECT_ENTIRE_ROW);
 				r = new Sybevo.EVLADEX.Burro.MLink(xpos, ypos + table.getSelectionTop(), width, table.getRowHeight());
 				table.unsetSelection();
 			}
 			else if (direction == GenericReaderCanvas.DOWN)
 			{
 				selectedRow = 0;
-				table.setSelection(selectedRow, -2);
+				table.setSelection(selectedRow, MTable.SELECT_ENTIRE_ROW);
 				r = new Sybevo.EVLADEX.Burro.MLink(xpos, ypos + table.getSelectionTop(), width, table.getRowHeight());
 				table.unsetSelection();
 			}
@@ -191,7 +191,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			}
 			else
 			{
-				table.setSelection(selectedRow, -2);
+				table.setSelection(selectedRow, MTable.SELECT_ENTIRE_ROW);
 				r = new Sybevo.EVLADEX.Burro.MLink(xpos, ypos + table.getSelectionTop(), width, table.getRowHeight());
 				table.unsetSelection();
 			}
@@ -208,7 +208,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			if (focused && selectedRow < table.numberOfRows() - 1)
 			{
 				selectedRow++;
-				table.setSelection(selectedRow, -2);
+				table.setSelection(selectedRow, MTable.SELECT_ENTIRE_ROW);
 				result = false;
 			}
 			return result;
@@ -220,7 +220,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			if (focused && selectedRow > 0)
 			{
 				selectedRow--;
-				table.setSelection(selectedRow, -2);
+				table.setSelection(selectedRow, MTable.SELECT_ENTIRE_ROW);
 				result = false;
 			}
 			return result;
@@ -250,7 +250,7 @@ namespace Sybevo.EVLADEX.GenericReader
 					y += table.getRowHeight() + 3;
 				}
 			}
-			table.setSelection(selectedRow, -2);
+			table.setSelection(selectedRow, MTable.SELECT_ENTIRE_ROW);
 		}
 
 		public override bool hasCompData()
