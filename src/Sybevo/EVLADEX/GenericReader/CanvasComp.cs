@@ -26,7 +26,7 @@ namespace Sybevo.EVLADEX.GenericReader
         private short _ratioy;
 
         //reclaim all memory
-        public new void Dispose()
+        public void Dispose()
         {
             if (bgpic != null)
             {
@@ -372,7 +372,7 @@ namespace Sybevo.EVLADEX.GenericReader
             object _item; //Image or MLink showing shape
 
             //reclaim memory
-            public new void Dispose()
+            public void Dispose()
             {
             }
 

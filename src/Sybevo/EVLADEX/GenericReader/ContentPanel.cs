@@ -37,7 +37,6 @@ namespace Sybevo.EVLADEX.GenericReader
             if (needsRepaint)
             {
                 MCSS.fillRect(g, bgcolor, xpos, (ypos - scroll), width, height);
-                int yStart = 0;
                 int oldX = g.getClipX(),
                     oldY = g.getClipY(),
                     oldH = g.getClipHeight(),
@@ -49,16 +48,16 @@ namespace Sybevo.EVLADEX.GenericReader
                     MCSS.fillRect(g, focusedColor, xpos, ypos - scroll, width, height);
                     if (bgSelPic != null)
                     {
-                        g.drawImage(bgSelPic, xpos + xAlign, (ypos - yStart) - scroll, Graphics.TOP | Graphics.LEFT);
+                        g.drawImage(bgSelPic, xpos + xAlign, ypos - scroll, Graphics.TOP | Graphics.LEFT);
                     }
                     else if (bgImage != null)
                     {
-                        g.drawImage(bgImage, xpos + xAlign, (ypos - yStart) - scroll, Graphics.TOP | Graphics.LEFT);
+                        g.drawImage(bgImage, xpos + xAlign, ypos - scroll, Graphics.TOP | Graphics.LEFT);
                     }
                 }
                 else if (bgImage != null)
                 {
-                    g.drawImage(bgImage, xpos + xAlign, (ypos - yStart) - scroll, Graphics.TOP | Graphics.LEFT);
+                    g.drawImage(bgImage, xpos + xAlign, ypos - scroll, Graphics.TOP | Graphics.LEFT);
                 }
                 g.setClip(oldX, oldY, oldW, oldH);
                 needsRepaint = false;

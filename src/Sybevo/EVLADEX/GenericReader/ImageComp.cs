@@ -265,7 +265,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 {
                     // Compared by reference: wallpapers in the same group add credit=0 to requests
                     // other than their own.
-                    if ((object)this.selected != (object)r)
+                    if (this.selected != r)
                     {
                         r.addParam("credit=" + 0);
                     }

@@ -106,8 +106,8 @@ namespace Sybevo.EVLADEX.GenericReader
 			{
                 ImagePiece im = (ImagePiece)this.queue[0];
 				this.queue.RemoveAt(0);
-				if (!((int)im.getGridX() < this.startx || (int)im.getGridX() >= this.startx + this.visibleCols))
-					if (!((int)im.getGridY() > this.starty || (int)im.getGridY() <= this.starty - this.visibleRows))
+				if (!(im.getGridX() < this.startx || im.getGridX() >= this.startx + this.visibleCols))
+					if (!(im.getGridY() > this.starty || im.getGridY() <= this.starty - this.visibleRows))
 					{
                         q.Add(im);
 						i++;
@@ -154,7 +154,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		{
 			this.queue.Clear();
 			//shuts down every image map component
-			MIDLET.cleanMapCache((int)this.id);
+			MIDLET.cleanMapCache(this.id);
 		}
 
 		/**
@@ -223,7 +223,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				for (int i = 0; i < v.Length; i = i + 2)
 				{
 					v[i] = (sbyte)(this.startx - 1);
-					v[i + 1] = (sbyte)(this.starty - (int)i / 2); //it contains a new column or row of pics
+					v[i + 1] = (sbyte)(this.starty - i / 2); //it contains a new column or row of pics
 					this.pics.Add(new ImagePiece(v[i], v[i + 1], this));
 				}
 				this.startx--;
@@ -237,7 +237,7 @@ namespace Sybevo.EVLADEX.GenericReader
 				for (int i = 0; i < v.Length; i = i + 2)
 				{
 					v[i] = (sbyte)(this.startx + this.visibleCols);
-					v[i + 1] = (sbyte)(this.starty - (int)i / 2); //it contains a new column or row of pics
+					v[i + 1] = (sbyte)(this.starty - i / 2); //it contains a new column or row of pics
 					this.pics.Add(new ImagePiece(v[i], v[i + 1], this));
 				}
 				this.startx++;
@@ -249,7 +249,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 sbyte[] v = new sbyte[this.visibleCols << 1];
 				for (int i = 0; i < v.Length; i = i + 2)
 				{
-					v[i] = (sbyte)(this.startx + (int)i / 2);
+					v[i] = (sbyte)(this.startx + i / 2);
 					v[i + 1] = (sbyte)(this.starty + 1); //it contains a new column or row of pics
 					this.pics.Add(new ImagePiece(v[i], v[i + 1], this));
 				}
@@ -263,7 +263,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 sbyte[] v = new sbyte[this.visibleCols << 1];
 				for (int i = 0; i < v.Length; i = i + 2)
 				{
-					v[i] = (sbyte)(this.startx + (int)i / 2);
+					v[i] = (sbyte)(this.startx + i / 2);
 					v[i + 1] = (sbyte)(this.starty - this.visibleRows); //it contains a new column or row of pics
 					this.pics.Add(new ImagePiece(v[i], v[i + 1], this));
 				}

@@ -104,11 +104,11 @@ namespace Sybevo.EVLADEX.GenericReader
                 {
                     // Clamped, so LEFT at the minimum and RIGHT at the maximum leave the rating
                     // unchanged.
-                    this._currentRating = (sbyte)Math.Max((int)this._minRating, (int)this._currentRating - 1);
+                    this._currentRating = (sbyte)Math.Max(this._minRating, this._currentRating - 1);
                 }
                 else if (gameAction == GenericReaderCanvas.RIGHT)
                 {
-                    this._currentRating = (sbyte)Math.Min((int)this._maxRating, (int)this._currentRating + 1);
+                    this._currentRating = (sbyte)Math.Min(this._maxRating, this._currentRating + 1);
                 }
                 else if (gameAction == GenericReaderCanvas.FIRE)
                 {
@@ -173,9 +173,7 @@ namespace Sybevo.EVLADEX.GenericReader
         }
         public override Object getCompData()
         {
-            sbyte ret = 0;
-            ret = this._currentRating;
-            return ret;
+            return this._currentRating;
         }
 
         public override void setCompData(Object s)

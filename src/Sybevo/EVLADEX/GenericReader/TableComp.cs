@@ -261,9 +261,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
 		public override System.Object getCompData()
 		{
-			sbyte rowSelected = 0;
-			rowSelected = selectedRow;
-			return rowSelected;
+			return selectedRow;
 		}
 
 		public override void setCompData(System.Object s)

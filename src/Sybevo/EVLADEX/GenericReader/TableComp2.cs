@@ -215,9 +215,7 @@ namespace Sybevo.EVLADEX.GenericReader
 
         public override object getCompData()
         {
-            sbyte data = 0;
-            data = selectedRow;
-            return data;
+            return selectedRow;
         }
 
         public override void setCompData(object s)

@@ -129,10 +129,7 @@ namespace Sybevo.EVLADEX.GenericReader
         /// </summary>
         public override object getCompData()
         {
-            int currentScroll = 0;
-
-            currentScroll = _currentScroll;
-            return currentScroll;
+            return _currentScroll;
         }
 
         public override void setCompData(object s)

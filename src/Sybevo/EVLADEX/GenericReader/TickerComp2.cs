@@ -100,9 +100,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		
 		public override System.Object getCompData()
 		{
-			int data = 0;
-			data = _currentScroll;
-			return data;
+			return _currentScroll;
 		}
 		
 		public override void setCompData(System.Object s)
