@@ -116,7 +116,7 @@ namespace Sybevo.EVLADEX.GenericReader {
 				// A border color of 1 turns the underline off. The gap from sel_start to sel_end
 				// leaves the selected tab open at the bottom; both stay 0 in SINGLE style, so the
 				// line is unbroken there.
-				if(borderColor!=1){
+				if(borderColor!=MCSS.TRANSPARENT){
 					g.setColor( borderColor );
                 	g.drawLine( 0, tab_y + height - 1, sel_start, tab_y + height-1 );
                 	g.drawLine( sel_end, tab_y + height - 1, width, tab_y + height-1 );
