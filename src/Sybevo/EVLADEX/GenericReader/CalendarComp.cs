@@ -315,8 +315,8 @@ namespace Sybevo.EVLADEX.GenericReader
 					}
 				} else {
 					//DAY SELECTED--------------------------------------------------------------							
-					sbyte oR = CALENDAR_SelectedC;
-					sbyte oC = CALENDAR_SelectedR;
+					sbyte oC = CALENDAR_SelectedC;
+					sbyte oR = CALENDAR_SelectedR;
 					CALENDAR_Selected = CALENDAR_SELECT_DAY;
 					CALENDAR_SelectedC = (sbyte)((x-xpos)/(CALENDAR_Calendar.getColumnWidth(0) + 3));
 					// Day grid starts three text rows down; each cell adds 3 pixels of spacing to
@@ -328,9 +328,9 @@ namespace Sybevo.EVLADEX.GenericReader
 					// Taps on blank cells before the 1st or after the last day give an
 					// out-of-range day and restore the old cursor.
 					if (1 > day || CALENDAR_Calendar.getDaysInMonth() < day) {
-						CALENDAR_SelectedC = oR;
-						CALENDAR_SelectedR = oC;
-						CALENDAR_Calendar.setSelection(oC, oR);
+						CALENDAR_SelectedC = oC;
+						CALENDAR_SelectedR = oR;
+						CALENDAR_Calendar.setSelection(oR, oC);
 					} else if (linkID != null)
 					{
 						linkID.clearAddedParams();

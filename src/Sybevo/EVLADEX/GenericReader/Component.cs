@@ -2,8 +2,6 @@ using System;
 using Microsoft.WindowsMobile.PocketOutlook;
 using Sybevo.EVLADEX.Burro;
 using Sybevo.EVLADEX.Jci;
-using Window = com.sybevo.protocol.IncomingMsgComponent;
-using WindowShape = com.sybevo.protocol.IncomingMsgShapeComp;
 
 namespace Sybevo.EVLADEX.GenericReader
 {

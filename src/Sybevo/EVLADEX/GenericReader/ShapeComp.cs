@@ -15,14 +15,14 @@ namespace Sybevo.EVLADEX.GenericReader
 
         public ShapeComp(com.sybevo.protocol.IncomingMsgComponent comp) : base(comp)
         {
-            com.sybevo.protocol.IncomingMsgShapeComp win = comp.getShape();
+            com.sybevo.protocol.IncomingMsgShapeComp shape = comp.getShape();
             // The shape is filled with colour slot 4 of this element's style, the slot the base
             // class uses for borders.
             this.color = MCSS.getColorPos(this.getCSSIdentifier(), MCSS.BORDER_COLOR);
 
-            this.type = win.getType();
-            int sw = win.getWidth();
-            int sh = win.getHeight();
+            this.type = shape.getType();
+            int sw = shape.getWidth();
+            int sh = shape.getHeight();
             // A shape size of zero or less falls back to the element's own size.
             this.sWidth = sw > 0 ? sw : this.width;
             this.sHeight = sh > 0 ? sh : this.height;

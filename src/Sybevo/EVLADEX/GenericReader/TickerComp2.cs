@@ -117,8 +117,8 @@ namespace Sybevo.EVLADEX.GenericReader
 		
 		public override void callBack(Jci.DataInputStream dis)
 		{
-			sbyte style = dis.readByte();
-			switch (style)
+			sbyte type = dis.readByte();
+			switch (type)
 			{
 				
 				// The scroll is reset to mid width and then the text is replaced just as in
