@@ -55,7 +55,7 @@ namespace Sybevo.EVLADEX.GenericReader
             else
             {
                 //100ms timer means 1 tick per 100 ms, 30ms timers means 1 tick per 300ms
-                _delayFactor = (short)(delay * 1000 / 100);
+                _delayFactor = (short)(delay * 1000 / GenericReaderCanvas.MILLIS_PER_TICK);
             }
 
             _ratiox = c.getRatiox();

@@ -61,7 +61,7 @@ namespace Sybevo.EVLADEX.GenericReader
             }
             // Delay in ms turned into 100 ms ticks. Example: 500 gives 5. Values above 12700
             // overflow the sbyte.
-            _delayFactor = (sbyte)(image.getDelay()/100);
+            _delayFactor = (sbyte)(image.getDelay()/GenericReaderCanvas.MILLIS_PER_TICK);
             if (_caption != null)
             {
                 _captionWidth = _caption.getLength() + 4;

@@ -37,7 +37,7 @@ namespace Sybevo.EVLADEX.GenericReader
 			{
 				// Converts the delay into tenth-second ticks. For example, a delay of 3 gives
 				// (3*1000)/100 = 30 ticks.
-				_delayFactor = (delay * 1000) / 100;
+				_delayFactor = (delay * 1000) / GenericReaderCanvas.MILLIS_PER_TICK;
 			}
 			int rows = tcomp.getNumrows();
 			int cols = tcomp.getNumcolumns();

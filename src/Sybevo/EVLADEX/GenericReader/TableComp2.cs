@@ -38,7 +38,7 @@ namespace Sybevo.EVLADEX.GenericReader
             }
             else
             {
-                _delayFactor = (short)(delay * 1000 / GenericReaderCanvas.DEFAULT_TICK);
+                _delayFactor = (short)(delay * 1000 / GenericReaderCanvas.MILLIS_PER_TICK);
             }
             _tickCount = 0;
 

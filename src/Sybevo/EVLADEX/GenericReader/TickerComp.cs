@@ -48,7 +48,7 @@ namespace Sybevo.EVLADEX.GenericReader
             _currentScroll = width >> 1;
             // Pixels moved per tick, derived from the tick delay in hundredths. Example: 6 pixels
             // per tick with a 300 ms delay gives 6 / 3 = 2 pixels. A delay under 100 counts as 100.
-            _scrollStep = Math.Max(1, tick.getPixelspertick() / Math.Max(1, tick.getTickdelay() / 100));
+            _scrollStep = Math.Max(1, tick.getPixelspertick() / Math.Max(1, tick.getTickdelay() / GenericReaderCanvas.MILLIS_PER_TICK));
             _textWidth = _text.getLength();
             int delay = tick.getUpdatedelay();
             // A negative update delay turns off server updates, because tick only asks when
@@ -61,7 +61,7 @@ namespace Sybevo.EVLADEX.GenericReader
             {
                 // Seconds turned into ticks of 100 ms. Example: a delay of 5 gives 50 ticks. The
                 // short cast wraps for delays above 3276.
-                _delayFactor = (short)((delay * 1000) / 100);
+                _delayFactor = (short)((delay * 1000) / GenericReaderCanvas.MILLIS_PER_TICK);
             }
             this._style = tick.getStyle();
         }

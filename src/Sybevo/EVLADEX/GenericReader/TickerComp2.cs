@@ -35,8 +35,8 @@ namespace Sybevo.EVLADEX.GenericReader
 			else
 			{
 				// A positive delay is given in seconds and becomes a count of ticks, for example 5
-				// * 1000 / DEFAULT_TICK; a negative delay is kept as is.
-				_delayFactor = (short)(delay * 1000 / GenericReaderCanvas.DEFAULT_TICK);
+				// * 1000 / MILLIS_PER_TICK; a negative delay is kept as is.
+				_delayFactor = (short)(delay * 1000 / GenericReaderCanvas.MILLIS_PER_TICK);
 			}
 			_style = dis.readByte();
 		}
