@@ -319,7 +319,7 @@ namespace Sybevo.EVLADEX.Jci
 		private TcpClient tcpClient;
 		private NetworkStream _conn;
 
-		private long _lastDataRecieved = -1;
+		private long _lastDataReceived = -1;
 		private long _timeout = -1;
 		private long _forcedTimeout = -1;
 		private int _nConnectionDelay = 10000; // 10sec
@@ -708,7 +708,7 @@ namespace Sybevo.EVLADEX.Jci
 		private void checkTimeOuts()
 		{
 			long currentTicks = Environment.TickCount;
-			if(_timeout>0 && currentTicks>_lastDataRecieved+_timeout)
+			if(_timeout>0 && currentTicks>_lastDataReceived+_timeout)
 			{
 				internalProcessError(MSG_TYPE_CLT_NOTIFY_CRITICAL_ERROR,ERR_INTERNAL_TIMEOUT,ERR_MESSAGE_KA_TIMEOUT);
 				_timeout=-1;
@@ -756,7 +756,7 @@ namespace Sybevo.EVLADEX.Jci
 
 						bRead = true;
 
-						_lastDataRecieved = Environment.TickCount;
+						_lastDataReceived = Environment.TickCount;
 
 					    if( _halfDuplex <= 0 )
 						{
@@ -1184,7 +1184,7 @@ namespace Sybevo.EVLADEX.Jci
 					}
 					if(nRead>0)
 					{
-						_lastDataRecieved=Environment.TickCount;
+						_lastDataReceived=Environment.TickCount;
 						msgLength-=nRead;
 						if(msgLength==0)
 						{
