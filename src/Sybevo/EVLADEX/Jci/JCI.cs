@@ -641,8 +641,8 @@ namespace Sybevo.EVLADEX.Jci
 
 		private void writeThread(Thread myThread)
 		{
-			NetworkStream _out = _conn;
-			long _tConnect = Environment.TickCount;
+			NetworkStream output = _conn;
+			long lastSent = Environment.TickCount;
 			try
 			{
 				long ticks;
@@ -656,7 +656,7 @@ namespace Sybevo.EVLADEX.Jci
 					// send Keep alive if keep-alive is here and then time
 					// is out
 					if( ( _keepAlive > 0 )
-							&& ( ticks > ( _tConnect + _keepAlive ) ) )
+							&& ( ticks > ( lastSent + _keepAlive ) ) )
 					{
 						addMessageToQueue( _dKeepAlive );
 					}
@@ -664,11 +664,11 @@ namespace Sybevo.EVLADEX.Jci
 					byte[] bMsg;
 					while((bMsg=getMessageToSend())!=null)
 					{
-						_tConnect = ticks;
-						_out.Write(bMsg,0,bMsg.Length);
+						lastSent = ticks;
+						output.Write(bMsg,0,bMsg.Length);
 						if(_outFlush)
 						{
-							_out.Flush();
+							output.Flush();
 						}
 
 					}
@@ -848,7 +848,7 @@ namespace Sybevo.EVLADEX.Jci
 			}
 		}
 
-		private void readSocketFD(NetworkStream _in, Thread myThread)
+		private void readSocketFD(NetworkStream input, Thread myThread)
 		{
 			/********** starting writing thread *********/
 			lock(aLock){
@@ -873,7 +873,7 @@ namespace Sybevo.EVLADEX.Jci
 			// Reads on while a disconnect is in process, up to the server's goodbye.
 			while(_bConnected && _readThread==myThread)
 			{
-				ParseIn(_in,0,myThread);
+				ParseIn(input,0,myThread);
 			}
 			Console.WriteLine("DISCONNECTED");
 		}
@@ -1114,15 +1114,15 @@ namespace Sybevo.EVLADEX.Jci
 				{
 					throw new Exception("Can send only one message at a time");
 				}
-				DataOutputStream _out = new DataOutputStream(_sendBuffer);
+				DataOutputStream output = new DataOutputStream(_sendBuffer);
 				if(bHTTP)
 				{
-					_out.writeInt(0);
+					output.writeInt(0);
 				}
-				_out.writeByte((sbyte)group);
-				_out.writeInt(0);
-				_out.writeShort((short)type);
-				return _out;
+				output.writeByte((sbyte)group);
+				output.writeInt(0);
+				output.writeShort((short)type);
+				return output;
 			}
 			catch(Exception)
 			{
@@ -1156,7 +1156,7 @@ namespace Sybevo.EVLADEX.Jci
 
 		}
 
-		private void ParseIn(Stream in__, long msgSize, Thread readThread)
+		private void ParseIn(Stream input, long msgSize, Thread readThread)
 		{
 			do
 			{
@@ -1172,7 +1172,7 @@ namespace Sybevo.EVLADEX.Jci
 					int nRead = 0;
 					try
 					{
-						nRead = in__.Read(buffer, nOffset, msgLength);
+						nRead = input.Read(buffer, nOffset, msgLength);
 					}
 					catch (System.Net.Sockets.SocketException)
 					{
@@ -1214,7 +1214,7 @@ namespace Sybevo.EVLADEX.Jci
 										int nLeft = headerLength;
 										while(nLeft > 0)
 										{
-											int nSkipped = in__.Read(buffer, 0, Math.Min(nLeft, BUFFER_SIZE));
+											int nSkipped = input.Read(buffer, 0, Math.Min(nLeft, BUFFER_SIZE));
 											if(nSkipped <= 0)
 											{
 												throw new Exception( ERR_MESSAGE_CONNECTION );
