@@ -486,23 +486,22 @@ namespace Sybevo.EVLADEX.Jci
 			_carrierProductId = _midlet.getAppProperty(JCI_CARRIER_PRODUCT_ID);
 			_carrierDeviceId = getDeviceId();
 			
-			string temporaryValue="";
+			string carrierDeviceId="";
 			
-			if((temporaryValue=_midlet.getAppProperty(JCI_DEVICE_ID))==null)
+			if((carrierDeviceId=_midlet.getAppProperty(JCI_DEVICE_ID))==null)
 			{
 				string propertyKey;
-				propertyKey=null;
 				propertyKey=_midlet.getAppProperty(JCI_CUSTOM_DEVICE_ID);
                 if (propertyKey!=null) 
 				{
-					temporaryValue=_midlet.getAppProperty(propertyKey);
+					carrierDeviceId=_midlet.getAppProperty(propertyKey);
 				}
 
 			}
 
-			if(temporaryValue!=null)
+			if(carrierDeviceId!=null)
 			{
-			_carrierDeviceId=temporaryValue;
+			_carrierDeviceId=carrierDeviceId;
 			}
 
 			_deviceModel = _midlet.getAppProperty(JCI_DEVICE_MODEL);
@@ -516,7 +515,6 @@ namespace Sybevo.EVLADEX.Jci
 			if((phoneNumberTemp = _midlet.getAppProperty(JCI_PHONE_NUMBER)) == null)
 			{
 				string propertyKey;
-				propertyKey=null;
 				propertyKey=_midlet.getAppProperty(JCI_CUSTOM_PHONE_NUMBER);
 				if (propertyKey!=null) 
 				{
