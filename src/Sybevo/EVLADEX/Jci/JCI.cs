@@ -1445,12 +1445,12 @@ namespace Sybevo.EVLADEX.Jci
 					// if is Paused : inform server the game want to resume
 					if( _bPaused )
 					{
-						_dGoodbye[7] = 2; // GOODBYE_PAUSE_SESSION;
+						_dGoodbye[7] = GOODBYE_PAUSE_SESSION;
 						_bPaused = false;
 					}
 					else
 					{
-						_dGoodbye[7] = ( _forcedTimeout != -1 ) && Environment.TickCount > _forcedTimeout ? (byte) 1 : (byte) 0;
+						_dGoodbye[7] = ( _forcedTimeout != -1 ) && Environment.TickCount > _forcedTimeout ? (byte) GOODBYE_TIMEOUT : (byte) GOODBYE_NORMAL;
 					}
 					_msgQueue.Add(_dGoodbye);
 				}
