@@ -31,7 +31,7 @@ public class MFont: IDisposable {
 
 
     // Two chars with decenders. Minor hack in getHeight() and drawSubString() for x, and y populating
-    private const String DECENDERS   = "gjpqy,;_|硿";
+    private const String DESCENDERS  = "gjpqy,;_|硿";
 
     // Layout anchors
     private const int HCENTER  = 1;
@@ -335,7 +335,7 @@ public class MFont: IDisposable {
         int endOffset = offset+len;
         for(int i=offset;i<endOffset;i++) {
             char ch = array[i];
-            if(MFont.DECENDERS.IndexOf(ch) != -1) return height;
+            if(MFont.DESCENDERS.IndexOf(ch) != -1) return height;
         }
         // Didn't find any decender letter. Return cap letter height
         return baseline + leading;
