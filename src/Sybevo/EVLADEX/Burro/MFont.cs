@@ -204,9 +204,9 @@ public class MFont: IDisposable {
             int b0o = fs.ReadByte(); int b1o = fs.ReadByte();  int pngPallete = (((b0o & 0xff) << 8) | (b1o & 0xff));
 
             // 0xFFFF in this field means there is no palette colour slot to recolour.
-            int b0r = fs.ReadByte(); int b1r = fs.ReadByte();  int ddeeffoff = (b0r==0xff && b1r == 0xff)?-1:(((b0r & 0xff) << 8) | (b1r & 0xff));
+            int b0r = fs.ReadByte(); int b1r = fs.ReadByte();  int colorOffset = (b0r==0xff && b1r == 0xff)?-1:(((b0r & 0xff) << 8) | (b1r & 0xff));
             
-            int b0m = fs.ReadByte(); int b1m = fs.ReadByte();  int pngoff = (((b0m & 0xff) << 8) | (b1m & 0xff));
+            int b0m = fs.ReadByte(); int b1m = fs.ReadByte();  int borderOffset = (((b0m & 0xff) << 8) | (b1m & 0xff));
 
             BinaryReader reader = new BinaryReader( fs );
 
@@ -218,8 +218,8 @@ public class MFont: IDisposable {
             
             // Recolouring must happen before the image is created, because the PNG bytes are
             // decoded only once.
-            if ( ddeeffoff > 0 )
-                updatePalette(result, pngPallete, ddeeffoff, mainColor, pngoff, -1);
+            if ( colorOffset > 0 )
+                updatePalette(result, pngPallete, colorOffset, mainColor, borderOffset, -1);
 
             this.font = Image.createImage(result,0,pngLength);
 
