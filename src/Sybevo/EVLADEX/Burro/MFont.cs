@@ -201,7 +201,7 @@ public class MFont: IDisposable {
 
             int b0p = fs.ReadByte(); int b1p = fs.ReadByte();  int pngLength = (((b0p & 0xff) << 8) | (b1p & 0xff));
             
-            int b0o = fs.ReadByte(); int b1o = fs.ReadByte();  int pngPallete = (((b0o & 0xff) << 8) | (b1o & 0xff));
+            int b0o = fs.ReadByte(); int b1o = fs.ReadByte();  int pngPalette = (((b0o & 0xff) << 8) | (b1o & 0xff));
 
             // 0xFFFF in this field means there is no palette colour slot to recolour.
             int b0r = fs.ReadByte(); int b1r = fs.ReadByte();  int colorOffset = (b0r==0xff && b1r == 0xff)?-1:(((b0r & 0xff) << 8) | (b1r & 0xff));
@@ -219,7 +219,7 @@ public class MFont: IDisposable {
             // Recolouring must happen before the image is created, because the PNG bytes are
             // decoded only once.
             if ( colorOffset > 0 )
-                updatePalette(result, pngPallete, colorOffset, mainColor, borderOffset, -1);
+                updatePalette(result, pngPalette, colorOffset, mainColor, borderOffset, -1);
 
             this.font = Image.createImage(result,0,pngLength);
 
@@ -778,11 +778,11 @@ public class MFont: IDisposable {
     /// Writes mainColor as RGB into the PNG palette at aabbccOffset and then recomputes the PLTE
     /// chunk CRC, since a wrong CRC can make the PNG be rejected.
     /// </summary>
-    private void updatePalette(byte[] pngBytes, int palleteChunk, int aabbccOffset, int mainColor, int ddeeffOffset, int borderColor) {
+    private void updatePalette(byte[] pngBytes, int paletteChunk, int aabbccOffset, int mainColor, int ddeeffOffset, int borderColor) {
         
         // PNG chunk layout: 4-byte big-endian length, 4-byte type, data, then 4-byte CRC over type
         // plus data.
-        int size = ((pngBytes[palleteChunk + 0] & 0xff) << 24) | ((pngBytes[palleteChunk + 1] & 0xff) << 16) | ((pngBytes[palleteChunk + 2] & 0xff) << 8) | (pngBytes[palleteChunk + 3] & 0xff);
+        int size = ((pngBytes[paletteChunk + 0] & 0xff) << 24) | ((pngBytes[paletteChunk + 1] & 0xff) << 16) | ((pngBytes[paletteChunk + 2] & 0xff) << 8) | (pngBytes[paletteChunk + 3] & 0xff);
 
         // Update clut data
         pngBytes[aabbccOffset+0] = (byte) (mainColor >> 16);
@@ -796,9 +796,9 @@ public class MFont: IDisposable {
         }
 
         // Update crc
-        int crcValue = crc(pngBytes, palleteChunk + 4,  size + 4); // type + data
+        int crcValue = crc(pngBytes, paletteChunk + 4,  size + 4); // type + data
 
-        int offs = palleteChunk + 4 + 4 + size;
+        int offs = paletteChunk + 4 + 4 + size;
 
         pngBytes[offs+0] =  (byte) (crcValue >> 24);
         pngBytes[offs+1] =  (byte) (crcValue >> 16);
