@@ -689,10 +689,10 @@ public class MFont: IDisposable {
     /// </summary>
     public ArrayList wrap(string str,int width, bool skipSpaceAfterBreak) {
         // Remove tabs, used to stop wrapping of text in the editbox.
-        char hacky = (char) 0x09;
+        char tab = (char) 0x09;
         // Tabs are dropped before measuring, so they never count toward width or appear in lines.
         if(str != null)
-            str = str.Replace( hacky.ToString() , "" );
+            str = str.Replace( tab.ToString() , "" );
 
         ArrayList strings = new ArrayList();
         int strlen = (str == null) ? 0 : str.Length;
