@@ -133,7 +133,7 @@ public class MFont: IDisposable {
             }
             baseFont = new System.Drawing.Font(
                 "Arial", 
-                (float)fsize,
+                fsize,
                 fstyle
                 );
 
@@ -162,7 +162,7 @@ public class MFont: IDisposable {
 
         byte[] tmp = new byte[font.Length];
         int i;
-        for (i=0; i < (int) font.Length;i++) {
+        for (i=0; i < font.Length;i++) {
             tmp[i] = (byte) font[i];
         }
         MemoryStream fs = new MemoryStream(tmp);
