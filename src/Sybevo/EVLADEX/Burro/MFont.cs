@@ -313,8 +313,7 @@ public class MFont: IDisposable {
             }
             // Index ch - 33 works because offset[0] is the left edge of '!'; e.g. 'A' (65) uses
             // offset[33] and offset[32].
-            int w = offset[ch - 33 + 1] - offset[ch - 33];
-            return w;
+            return offset[ch - 33 + 1] - offset[ch - 33];
         } else {
             if(ch == ' ') return space;
         }
