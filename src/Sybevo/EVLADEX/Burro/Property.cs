@@ -41,11 +41,11 @@ namespace Sybevo.EVLADEX.Burro
                 // A null resolver stops the document from loading external resources.
                 _xml.XmlResolver = null;
                 // The settings file has the assembly's name with .xml, in the same folder.
-                string inner = Assembly.GetExecutingAssembly().Location;
-                string innerName = Path.GetFileNameWithoutExtension(inner);
+                string assemblyPath = Assembly.GetExecutingAssembly().Location;
+                string assemblyName = Path.GetFileNameWithoutExtension(assemblyPath);
 
-                string executablePath = Path.GetDirectoryName(inner);
-                _xml.Load(Path.Combine(executablePath, innerName + ".xml"));
+                string assemblyFolder = Path.GetDirectoryName(assemblyPath);
+                _xml.Load(Path.Combine(assemblyFolder, assemblyName + ".xml"));
                 XmlNode section = _xml.DocumentElement;
                 // Only the direct children of a Configuration root are read. Element names are the
                 // keys, and text is trimmed.
