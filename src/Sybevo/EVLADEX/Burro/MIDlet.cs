@@ -67,7 +67,7 @@ namespace Sybevo.EVLADEX.Burro
                 string appdata = "MyAppString";
                 System.Text.ASCIIEncoding encoder = new System.Text.ASCIIEncoding();
                 int appDataSize = encoder.GetByteCount(appdata);
-                uint outbuffsize = (uint)20;
+                uint outbuffsize = 20;
                 byte[] deviceData = new byte[outbuffsize];
                 // The return value is not checked; only a nonzero outbuffsize counts as success.
                 // All 20 bytes become 40 lowercase hex characters.
