@@ -8,20 +8,20 @@ namespace Sybevo.EVLADEX.Burro
 	/// </summary>
 	public class Image : System.IDisposable
 	{
-		private System.Drawing.Bitmap _myImage;
+		private System.Drawing.Bitmap _bitmap;
 		
 		#region IDisposable Members
 
 		public void Dispose()
 		{
-			_myImage.Dispose();
+			_bitmap.Dispose();
 		}
 
 		#endregion
 
 		public Image(System.Drawing.Bitmap image)
 		{
-			_myImage = image;
+			_bitmap = image;
 		}
 		
 		/// <summary>
@@ -147,17 +147,17 @@ namespace Sybevo.EVLADEX.Burro
 
 		public System.Drawing.Bitmap getImage()
 		{
-			return _myImage;
+			return _bitmap;
 		}
 
 		public int getWidth()
 		{ 
-			return _myImage.Size.Width;
+			return _bitmap.Size.Width;
 		}
 
 		public int getHeight()
 		{ 
-			return _myImage.Size.Height;
+			return _bitmap.Size.Height;
 		}
 	}
 }
