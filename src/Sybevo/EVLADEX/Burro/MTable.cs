@@ -322,7 +322,7 @@ public class MTable {
 
 	private void paintCell(Graphics g,int x, int y, int col, int row, int color, MFont font ) {
 		int w = columnWidth[col];
-		int _alignment = getAlignment(col);
+		int cellAlignment = getAlignment(col);
     
     // Header or body
     int h; string value;
@@ -348,7 +348,7 @@ public class MTable {
     if(value != null) {
       // Only the horizontal bits decide placement; a value with none of them, or with more than
       // one, draws nothing.
-      switch(_alignment & (Graphics.LEFT | Graphics.RIGHT | Graphics.HCENTER)) {
+      switch(cellAlignment & (Graphics.LEFT | Graphics.RIGHT | Graphics.HCENTER)) {
     		case Graphics.LEFT :
     			font.drawString(g,value, x ,y, Graphics.LEFT | Graphics.TOP);
     		break;
