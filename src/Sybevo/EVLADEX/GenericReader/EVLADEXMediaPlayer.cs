@@ -92,7 +92,7 @@ namespace Sybevo.EVLADEX.GenericReader
             volume[5] = new MLink(0, 0, 0, 0);
         }
    
-        public void loadPlayer(byte[] data, string mine)
+        public void loadPlayer(byte[] data, string mime)
         {
            try
            {
