@@ -22,7 +22,7 @@ namespace Sybevo.EVLADEX.GenericReader
         const sbyte COMMAND_CLOSE = 7;
         const sbyte COMMAND_VIDEO = 8;
         const sbyte INFINITE = -1;
-        const int BUFFER_SIZE = 6;
+        const int VOLUME_ZONES = 6;
 
         public const sbyte PLAY_CONTROL_V2 = 1;
         public const sbyte VOLUME_CONTROL_V2 = 2;
@@ -81,9 +81,9 @@ namespace Sybevo.EVLADEX.GenericReader
 
             button = new MLink(0, 0, 0, 0);
             // Six hit zones: index 0 is the mute zone left of the bar, and 1 to 5 map to 20, 40,
-            // 60, 80 and 100 percent. The count must equal BUFFER_SIZE, which bounds the loop in
+            // 60, 80 and 100 percent. The count must equal VOLUME_ZONES, which bounds the loop in
             // pointerPressed.
-            volume = new MLink[6];
+            volume = new MLink[VOLUME_ZONES];
             volume[0] = new MLink(0, 0, 0, 0);
             volume[1] = new MLink(0, 0, 0, 0);
             volume[2] = new MLink(0, 0, 0, 0);
@@ -450,7 +450,7 @@ namespace Sybevo.EVLADEX.GenericReader
                 // The tested links all start at the same x and grow in width, so the first one
                 // that contains the tap is the narrowest. With a bar 100 wide, a tap at x+30
                 // misses link 1 (0..19) and hits link 2, which sets the volume to 40.
-                for (int i = 1; i < BUFFER_SIZE; ++i) {
+                for (int i = 1; i < VOLUME_ZONES; ++i) {
                     if (volume[i].contains(x, y)) { 
                         _parent.canvas.setMediaVolume(VOLUME_INCREMENT * i);
                         break; 
