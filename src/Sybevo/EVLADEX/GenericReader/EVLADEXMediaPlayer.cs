@@ -243,9 +243,9 @@ namespace Sybevo.EVLADEX.GenericReader
                     x0 += (radius + 2);
                     x0 += volFont.drawString(g, "*", x0, y1 + (controlHeight >> 2), Graphics.LEFT | Graphics.TOP) + 2;
                     // The width of "#" is measured so the volume bar stops 2 px short of it.
-                    int j = volFont.drawString(g, "#", right, y1 + (controlHeight >> 2), Graphics.RIGHT | Graphics.TOP);
+                    int hashWidth = volFont.drawString(g, "#", right, y1 + (controlHeight >> 2), Graphics.RIGHT | Graphics.TOP);
                
-                    drawVolume(g, x0, y1, right - x0 - 2 - j, controlHeight, selectColor, unselectColor, borderColor, 
+                    drawVolume(g, x0, y1, right - x0 - 2 - hashWidth, controlHeight, selectColor, unselectColor, borderColor, 
                         enabled, scroll); 
 
                     y1 += controlHeight >> 2;
