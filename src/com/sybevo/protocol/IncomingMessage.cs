@@ -226,7 +226,7 @@ namespace com.sybevo.protocol
             {
                 throw new Exception("type (" + _type + ")is not an integer!");
             }
-            return readRawVarient32();
+            return readRawVarint32();
         }
 
         protected Int32 readSInt()
@@ -237,7 +237,7 @@ namespace com.sybevo.protocol
             }
 
             // Signed values use zigzag coding: 0, 1, 2, 3 on the wire become 0, -1, 1, -2.
-            return decodeZigZag32(readRawVarient32());
+            return decodeZigZag32(readRawVarint32());
         }
 
         protected Int16 readShort()
@@ -248,7 +248,7 @@ namespace com.sybevo.protocol
 
             }
             // The value is cast down to 16 bits, so anything above the short range wraps.
-            return (short)readRawVarient32();
+            return (short)readRawVarint32();
         }
 
         protected Int16 readSShort()
@@ -258,7 +258,7 @@ namespace com.sybevo.protocol
                 throw new Exception("type (" + _type + ")is not a short!");
 
             }
-            return (short)decodeZigZag32(readRawVarient32());
+            return (short)decodeZigZag32(readRawVarint32());
         }
 
         protected Int64 readLong()
@@ -268,7 +268,7 @@ namespace com.sybevo.protocol
                 throw new Exception("type (" + _type + ")is not a long!");
             }
 
-            return readRawVarient64();
+            return readRawVarint64();
         }
 
         protected Int64 readSLong()
@@ -278,7 +278,7 @@ namespace com.sybevo.protocol
                 throw new ApplicationException("type (" + _type + ")is not a long!");
             }
 
-            return decodeZigZag64(readRawVarient64());
+            return decodeZigZag64(readRawVarint64());
 
         }
 
@@ -336,7 +336,7 @@ namespace com.sybevo.protocol
             Int16[] retArray = new Int16[length];
             for (Int32 i = 0; i < retArray.Length; i++)
             {
-                retArray[i] = (short)readRawVarient32();
+                retArray[i] = (short)readRawVarint32();
             }
             return retArray;
         }
@@ -352,7 +352,7 @@ namespace com.sybevo.protocol
             Int16[] retArray = new Int16[length];
             for (Int32 i = 0; i < retArray.Length; i++)
             {
-                retArray[i] = (short)decodeZigZag32(readRawVarient32());
+                retArray[i] = (short)decodeZigZag32(readRawVarint32());
             }
 
             return retArray;
@@ -369,7 +369,7 @@ namespace com.sybevo.protocol
             Int32[] retArray = new Int32[length];
             for (Int32 i = 0; i < retArray.Length; i++)
             {
-                retArray[i] = readRawVarient32();
+                retArray[i] = readRawVarint32();
             }
 
             return retArray;
@@ -386,7 +386,7 @@ namespace com.sybevo.protocol
             Int32[] retArray = new Int32[length];
             for (Int32 i = 0; i < retArray.Length; i++)
             {
-                retArray[i] = decodeZigZag32(readRawVarient32());
+                retArray[i] = decodeZigZag32(readRawVarint32());
             }
 
             return retArray;
@@ -448,7 +448,7 @@ namespace com.sybevo.protocol
                         Int32 length = readLength();
                         for (Int32 i = 0; i < length; i++)
                         {
-                            readRawVarient32();
+                            readRawVarint32();
                         }
                         break;
                     }
@@ -496,7 +496,7 @@ namespace com.sybevo.protocol
 
         private Int32 readLength()
         {
-            Int32 length = readRawVarient32();
+            Int32 length = readRawVarint32();
             // every counted item takes at least one byte, so a length can never exceed what is left
             if (length < 0 || length > _length)
             {
@@ -507,7 +507,7 @@ namespace com.sybevo.protocol
 
         /** Ugh, TCPconnection readUVarint32 didn't work in these cases, re-write it here...
         */
-        private Int32 readRawVarient32()
+        private Int32 readRawVarint32()
         {
             // Little-endian base-128 varint: each byte gives seven bits and a set top bit (a
             // negative sbyte) means more follow, e.g. bytes 0xAC 0x02 give 300.
@@ -523,7 +523,7 @@ namespace com.sybevo.protocol
             return result;
         }
 
-        private Int64 readRawVarient64()
+        private Int64 readRawVarint64()
         {
             Int64 result = 0;
             Int32 shift = 0;
