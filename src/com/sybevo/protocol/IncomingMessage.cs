@@ -563,14 +563,14 @@ namespace com.sybevo.protocol
 
         private Int32 getPrimitiveType()
         {
-            return (Int32)((_type >> 5) & 0x07);
+            return (_type >> 5) & 0x07;
         }
 
         private String convertUTF(sbyte[] buf)
         {
             // Decodes one- to four-byte UTF-8 sequences, four-byte ones as a surrogate pair; a
             // byte that starts none of them is a format error.
-            StringBuilder ret = new StringBuilder((int)(buf.Length >> 3));
+            StringBuilder ret = new StringBuilder(buf.Length >> 3);
             try
             {
                 for (Int32 i = 0; i < buf.Length;)

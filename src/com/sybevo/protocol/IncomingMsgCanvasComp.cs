@@ -8,11 +8,11 @@ namespace com.sybevo.protocol
 	/// </summary>
 	public class IncomingMsgCanvasComp:IncomingMessage
 	{
-		private const sbyte T_DELAY = (sbyte) (1);
-		private const sbyte T_RATIOX = (sbyte) (2);
-		private const sbyte T_RATIOY = (sbyte) (3);
-		private const sbyte T_CONFIG = (sbyte) (4);
-		private const sbyte T_ITEMS = (sbyte) (5);
+		private const sbyte T_DELAY = 1;
+		private const sbyte T_RATIOX = 2;
+		private const sbyte T_RATIOY = 3;
+		private const sbyte T_CONFIG = 4;
+		private const sbyte T_ITEMS = 5;
 		private const int MSG_CANVASITEM = 13;
 		
 		private short _delay;
@@ -32,23 +32,23 @@ namespace com.sybevo.protocol
 				switch (t)
 				{
 					
-					case (int) T_DELAY: 
+					case T_DELAY: 
 						_delay = readShort();
 						break;
 					
-					case (int) T_RATIOX: 
+					case T_RATIOX: 
 						_ratioX = readShort();
 						break;
 					
-					case (int) T_RATIOY: 
+					case T_RATIOY: 
 						_ratioY = readShort();
 						break;
 					
-					case (int) T_CONFIG: 
+					case T_CONFIG: 
 						_config = readSbyte();
 						break;
 					
-					case (int) T_ITEMS: 
+					case T_ITEMS: 
 						
 						// A negative count rejects the whole message; zero leaves an empty array,
 						// not null.

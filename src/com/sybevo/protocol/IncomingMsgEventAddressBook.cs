@@ -14,7 +14,7 @@ namespace com.sybevo.protocol
         /// 32767 is short.MaxValue and is kept when no T_NUM tag arrives, so a caller can tell "no
         /// number" from a real one.
         /// </summary>
-        private short _num = (short)32767;
+        private short _num = 32767;
         private string _phrase = "";
 
         public IncomingMsgEventAddressBook(DataInputStream _in,

@@ -71,7 +71,7 @@ namespace com.sybevo.protocol
 			sb.Append(_cost);
 			sb.Append(",");
 			sb.Append("image=");
-			sb.Append((sbyte[]) _image);
+			sb.Append(_image);
 			sb.Append(",");
 			sb.Append("id=");
 			sb.Append(_id);

@@ -119,7 +119,7 @@ namespace com.sybevo.protocol
 			sb.Append(_groupId);
 			sb.Append(",");
 			sb.Append("select=");
-			sb.Append((com.sybevo.protocol.IncomingMsgRequest) _select);
+			sb.Append(_select);
 			sb.Append(",");
 			sb.Append("rateId=");
 			sb.Append(_rateId);

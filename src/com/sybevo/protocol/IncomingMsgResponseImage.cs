@@ -100,10 +100,10 @@ namespace com.sybevo.protocol
 			sb.Append(_param2);
 			sb.Append(",");
 			sb.Append("imageData=");
-			sb.Append((sbyte[]) _imageData);
+			sb.Append(_imageData);
 			sb.Append(",");
 			sb.Append("selectImageData=");
-			sb.Append((sbyte[]) _selectImageData);
+			sb.Append(_selectImageData);
 			sb.Append(",");
 			sb.Append("done=");
 			sb.Append(_done);

@@ -117,7 +117,7 @@ namespace com.sybevo.protocol
 
 		private sbyte _numOfFrames = 8;
 
-		private short _delay = (short) (100);
+		private short _delay = 100;
 
 		private sbyte _alignment = 3;
 	}

@@ -72,7 +72,7 @@ namespace com.sybevo.protocol
 			sb.Append(",");
 			sb.Append("soundData=");
 			// Appends the array's type name, not its bytes.
-			sb.Append((sbyte[]) _soundData);
+			sb.Append(_soundData);
 			sb.Append(",");
 			sb.Append("soundID=");
 			sb.Append(_soundID);

@@ -24,7 +24,7 @@ namespace com.sybevo.protocol
 
         private sbyte _pixelsPerTick = 8;
 
-        private sbyte _updateDelay = (sbyte)(-1); // NO UPDATE BY DEFAULT
+        private sbyte _updateDelay = -1; // NO UPDATE BY DEFAULT
 
         private sbyte _style;
 

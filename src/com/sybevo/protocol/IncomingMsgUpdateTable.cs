@@ -28,20 +28,20 @@ namespace com.sybevo.protocol
                 int fieldNumber = readType();
                 switch (fieldNumber)
                 {
-                    case (int)T_ROWNUM:
+                    case T_ROWNUM:
                         _rowNum = readSbyteArray();
                         break;
 
-                    case (int)T_ROWCID:
+                    case T_ROWCID:
                         _rowCid = readIntArray();
                         break;
 
-                    case (int)T_TABLEITEMS:
+                    case T_TABLEITEMS:
                         _tableItems = readStringArray();
                         break;
 
                     // A repeated tag overwrites the earlier value, so the last occurrence wins.
-                    case (int)T_ID:
+                    case T_ID:
                         _id = readInt();
                         break;
 

@@ -14,7 +14,7 @@ namespace com.sybevo.protocol
         /// <summary>
         /// Defaults: update type 1, empty text and id 0 when the tags are absent.
         /// </summary>
-        private sbyte _updateType = (sbyte)1;
+        private sbyte _updateType = 1;
         private string _tickerText = "";
         private int _id;
 

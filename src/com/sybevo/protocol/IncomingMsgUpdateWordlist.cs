@@ -9,8 +9,8 @@ namespace com.sybevo.protocol
         {
         }
 
-        private const sbyte T_WORDLIST = (sbyte)1;
-        private const sbyte T_ID = (sbyte)2;
+        private const sbyte T_WORDLIST = 1;
+        private const sbyte T_ID = 2;
 
         public override void read()
         {
