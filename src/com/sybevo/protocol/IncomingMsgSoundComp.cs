@@ -37,15 +37,15 @@ namespace com.sybevo.protocol{
                 Int32 t = readType();
                 switch (t)
                 {
-                    case (1):
+                    case T_SOURCE:
                         _source = readString();
                         break;
 
-                    case (2):
+                    case T_CONFIG:
                         _config = readSbyte();
                         break;
 
-                    case (3):
+                    case T_LOOPS:
                         _loops = readSbyte();
                         break;
 

@@ -65,48 +65,47 @@ namespace com.sybevo.protocol
                 Int32 t = readType();
                 switch (t)
                 {
-                    // Case numbers match the T_ constants above; keep both in step.
-                    case (1):
+                    case T_NUMROWS:
                         _numRows = readSbyte();
                         break;
 
-                    case (2):
+                    case T_NUMCOLUMNS:
                         _numColumns = readSbyte();
                         break;
 
-                    case (3):
+                    case T_EXTRASPACE:
                         _extraSpace = readSbyte();
                         break;
 
-                    case (4):
+                    case T_USESGRID:
                         _usesGrid = readBool();
                         break;
 
-                    case (5):
+                    case T_DELAY:
                         _delay = readShort();
                         break;
 
-                    case (6):
+                    case T_HEADERCID:
                         _headerCid = readInt();
                         break;
 
-                    case (7):
+                    case T_HEADERTEXT:
                         _headerText = readStringArray();
                         break;
 
-                    case (8):
+                    case T_BODYTEXT:
                         _bodyText = readStringArray();
                         break;
 
-                    case (9):
+                    case T_ROWCOLOR:
                         _rowColor = readSIntArray();
                         break;
 
-                    case (10):
+                    case T_ROWALIGNMENT:
                         _rowAlignment = readSbyteArray();
                         break;
 
-                    case (11):
+                    case T_FIREREQUEST:
                         // The fire request must be exactly one embedded message of type 9 (a
                         // request); anything else aborts the whole read.
                         Int32 items = readNbItems();

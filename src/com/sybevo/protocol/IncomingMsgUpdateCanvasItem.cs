@@ -28,26 +28,25 @@ namespace com.sybevo.protocol {
             while (_length > 0)
             {
                 int fType = readType();
-                // The case labels must match the T_ constants above; a tag repeated in one message
-                // overwrites the earlier value.
+                // A tag repeated in one message overwrites the earlier value.
                 switch (fType)
                 {
-                    case 1:
+                    case T_ID:
                         _id = readInt();
                         break;
-                    case 2:
+                    case T_XPOS:
                         _xpos = readShort();
                         break;
-                    case 3:
+                    case T_YPOS:
                         _ypos = readShort();
                         break;
-                    case 4:
+                    case T_SHAPEWIDTH:
                         _shapeWidth = readShort();
                         break;
-                    case 5:
+                    case T_SHAPEHEIGHT:
                         _shapeHeight = readShort();
                         break;
-                    case 6:
+                    case T_TEXTINFO:
                         _textInfo = readString();
                         break;
                     // Unrecognised tags are skipped rather than rejected, so newer servers can add
