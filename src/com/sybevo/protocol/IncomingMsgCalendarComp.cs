@@ -63,12 +63,12 @@ namespace com.sybevo.protocol
 							
 							int innerType = readMsgType();
 							
-							if (innerType != 9)
+							if (innerType != M_REQUEST)
 							{
 								throw new System.ApplicationException("Invalid embedded type: REQUEST  " + innerType);
 							}
 							
-							_launchRequest = new IncomingMsgRequest(_in, 9);
+							_launchRequest = new IncomingMsgRequest(_in, M_REQUEST);
 							_length -= _launchRequest.getLength();
 							_launchRequest.read();
 							

@@ -13,7 +13,6 @@ namespace com.sybevo.protocol
 		private const sbyte T_RATIOY = 3;
 		private const sbyte T_CONFIG = 4;
 		private const sbyte T_ITEMS = 5;
-		private const int MSG_CANVASITEM = 13;
 		
 		private short _delay;
 		private short _ratioX;
@@ -63,7 +62,7 @@ namespace com.sybevo.protocol
 							int type = readMsgType();
 							// Only canvas items may be embedded; any other type stops reading with
 							// an exception.
-							if (type != MSG_CANVASITEM)
+							if (type != M_CANVASITEM)
 							{
 								throw new System.ApplicationException("Invalid embedded type: CANVASITEM  " + type);
 							}

@@ -47,11 +47,11 @@ namespace com.sybevo.protocol
                         {
                             msgType = readMsgType();
                             // Only embedded type 15 is accepted; anything else throws.
-                            if (msgType != 15)
+                            if (msgType != M_MSTRING)
                             {
                                 throw new System.ApplicationException("Invalid embedded type: MSTRING  " + msgType);
                             }
-                            _niceText[index] = new IncomingMsgMString(_in, 15);
+                            _niceText[index] = new IncomingMsgMString(_in, M_MSTRING);
                             // Subtracted before read() because the nested message consumes part of
                             // this message's remaining bytes.
                             _length -= _niceText[index].getLength();

@@ -52,10 +52,10 @@ namespace com.sybevo.protocol
                             throw new ApplicationException("(T_SELECTABLELINK):Invalid number of items ("+nb+")");
                         }
                         int t=readMsgType();
-                        if(t!=9) {
+                        if(t!=M_REQUEST) {
                             throw new ApplicationException("Invalid embedded type: REQUEST  "+t);
                         }
-                        _selectableLink=new IncomingMsgRequest(_in, 9);
+                        _selectableLink=new IncomingMsgRequest(_in, M_REQUEST);
                         // The embedded request's length is taken from this message's remaining
                         // length before it reads its own bytes from the same stream.
                         _length-=_selectableLink.getLength();

@@ -61,12 +61,12 @@ namespace com.sybevo.protocol
 							
 							int innerType = readMsgType();
 							
-							if (innerType != 9)
+							if (innerType != M_REQUEST)
 							{
 								throw new System.ApplicationException("Invalid embedded type: REQUEST  " + innerType);
 							}
 							
-							_selected = new IncomingMsgRequest(_in, 9);
+							_selected = new IncomingMsgRequest(_in, M_REQUEST);
 							_length -= _selected.getLength();
 							_selected.read();
 							
@@ -99,12 +99,12 @@ namespace com.sybevo.protocol
 							{
 								int innerType = readMsgType();
 								
-								if (innerType != 15)
+								if (innerType != M_MSTRING)
 								{
 									throw new System.ApplicationException("Invalid embedded type: MSTRING  " + innerType);
 								}
 								
-								_niceCaption[i] = new IncomingMsgMString(_in, 15);
+								_niceCaption[i] = new IncomingMsgMString(_in, M_MSTRING);
 								_length -= _niceCaption[i].getLength();
 								_niceCaption[i].read();
 							}

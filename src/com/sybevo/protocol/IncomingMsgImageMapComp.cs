@@ -61,13 +61,13 @@ namespace com.sybevo.protocol
 							throw new System.ApplicationException("(T_SELECT):Invalid number of items (" + _nbItems + ")");
 						
 						int _embT = readMsgType();
-						if (_embT != 9)
+						if (_embT != M_REQUEST)
 							throw new System.ApplicationException("Invalid embedded type: REQUEST  " + _embT);
 						
 						// The embedded request reads from the same stream, so its length is taken
 						// off this message's remaining length before it reads, keeping the outer
 						// loop in step.
-						_select = new IncomingMsgRequest(_in, 9);
+						_select = new IncomingMsgRequest(_in, M_REQUEST);
 						_length -= _select.getLength();
 						_select.read();
 						break;

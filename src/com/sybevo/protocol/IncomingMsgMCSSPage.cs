@@ -38,9 +38,9 @@ namespace com.sybevo.protocol
 		                    for(int i=0; i<nb; i++) {
 		                        int embType =readMsgType();
 		                        // Only embedded message type 5 is accepted.
-		                        if (embType != 5)
+		                        if (embType != M_MCSSCOMP)
                                     throw new ApplicationException("Invalid embedded type: MCSSCOMP  "+embType);
-                                IncomingMsgMCSSComp item = new IncomingMsgMCSSComp(_in, 5);
+                                IncomingMsgMCSSComp item = new IncomingMsgMCSSComp(_in, M_MCSSCOMP);
                                 // The embedded message's length is taken off this message's
                                 // remaining length, since item.read consumes those bytes.
                                 _length-=item.getLength();

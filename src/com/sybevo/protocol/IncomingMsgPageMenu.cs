@@ -61,11 +61,11 @@ namespace com.sybevo.protocol
                             msgType = readMsgType();
                             // Every embedded item must be type 9; a mismatch throws and stops the
                             // whole parse.
-                            if (msgType != 9)
+                            if (msgType != M_REQUEST)
                             {
                                 throw new System.ApplicationException("Invalid embedded type: REQUEST  " + msgType);
                             }
-                            _requests[index] = new IncomingMsgRequest(_in, 9);
+                            _requests[index] = new IncomingMsgRequest(_in, M_REQUEST);
                             // Subtract before read() so the nested bytes are not counted twice
                             // against this message.
                             _length -= _requests[index].getLength();

@@ -61,10 +61,10 @@ namespace com.sybevo.protocol
 							throw new System.ApplicationException("(T_SELECT):Invalid number of items (" + nbItems + ")");
 						}
 						int embeddedType = readMsgType();
-						if (embeddedType != 9){
+						if (embeddedType != M_REQUEST){
 							throw new System.ApplicationException("Invalid embedded type: REQUEST  " + embeddedType);
 						}
-						_select = new IncomingMsgRequest(_in, 9);
+						_select = new IncomingMsgRequest(_in, M_REQUEST);
 						// The embedded message's length is subtracted first, because it reads
 						// directly from the shared stream and does not lower this message's
 						// _length itself.

@@ -38,13 +38,13 @@ namespace com.sybevo.protocol
                             int msg_type = readMsgType();
                             // Each embedded item has to carry its own message type, 4 for an item;
                             // any other type stops the parse instead of reading the wrong layout.
-                            if (msg_type != 4)
+                            if (msg_type != M_MCSSITEM)
                             {
                                 throw new System.ApplicationException(
                                     "Invalid embedded type: MCSSITEM  " + msg_type);
                             }
 
-                            _defaults[i] = new IncomingMsgMCSSItem(_in, 4);
+                            _defaults[i] = new IncomingMsgMCSSItem(_in, M_MCSSITEM);
                             // The nested message's length is subtracted before it is read, so that
                             // _length stays the byte budget for the fields still to come.
                             _length -= _defaults[i].getLength();
@@ -62,13 +62,13 @@ namespace com.sybevo.protocol
                         {
                             int msg_type = readMsgType();
                             // Component entries have to be embedded type 5.
-                            if (msg_type != 5)
+                            if (msg_type != M_MCSSCOMP)
                             {
                                 throw new System.ApplicationException(
                                     "Invalid embedded type: MCSSCOMP  " + msg_type);
                             }
 
-                            _comps[i] = new IncomingMsgMCSSComp(_in, 5);
+                            _comps[i] = new IncomingMsgMCSSComp(_in, M_MCSSCOMP);
                             _length -= _comps[i].getLength();
                             _comps[i].read();
                         }
@@ -82,13 +82,13 @@ namespace com.sybevo.protocol
                         {
                             int msg_type = readMsgType();
                             // Page entries have to be embedded type 6.
-                            if (msg_type != 6)
+                            if (msg_type != M_MCSSPAGE)
                             {
                                 throw new System.ApplicationException(
                                     "Invalid embedded type: MCSSPAGE  " + msg_type);
                             }
 
-                            _pages[i] = new IncomingMsgMCSSPage(_in, 6);
+                            _pages[i] = new IncomingMsgMCSSPage(_in, M_MCSSPAGE);
                             _length -= _pages[i].getLength();
                             _pages[i].read();
                         }
@@ -110,13 +110,13 @@ namespace com.sybevo.protocol
                         {
                             int msg_type = readMsgType();
                             // Font entries have to be embedded type 7.
-                            if (msg_type != 7)
+                            if (msg_type != M_MCSSFONT)
                             {
                                 throw new System.ApplicationException(
                                     "Invalid embedded type: MCSSFONT  " + msg_type);
                             }
 
-                            _fonts[i] = new IncomingMsgMCSSFont(_in, 7);
+                            _fonts[i] = new IncomingMsgMCSSFont(_in, M_MCSSFONT);
                             _length -= _fonts[i].getLength();
                             _fonts[i].read();
                         }

@@ -86,11 +86,11 @@ namespace com.sybevo.protocol {
 							throw new ApplicationException( "(T_TICKER):Invalid number of items (" + tickerItems + ")" );
 						}
 						int tickerType = readMsgType();
-						if ( tickerType != 34 ) // UPDATETICKER
+						if ( tickerType != M_UPDATETICKER )
 						{
 							throw new ApplicationException( "Invalid embedded type: UPDATETICKER  " + tickerType );
 						}
-						_ticker = new IncomingMsgUpdateTicker( this._in, 34 );
+						_ticker = new IncomingMsgUpdateTicker( this._in, M_UPDATETICKER );
 						// The embedded message's length is taken out of this message's remaining
 						// length before it reads, so the loop stops at the end of this message
 						// rather than running on into the embedded bytes.
@@ -103,11 +103,11 @@ namespace com.sybevo.protocol {
 							throw new ApplicationException( "(T_TABLE):Invalid number of items (" + tableItems + ")" );
 						}
 						int tableType = readMsgType();
-						if ( tableType != 35 ) // UPDATETABLE
+						if ( tableType != M_UPDATETABLE )
 						{
 							throw new ApplicationException( "Invalid embedded type: UPDATETABLE  " + tableType );
 						}
-						_table = new IncomingMsgUpdateTable( this._in, 35 );
+						_table = new IncomingMsgUpdateTable( this._in, M_UPDATETABLE );
 						this._length -= _table.getLength();
 						_table.read();
 						break;
@@ -117,11 +117,11 @@ namespace com.sybevo.protocol {
 							throw new ApplicationException( "(T_WORDLIST):Invalid number of items (" + wordlistItems + ")" );
 						}
 						int wordlistType = readMsgType();
-						if ( wordlistType != 36 ) // UPDATEWORDLIST
+						if ( wordlistType != M_UPDATEWORDLIST )
 						{
 							throw new ApplicationException( "Invalid embedded type: UPDATEWORDLIST  " + wordlistType );
 						}
-						_wordlist = new IncomingMsgUpdateWordlist( this._in, 36 );
+						_wordlist = new IncomingMsgUpdateWordlist( this._in, M_UPDATEWORDLIST );
 						this._length -= _wordlist.getLength();
 						_wordlist.read();
 						break;
@@ -131,11 +131,11 @@ namespace com.sybevo.protocol {
 							throw new ApplicationException( "(T_CANVAS):Invalid number of items (" + canvasItems + ")" );
 						}
 						int canvasType = readMsgType();
-						if ( canvasType != 37 ) // UPDATECANVAS
+						if ( canvasType != M_UPDATECANVAS )
 						{
 							throw new ApplicationException( "Invalid embedded type: UPDATECANVAS  " + canvasType );
 						}
-						_canvas = new IncomingMsgUpdateCanvas( this._in, 37 );
+						_canvas = new IncomingMsgUpdateCanvas( this._in, M_UPDATECANVAS );
 						this._length -= _canvas.getLength();
 						_canvas.read();
 						break;

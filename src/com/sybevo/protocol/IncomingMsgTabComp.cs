@@ -59,13 +59,13 @@ namespace com.sybevo.protocol
 
                         int next_type = readMsgType();
                         // The embedded request has to be message type 9.
-                        if (next_type != 9)
+                        if (next_type != M_REQUEST)
                         {
                             throw new System.ApplicationException(
                                 "Invalid embedded type: REQUEST  " + next_type);
                         }
 
-                        _nextRequest = new IncomingMsgRequest(_in, 9);
+                        _nextRequest = new IncomingMsgRequest(_in, M_REQUEST);
                         // The nested length is taken off before reading, so the outer loop stops
                         // at the right place.
                         _length -= _nextRequest.getLength();
@@ -82,13 +82,13 @@ namespace com.sybevo.protocol
                         }
 
                         int prev_type = readMsgType();
-                        if (prev_type != 9)
+                        if (prev_type != M_REQUEST)
                         {
                             throw new System.ApplicationException(
                                 "Invalid embedded type: REQUEST  " + prev_type);
                         }
 
-                        _prevRequest = new IncomingMsgRequest(_in, 9);
+                        _prevRequest = new IncomingMsgRequest(_in, M_REQUEST);
                         _length -= _prevRequest.getLength();
                         _prevRequest.read();
                         break;

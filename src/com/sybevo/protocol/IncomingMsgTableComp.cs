@@ -114,11 +114,11 @@ namespace com.sybevo.protocol
                             throw new System.ApplicationException("(T_FIREREQUEST):Invalid number of items (" + items + ")");
                         }
                         Int32 msgtype = readMsgType();
-                        if (msgtype != 9)
+                        if (msgtype != M_REQUEST)
                         {
                             throw new ApplicationException("Invalid embedded type: REQUEST  " + msgtype);
                         }
-                        _fireRequest = new IncomingMsgRequest(_in, 9);
+                        _fireRequest = new IncomingMsgRequest(_in, M_REQUEST);
                         // The embedded length is subtracted here because the nested reader
                         // consumes those bytes from the shared stream, not through this message's
                         // counter.

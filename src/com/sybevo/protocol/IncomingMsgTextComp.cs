@@ -44,11 +44,11 @@ namespace com.sybevo.protocol
                             msgType = readMsgType();
                             // Each embedded entry must be type 15; any other type aborts the whole
                             // parse, since its size could not be accounted for.
-                            if (msgType != 15)
+                            if (msgType != M_MSTRING)
                             {
                                 throw new System.ApplicationException("Invalid embedded type: MSTRING  " + msgType);
                             }
-                            _niceText[index] = new IncomingMsgMString(_in, 15);
+                            _niceText[index] = new IncomingMsgMString(_in, M_MSTRING);
                             // The embedded message's length is subtracted before it reads itself,
                             // because its bytes come out of this message's remaining budget.
                             _length -= _niceText[index].getLength();
@@ -70,11 +70,11 @@ namespace com.sybevo.protocol
                         }
                         selectType = readMsgType();
                         // The single embedded item has to be a type 9 request.
-                        if (selectType != 9)
+                        if (selectType != M_REQUEST)
                         {
                             throw new System.ApplicationException("Invalid embedded type: REQUEST  " + selectType);
                         }
-                        _select = new IncomingMsgRequest(_in, 9);
+                        _select = new IncomingMsgRequest(_in, M_REQUEST);
                         _length -= _select.getLength();
                         _select.read();
                         break;

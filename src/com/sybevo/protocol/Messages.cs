@@ -87,13 +87,13 @@ namespace com.sybevo.protocol
                         int typeLskRequest = readMsgType();
                         // The embedded message type must match the type the request is constructed
                         // with; a mismatch throws rather than parsing the wrong layout.
-                        if (typeLskRequest != 9)
+                        if (typeLskRequest != M_REQUEST)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: REQUEST  " + typeLskRequest);
                         }
                         _lskRequest = new IncomingMsgRequest(_in,
-                                9);
+                                M_REQUEST);
                         // The embedded length is subtracted before reading so the outer loop does
                         // not count the nested bytes as its own items.
                         _length -= _lskRequest.getLength();
@@ -111,13 +111,13 @@ namespace com.sybevo.protocol
                                                      + dataNbRskRequest + ")");
                         }
                         int typeRskRequest = readMsgType();
-                        if (typeRskRequest != 9)
+                        if (typeRskRequest != M_REQUEST)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: REQUEST  " + typeRskRequest);
                         }
                         _rskRequest = new IncomingMsgRequest(_in,
-                                9);
+                                M_REQUEST);
                         // Same rule as the left soft key: the nested length is removed from the
                         // outer budget before the nested body is read.
                         _length -= _rskRequest.getLength();
@@ -135,13 +135,13 @@ namespace com.sybevo.protocol
                         int typeLskMenu = readMsgType();
                         // Menus use a different embedded type code than requests, so the two
                         // checks are not interchangeable.
-                        if (typeLskMenu != 30)
+                        if (typeLskMenu != M_PAGEMENU)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: PAGEMENU  " + typeLskMenu);
                         }
                         _lskMenu = new IncomingMsgPageMenu(_in,
-                                30);
+                                M_PAGEMENU);
                         // If getLength exceeded the remaining budget, _length would go negative
                         // and the loop would stop after this item.
                         _length -= _lskMenu.getLength();
@@ -157,13 +157,13 @@ namespace com.sybevo.protocol
                                                      + dataNbRskMenu + ")");
                         }
                         int typeRskMenu = readMsgType();
-                        if (typeRskMenu != 30)
+                        if (typeRskMenu != M_PAGEMENU)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: PAGEMENU  " + typeRskMenu);
                         }
                         _rskMenu = new IncomingMsgPageMenu(_in,
-                                30);
+                                M_PAGEMENU);
                         _length -= _rskMenu.getLength();
                         _rskMenu.read();
                         break;
@@ -415,13 +415,13 @@ namespace com.sybevo.protocol
                         int typeCalendar = readMsgType();
                         // The accepted embedded type codes run 11, 12, 14, 16 to 28 and 48; each
                         // must match the code passed to its constructor.
-                        if (typeCalendar != 11)
+                        if (typeCalendar != M_CALENDARCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: CALENDARCOMP  " + typeCalendar);
                         }
                         _calendar = new IncomingMsgCalendarComp(_in,
-                                11);
+                                M_CALENDARCOMP);
                         // The nested length is subtracted first so the outer item budget covers
                         // only this message's own items.
                         _length -= _calendar.getLength();
@@ -437,13 +437,13 @@ namespace com.sybevo.protocol
                                                      + dataNbCanvas + ")");
                         }
                         int typeCanvas = readMsgType();
-                        if (typeCanvas != 12)
+                        if (typeCanvas != M_CANVASCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: CANVASCOMP  " + typeCanvas);
                         }
                         _canvas = new IncomingMsgCanvasComp(_in,
-                                12);
+                                M_CANVASCOMP);
                         _length -= _canvas.getLength();
                         _canvas.read();
                         break;
@@ -457,13 +457,13 @@ namespace com.sybevo.protocol
                                                      + dataNbCheckBox + ")");
                         }
                         int typeCheckBox = readMsgType();
-                        if (typeCheckBox != 14)
+                        if (typeCheckBox != M_CHECKBOXCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: CHECKBOXCOMP  " + typeCheckBox);
                         }
                         _checkBox = new IncomingMsgCheckBoxComp(_in,
-                                14);
+                                M_CHECKBOXCOMP);
                         _length -= _checkBox.getLength();
                         _checkBox.read();
                         break;
@@ -477,13 +477,13 @@ namespace com.sybevo.protocol
                                                      + dataNbPanel + ")");
                         }
                         int typePanel = readMsgType();
-                        if (typePanel != 16)
+                        if (typePanel != M_CONTENTPANEL)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: CONTENTPANEL  " + typePanel);
                         }
                         _panel = new IncomingMsgContentPanel(_in,
-                                16);
+                                M_CONTENTPANEL);
                         _length -= _panel.getLength();
                         _panel.read();
                         break;
@@ -497,13 +497,13 @@ namespace com.sybevo.protocol
                                                      + dataNbImage + ")");
                         }
                         int typeImage = readMsgType();
-                        if (typeImage != 17)
+                        if (typeImage != M_IMAGECOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: IMAGECOMP  " + typeImage);
                         }
                         _image = new IncomingMsgImageComp(_in,
-                                17);
+                                M_IMAGECOMP);
                         _length -= _image.getLength();
                         _image.read();
                         break;
@@ -517,13 +517,13 @@ namespace com.sybevo.protocol
                                                      + dataNbImageMap + ")");
                         }
                         int typeImageMap = readMsgType();
-                        if (typeImageMap != 18)
+                        if (typeImageMap != M_IMAGEMAPCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: IMAGEMAPCOMP  " + typeImageMap);
                         }
                         _imageMap = new IncomingMsgImageMapComp(_in,
-                                18);
+                                M_IMAGEMAPCOMP);
                         _length -= _imageMap.getLength();
                         _imageMap.read();
                         break;
@@ -537,13 +537,13 @@ namespace com.sybevo.protocol
                                                      + dataNbRateit + ")");
                         }
                         int typeRateit = readMsgType();
-                        if (typeRateit != 19)
+                        if (typeRateit != M_RATEITCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: RATEITCOMP  " + typeRateit);
                         }
                         _rateit = new IncomingMsgRateItComp(_in,
-                                19);
+                                M_RATEITCOMP);
                         _length -= _rateit.getLength();
                         _rateit.read();
                         break;
@@ -557,13 +557,13 @@ namespace com.sybevo.protocol
                                                      + dataNbShape + ")");
                         }
                         int typeShape = readMsgType();
-                        if (typeShape != 20)
+                        if (typeShape != M_SHAPECOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: SHAPECOMP  " + typeShape);
                         }
                         _shape = new IncomingMsgShapeComp(_in,
-                                20);
+                                M_SHAPECOMP);
                         _length -= _shape.getLength();
                         _shape.read();
                         break;
@@ -577,13 +577,13 @@ namespace com.sybevo.protocol
                                                      + dataNbSound + ")");
                         }
                         int typeSound = readMsgType();
-                        if (typeSound != 21)
+                        if (typeSound != M_SOUNDCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: SOUNDCOMP  " + typeSound);
                         }
                         _sound = new IncomingMsgSoundComp(_in,
-                                21);
+                                M_SOUNDCOMP);
                         _length -= _sound.getLength();
                         _sound.read();
                         break;
@@ -597,13 +597,13 @@ namespace com.sybevo.protocol
                                                      + dataNbTab + ")");
                         }
                         int typeTab = readMsgType();
-                        if (typeTab != 22)
+                        if (typeTab != M_TABCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: TABCOMP  " + typeTab);
                         }
                         _tab = new IncomingMsgTabComp(_in,
-                                22);
+                                M_TABCOMP);
                         _length -= _tab.getLength();
                         _tab.read();
                         break;
@@ -617,13 +617,13 @@ namespace com.sybevo.protocol
                                                      + dataNbTable + ")");
                         }
                         int typeTable = readMsgType();
-                        if (typeTable != 23)
+                        if (typeTable != M_TABLECOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: TABLECOMP  " + typeTable);
                         }
                         _table = new IncomingMsgTableComp(_in,
-                                23);
+                                M_TABLECOMP);
                         _length -= _table.getLength();
                         _table.read();
                         break;
@@ -637,13 +637,13 @@ namespace com.sybevo.protocol
                                                      + dataNbText + ")");
                         }
                         int typeText = readMsgType();
-                        if (typeText != 24)
+                        if (typeText != M_TEXTCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: TEXTCOMP  " + typeText);
                         }
                         _text = new IncomingMsgTextComp(_in,
-                                24);
+                                M_TEXTCOMP);
                         _length -= _text.getLength();
                         _text.read();
                         break;
@@ -657,13 +657,13 @@ namespace com.sybevo.protocol
                                                      + dataNbTicker + ")");
                         }
                         int typeTicker = readMsgType();
-                        if (typeTicker != 25)
+                        if (typeTicker != M_TICKERCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: TICKERCOMP  " + typeTicker);
                         }
                         _ticker = new IncomingMsgTickerComp(_in,
-                                25);
+                                M_TICKERCOMP);
                         _length -= _ticker.getLength();
                         _ticker.read();
                         break;
@@ -677,13 +677,13 @@ namespace com.sybevo.protocol
                                                      + dataNbInput + ")");
                         }
                         int typeInput = readMsgType();
-                        if (typeInput != 26)
+                        if (typeInput != M_USERINPUTCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: USERINPUTCOMP  " + typeInput);
                         }
                         _input = new IncomingMsgUserInputComp(_in,
-                                26);
+                                M_USERINPUTCOMP);
                         _length -= _input.getLength();
                         _input.read();
                         break;
@@ -697,13 +697,13 @@ namespace com.sybevo.protocol
                                                      + dataNbVideo + ")");
                         }
                         int typeVideo = readMsgType();
-                        if (typeVideo != 27)
+                        if (typeVideo != M_VIDEOCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: VIDEOCOMP  " + typeVideo);
                         }
                         _video = new IncomingMsgVideoComp(_in,
-                                27);
+                                M_VIDEOCOMP);
                         _length -= _video.getLength();
                         _video.read();
                         break;
@@ -717,13 +717,13 @@ namespace com.sybevo.protocol
                                                      + dataNbCamera + ")");
                         }
                         int typeCamera = readMsgType();
-                        if (typeCamera != 28)
+                        if (typeCamera != M_CAMERACOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: CAMERACOMP  " + typeCamera);
                         }
                         _camera = new IncomingMsgCameraComp(_in,
-                                28);
+                                M_CAMERACOMP);
                         _length -= _camera.getLength();
                         _camera.read();
                         break;
@@ -739,13 +739,13 @@ namespace com.sybevo.protocol
                         int typeWeb = readMsgType();
                         // The web component's embedded code is 48 rather than following the
                         // sequence of the other component codes.
-                        if (typeWeb != 48)
+                        if (typeWeb != M_WEBCOMP)
                         {
                             throw new ApplicationException(
                                 "Invalid embedded type: WEBCOMP  " + typeWeb);
                         }
                         _web = new IncomingMsgWebComp(_in,
-                                48);
+                                M_WEBCOMP);
                         _length -= _web.getLength();
                         _web.read();
                         break;

@@ -56,10 +56,10 @@ namespace com.sybevo.protocol {
 		    			    		throw new ApplicationException( "(T_SELECTED):Invalid number of items ("+nbItems+")");
 		    			    	}
 		    			    	int embType = readMsgType();
-		    			    	if( embType != 9 ) {
+		    			    	if( embType != M_REQUEST ) {
 		    			    		throw new ApplicationException( "Invalid embedded type: REQUEST  "+ embType);
 		    			    	}
-		    			    	_selected = new IncomingMsgRequest( _in, 9 );
+		    			    	_selected = new IncomingMsgRequest( _in, M_REQUEST );
 		    			    	// The embedded request's length is subtracted before it reads
 		    			    	// itself, so this loop does not count those bytes again.
 		    			    	_length -= _selected.getLength();
