@@ -17,195 +17,195 @@ namespace com.sybevo.protocol
 			// reading the body, and the stream stays positioned at that body.
 			switch(type) 
 			{
-				case 1: 
+				case IncomingMessage.M_RESPONSESETUP: 
 					im = new IncomingMsgResponseSetup(in_, type);
 					im.read();
 					break;
-				case 2: 
+				case IncomingMessage.M_RESPONSELOADING: 
 					im = new IncomingMsgResponseLoading(in_, type);
 					im.read();
 					break;	
-				case 3: 
+				case IncomingMessage.M_RESPONSEMCSS: 
 					im = new IncomingMsgResponseMCSS(in_, type);
 					im.read();
 					break;
-				case 4: 
+				case IncomingMessage.M_MCSSITEM: 
 					im = new IncomingMsgMCSSItem(in_, type);
 					im.read();
 					break;	
-				case 5: 
+				case IncomingMessage.M_MCSSCOMP: 
 					im = new IncomingMsgMCSSComp(in_, type);
 					im.read();
 					break;
-				case 6: 
+				case IncomingMessage.M_MCSSPAGE: 
 					im = new IncomingMsgMCSSPage(in_, type);
 					im.read();
 					break;	
-				case 7: 
+				case IncomingMessage.M_MCSSFONT: 
 					im = new IncomingMsgMCSSFont(in_, type);
 					im.read();
 					break;
-				case 8: 
+				case IncomingMessage.M_PAGE: 
 					im = new IncomingMsgPage(in_, type);
 					im.read();
 					break;	
-				case 9: 
+				case IncomingMessage.M_REQUEST: 
 					im = new IncomingMsgRequest(in_, type);
 					im.read();
 					break;
-				case 10: 
+				case IncomingMessage.M_COMPONENT: 
 					im = new IncomingMsgComponent(in_, type);
 					im.read();
 					break;	
-				case 11: 
+				case IncomingMessage.M_CALENDARCOMP: 
 					im = new IncomingMsgCalendarComp(in_, type);
 					im.read();
 					break;
-				case 12: 
+				case IncomingMessage.M_CANVASCOMP: 
 					im = new IncomingMsgCanvasComp(in_, type);
 					im.read();
 					break;	
-				case 13: 
+				case IncomingMessage.M_CANVASITEM: 
 					im = new IncomingMsgCanvasItem(in_, type);
 					im.read();
 					break;
-				case 14: 
+				case IncomingMessage.M_CHECKBOXCOMP: 
 					im = new IncomingMsgCheckBoxComp(in_, type);
 					im.read();
 					break;	
-				case 15: 
+				case IncomingMessage.M_MSTRING: 
 					im = new IncomingMsgMString(in_, type);
 					im.read();
 					break;
-				case 16: 
+				case IncomingMessage.M_CONTENTPANEL: 
 					im = new IncomingMsgContentPanel(in_, type);
 					im.read();
 					break;	
-				case 17: 
+				case IncomingMessage.M_IMAGECOMP: 
 					im = new IncomingMsgImageComp(in_, type);
 					im.read();
 					break;
-				case 18: 
+				case IncomingMessage.M_IMAGEMAPCOMP: 
 					im = new IncomingMsgImageMapComp(in_, type);
 					im.read();
 					break;	
-				case 19: 
+				case IncomingMessage.M_RATEITCOMP: 
 					im = new IncomingMsgRateItComp(in_, type);
 					im.read();
 					break;
-				case 20: 
+				case IncomingMessage.M_SHAPECOMP: 
 					im = new IncomingMsgShapeComp(in_, type);
 					im.read();
 					break;	
-				case 21: 
+				case IncomingMessage.M_SOUNDCOMP: 
 					im = new IncomingMsgSoundComp(in_, type);
 					im.read();
 					break;
-				case 22: 
+				case IncomingMessage.M_TABCOMP: 
 					im = new IncomingMsgTabComp(in_, type);
 					im.read();
 					break;	
-				case 23: 
+				case IncomingMessage.M_TABLECOMP: 
 					im = new IncomingMsgTableComp(in_, type);
 					im.read();
 					break;
-				case 24: 
+				case IncomingMessage.M_TEXTCOMP: 
 					im = new IncomingMsgTextComp(in_, type);
 					im.read();
 					break;	
-				case 25: 
+				case IncomingMessage.M_TICKERCOMP: 
 					im = new IncomingMsgTickerComp(in_, type);
 					im.read();
 					break;
-				case 26: 
+				case IncomingMessage.M_USERINPUTCOMP: 
 					im = new IncomingMsgUserInputComp(in_, type);
 					im.read();
 					break;	
-				case 27: 
+				case IncomingMessage.M_VIDEOCOMP: 
 					im = new IncomingMsgVideoComp(in_, type);
 					im.read();
 					break;
-				case 28: 
+				case IncomingMessage.M_CAMERACOMP: 
 					im = new IncomingMsgCameraComp(in_, type);
 					im.read();
 					break;	
-				case 29: 
+				case IncomingMessage.M_PAGEFOOTER: 
 					im = new IncomingMsgPageFooter(in_, type);
 					im.read();
 					break;
-				case 30: 
+				case IncomingMessage.M_PAGEMENU: 
 					im = new IncomingMsgPageMenu(in_, type);
 					im.read();
 					break;	
-				case 31: 
+				case IncomingMessage.M_RESPONSEIMAGE: 
 					im = new IncomingMsgResponseImage(in_, type);
 					im.read();
 					break;
-				case 32: 
+				case IncomingMessage.M_RESPONSESOUND: 
 					im = new IncomingMsgResponseSound(in_, type);
 					im.read();
 					break;	
-				case 33: 
+				case IncomingMessage.M_RESPONSEUPDATE: 
 					im = new IncomingMsgResponseUpdate(in_, type);
 					im.read();
 					break;
-				case 34: 
+				case IncomingMessage.M_UPDATETICKER: 
 					im = new IncomingMsgUpdateTicker(in_, type);
 					im.read();
 					break;	
-				case 35: 
+				case IncomingMessage.M_UPDATETABLE: 
 					im = new IncomingMsgUpdateTable(in_, type);
 					im.read();
 					break;
-				case 36: 
+				case IncomingMessage.M_UPDATEWORDLIST: 
 					im = new IncomingMsgUpdateWordlist(in_, type);
 					im.read();
 					break;	
-				case 37: 
+				case IncomingMessage.M_UPDATECANVAS: 
 					im = new IncomingMsgUpdateCanvas(in_, type);
 					im.read();
 					break;
-				case 38: 
+				case IncomingMessage.M_UPDATECANVASITEM: 
 					im = new IncomingMsgUpdateCanvasItem(in_, type);
 					im.read();
 					break;	
-				case 39: 
+				case IncomingMessage.M_EVENTCLEANUP: 
 					im = new IncomingMsgEventCleanup(in_, type);
 					im.read();
 					break;
-				case 40: 
+				case IncomingMessage.M_RESPONSEERROR: 
 					im = new IncomingMsgResponseError(in_, type);
 					im.read();
 					break;	
-				case 41: 
+				case IncomingMessage.M_EVENTSOUND: 
 					im = new IncomingMsgEventSound(in_, type);
 					im.read();
 					break;
-				case 42: 
+				case IncomingMessage.M_EVENTVIBRATE: 
 					im = new IncomingMsgEventVibrate(in_, type);
 					im.read();
 					break;	
-				case 43: 
+				case IncomingMessage.M_EVENTWALLPAPER: 
 					im = new IncomingMsgEventWallPaper(in_, type);
 					im.read();
 					break;
-				case 44: 
+				case IncomingMessage.M_EVENTREFRESH: 
 					im = new IncomingMsgEventRefresh(in_, type);
 					im.read();
 					break;	
-				case 45: 
+				case IncomingMessage.M_EVENTREDIRECT: 
 					im = new IncomingMsgEventRedirect(in_, type);
 					im.read();
 					break;
-				case 46: 
+				case IncomingMessage.M_EVENTLOCATION: 
 					im = new IncomingMsgEventLocation(in_, type);
 					im.read();
 					break;	
-				case 47: 
+				case IncomingMessage.M_EVENTADDRESSBOOK: 
 					im = new IncomingMsgEventAddressBook(in_, type);
 					im.read();
 					break;
-				case 48: 
+				case IncomingMessage.M_WEBCOMP: 
 					im = new IncomingMsgWebComp(in_, type);
 					im.read();
 					break;		
