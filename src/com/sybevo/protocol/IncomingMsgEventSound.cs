@@ -15,8 +15,8 @@ namespace com.sybevo.protocol
 			// Reads tagged fields until the remaining length is used up; unknown tags are skipped.
 			while (_length > 0)
 			{
-				int _myType = readType();
-				switch (_myType)
+				int t = readType();
+				switch (t)
 				{
 					
 					case T_EVENT: 

@@ -15,8 +15,8 @@ namespace com.sybevo.protocol
 			// Tags may arrive in any order and repeat; a later value overwrites an earlier one.
 			while (_length > 0)
 			{
-				int _myType = readType();
-				switch (_myType)
+				int t = readType();
+				switch (t)
 				{
 					
 					case T_VISIBLEROWS: 
@@ -56,13 +56,13 @@ namespace com.sybevo.protocol
 						// The select field must wrap exactly one embedded message, and it must be
 						// of message type 9; anything else aborts the whole read with an
 						// exception.
-						int _nbItems = readNbItems();
-						if (_nbItems != 1)
-							throw new System.ApplicationException("(T_SELECT):Invalid number of items (" + _nbItems + ")");
+						int nbItems = readNbItems();
+						if (nbItems != 1)
+							throw new System.ApplicationException("(T_SELECT):Invalid number of items (" + nbItems + ")");
 						
-						int _embT = readMsgType();
-						if (_embT != M_REQUEST)
-							throw new System.ApplicationException("Invalid embedded type: REQUEST  " + _embT);
+						int embType = readMsgType();
+						if (embType != M_REQUEST)
+							throw new System.ApplicationException("Invalid embedded type: REQUEST  " + embType);
 						
 						// The embedded request reads from the same stream, so its length is taken
 						// off this message's remaining length before it reads, keeping the outer

@@ -16,8 +16,8 @@ namespace com.sybevo.protocol
 			// remaining length reaches zero, so each read must consume its bytes from _length.
 			while (_length > 0)
 			{
-				int _myType = readType();
-				switch (_myType)
+				int t = readType();
+				switch (t)
 				{
 					
 					case T_ANIMLOADINGTYPE: 
