@@ -31,8 +31,8 @@ namespace com.sybevo.protocol
 		{
 			while (_length > 0) 
 			{
-				int subClassType = readType();
-				switch (subClassType) 
+				int t = readType();
+				switch (t) 
 				{
 					case T_COST:
 						_cost =  readSbyte();

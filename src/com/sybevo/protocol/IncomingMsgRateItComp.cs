@@ -34,8 +34,8 @@ namespace com.sybevo.protocol
 		{
 			while (_length > 0) 
 			{
-				int subClassType = readType();
-				switch (subClassType) 
+				int t = readType();
+				switch (t) 
 				{
 					case T_MINRATING:
 						_minRating =  readSbyte();
