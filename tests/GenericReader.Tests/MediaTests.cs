@@ -44,7 +44,7 @@ namespace GenericReader.Tests
         /// <summary>Lets the window handle what the player posted until it reports the status.</summary>
         static void Status(Phone phone, string status)
         {
-            Harness.waitFor(() => { Application.DoEvents(); return phone.canvas.getMediaStaus() == status; });
+            Harness.waitFor(() => { Application.DoEvents(); return phone.canvas.getMediaStatus() == status; });
         }
 
         [Fact]
@@ -62,9 +62,9 @@ namespace GenericReader.Tests
                     Assert.Equal("invisible", player.uiMode);
 
                     phone.canvas.keyPressed(GenericReaderCanvas.FIRE);
-                    Assert.Equal("Paused", phone.canvas.getMediaStaus());
+                    Assert.Equal("Paused", phone.canvas.getMediaStatus());
                     phone.canvas.keyPressed(GenericReaderCanvas.FIRE);
-                    Assert.Equal("Playing", phone.canvas.getMediaStaus());
+                    Assert.Equal("Playing", phone.canvas.getMediaStatus());
 
                     phone.canvas.keyPressed(GenericReaderCanvas.KEY_STAR);
                     phone.canvas.keyPressed(GenericReaderCanvas.KEY_STAR);
@@ -137,12 +137,12 @@ namespace GenericReader.Tests
 
                     // the error popup pauses the page, and so its sound
                     phone.canvas.POPUP_errorshow("Connection lost!");
-                    Assert.Equal("Paused", phone.canvas.getMediaStaus());
+                    Assert.Equal("Paused", phone.canvas.getMediaStatus());
 
                     phone.receive(new Msg(41).Byte(1, MsgProtocol.SOUND_RESUME));
-                    Assert.Equal("Paused", phone.canvas.getMediaStaus());
+                    Assert.Equal("Paused", phone.canvas.getMediaStatus());
                     phone.receive(new Msg(41).Byte(1, MsgProtocol.SOUND_PLAY));
-                    Assert.Equal("Playing", phone.canvas.getMediaStaus());
+                    Assert.Equal("Playing", phone.canvas.getMediaStatus());
                     phone.receive(new Msg(41).Byte(1, MsgProtocol.SOUND_SHUTDOWN));
                     Assert.Empty(phone.canvas.Controls.OfType<AxWindowsMediaPlayer>());
                 }

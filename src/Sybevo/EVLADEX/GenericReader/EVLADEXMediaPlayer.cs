@@ -160,7 +160,7 @@ namespace Sybevo.EVLADEX.GenericReader
             {
                 // The same tap toggles: if the device player reports "Playing" it pauses,
                 // otherwise it plays.
-                if("Playing".Equals(_parent.canvas.getMediaStaus()))
+                if("Playing".Equals(_parent.canvas.getMediaStatus()))
                 {
                     _parent.canvas.mediaPause();
                     return;

@@ -2408,7 +2408,7 @@ namespace Sybevo.EVLADEX.GenericReader
 		}
 	}
 
-	public string getMediaStaus()
+	public string getMediaStatus()
 	{
 	    if (axWindowsMediaPlayer1 != null)
 	    {

@@ -68,7 +68,7 @@ namespace Sybevo.EVLADEX.GenericReader
         {
             if (_source != null)
             {
-                if ("Playing".Equals(Component.MIDLET.canvas.getMediaStaus()))
+                if ("Playing".Equals(Component.MIDLET.canvas.getMediaStatus()))
                 {
                     return true;
                 }
