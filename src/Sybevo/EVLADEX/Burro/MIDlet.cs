@@ -40,7 +40,7 @@ namespace Sybevo.EVLADEX.Burro
 
 
 		public abstract void startApp();
-		public abstract void destroyApp(bool u);
+		public abstract void destroyApp(bool unconditional);
 	    public virtual void Dispose() 
 		{
 		}

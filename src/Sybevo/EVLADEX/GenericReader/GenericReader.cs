@@ -114,7 +114,7 @@ namespace Sybevo.EVLADEX.GenericReader
             }
         }
 
-        public override void destroyApp(bool u)
+        public override void destroyApp(bool unconditional)
         {
         }
 
