@@ -652,16 +652,16 @@ namespace Sybevo.EVLADEX.GenericReader
 									break;
 
 								// 0 - 9, Q, O, A, L, Z
-								case 48:
-								case 49:
-								case 50:
-								case 51:
-								case 52:
-								case 53:
-								case 54:
-								case 55:
-								case 56:
-								case 57:
+								case GenericReaderCanvas.KEY_NUM0:
+								case GenericReaderCanvas.KEY_NUM1:
+								case GenericReaderCanvas.KEY_NUM2:
+								case GenericReaderCanvas.KEY_NUM3:
+								case GenericReaderCanvas.KEY_NUM4:
+								case GenericReaderCanvas.KEY_NUM5:
+								case GenericReaderCanvas.KEY_NUM6:
+								case GenericReaderCanvas.KEY_NUM7:
+								case GenericReaderCanvas.KEY_NUM8:
+								case GenericReaderCanvas.KEY_NUM9:
 								case 113:
 								case 111:
 								case 97:
@@ -670,8 +670,8 @@ namespace Sybevo.EVLADEX.GenericReader
 									int key = 0;
 
 									// Digits map to entries 0-9, and q, o, a, l, z map to 12-16.
-									if (keyCode >= 48 && keyCode <= 57)
-										key = keyCode - 48;
+									if (keyCode >= GenericReaderCanvas.KEY_NUM0 && keyCode <= GenericReaderCanvas.KEY_NUM9)
+										key = keyCode - GenericReaderCanvas.KEY_NUM0;
 									else if (keyCode == 113)
 										key = 12;
 									else if (keyCode == 111)
@@ -740,16 +740,16 @@ namespace Sybevo.EVLADEX.GenericReader
 							switch (keyCode)
 							{
 								// 0 - 9
-								case 48:
-								case 49:
-								case 50:
-								case 51:
-								case 52:
-								case 53:
-								case 54:
-								case 55:
-								case 56:
-								case 57:
+								case GenericReaderCanvas.KEY_NUM0:
+								case GenericReaderCanvas.KEY_NUM1:
+								case GenericReaderCanvas.KEY_NUM2:
+								case GenericReaderCanvas.KEY_NUM3:
+								case GenericReaderCanvas.KEY_NUM4:
+								case GenericReaderCanvas.KEY_NUM5:
+								case GenericReaderCanvas.KEY_NUM6:
+								case GenericReaderCanvas.KEY_NUM7:
+								case GenericReaderCanvas.KEY_NUM8:
+								case GenericReaderCanvas.KEY_NUM9:
 									if (this.buffer.Length < len || this.lastKey == keyCode)
 									{
 										if (this.alphaNumeric)
@@ -759,16 +759,16 @@ namespace Sybevo.EVLADEX.GenericReader
 												// Same cycling as the 17-key layout: a repeat
 												// overwrites the letter at cursorPos, and a first
 												// press leaves it pending.
-												this.buffer[this.cursorPos] = MemoryThreeTap.THREE_TAP[keyCode - 48][this.letterIdx];
-												this.letterIdx = (this.letterIdx + 1) % MemoryThreeTap.THREE_TAP[keyCode - 48].Length;
+												this.buffer[this.cursorPos] = MemoryThreeTap.THREE_TAP[keyCode - GenericReaderCanvas.KEY_NUM0][this.letterIdx];
+												this.letterIdx = (this.letterIdx + 1) % MemoryThreeTap.THREE_TAP[keyCode - GenericReaderCanvas.KEY_NUM0].Length;
 												this.lastKey = keyCode;
 												this.wrapString();
 											}
 											else
 											{
-												if (MemoryThreeTap.THREE_TAP[keyCode - 48].Length == 1)
+												if (MemoryThreeTap.THREE_TAP[keyCode - GenericReaderCanvas.KEY_NUM0].Length == 1)
 												{
-													this.insertChar(MemoryThreeTap.THREE_TAP[keyCode - 48][0]);
+													this.insertChar(MemoryThreeTap.THREE_TAP[keyCode - GenericReaderCanvas.KEY_NUM0][0]);
 													this.forwardCursor();
 													this.lastKey = -2;
 												}
@@ -776,8 +776,8 @@ namespace Sybevo.EVLADEX.GenericReader
 												{
 													this.acceptKey();
 													this.lastKey = keyCode;
-													this.insertChar(MemoryThreeTap.THREE_TAP[keyCode - 48][this.letterIdx]);
-													this.letterIdx = (this.letterIdx + 1) % MemoryThreeTap.THREE_TAP[keyCode - 48].Length;
+													this.insertChar(MemoryThreeTap.THREE_TAP[keyCode - GenericReaderCanvas.KEY_NUM0][this.letterIdx]);
+													this.letterIdx = (this.letterIdx + 1) % MemoryThreeTap.THREE_TAP[keyCode - GenericReaderCanvas.KEY_NUM0].Length;
 												}
 											}
 										}
