@@ -105,15 +105,15 @@ namespace com.sybevo.protocol
         }
 
         public string toString(){
-            StringBuilder _sb=new StringBuilder();
-            _sb.Append("ContentPanel:{");
-            _sb.Append("hasBGImage=");                       _sb.Append(_hasBGImage);                       _sb.Append(",");
-            _sb.Append("groupId=");                          _sb.Append(_groupId);                          _sb.Append(",");
-            _sb.Append("selectableLink=");                   _sb.Append(_selectableLink);        _sb.Append(",");
-            _sb.Append("scrollable=");                       _sb.Append(_scrollable);                       _sb.Append(",");
-            _sb.Append("scrollViewHeight=");                 _sb.Append(_scrollViewHeight);                 _sb.Append(",");
-            _sb.Append("scrollTotalComps=");                 _sb.Append(_scrollTotalComps);                 _sb.Append("} ");                    
-            return _sb.ToString();
+            StringBuilder sb=new StringBuilder();
+            sb.Append("ContentPanel:{");
+            sb.Append("hasBGImage=");                       sb.Append(_hasBGImage);                       sb.Append(",");
+            sb.Append("groupId=");                          sb.Append(_groupId);                          sb.Append(",");
+            sb.Append("selectableLink=");                   sb.Append(_selectableLink);        sb.Append(",");
+            sb.Append("scrollable=");                       sb.Append(_scrollable);                       sb.Append(",");
+            sb.Append("scrollViewHeight=");                 sb.Append(_scrollViewHeight);                 sb.Append(",");
+            sb.Append("scrollTotalComps=");                 sb.Append(_scrollTotalComps);                 sb.Append("} ");                    
+            return sb.ToString();
         }
     }
 }

@@ -71,22 +71,22 @@ namespace com.sybevo.protocol
         }
         public string toString()
         {
-            StringBuilder _s = new StringBuilder();
-            _s.Append("UpdateTable:{");
-            _s.Append("rowNum=");
+            StringBuilder sb = new StringBuilder();
+            sb.Append("UpdateTable:{");
+            sb.Append("rowNum=");
             // Casting to object appends the array's type name, not its elements.
-            _s.Append((object)_rowNum);
-            _s.Append(",");
-            _s.Append("rowCid=");
-            _s.Append((object)_rowCid);
-            _s.Append(",");
-            _s.Append("tableItems=");
-            _s.Append((object)_tableItems);
-            _s.Append(",");
-            _s.Append("id=");
-            _s.Append(_id);
-            _s.Append("} ");
-            return _s.ToString();
+            sb.Append((object)_rowNum);
+            sb.Append(",");
+            sb.Append("rowCid=");
+            sb.Append((object)_rowCid);
+            sb.Append(",");
+            sb.Append("tableItems=");
+            sb.Append((object)_tableItems);
+            sb.Append(",");
+            sb.Append("id=");
+            sb.Append(_id);
+            sb.Append("} ");
+            return sb.ToString();
         }
     }
 }
